@@ -1,0 +1,542 @@
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.Alarmes;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinuaResumida;
+using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinuaResumida.Dados;
+using Solribex.Mathematics.Model.Geographic;
+using System;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Linq;
+
+namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
+
+public partial class Mapa3DComponent
+{
+
+    // ========== Controller Veículo Selecionado PropertyChanged ==========
+
+    #region Controller Veículo Selecionado PropertyChanged
+    private void VeiculoSelecionadoPropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+        // The handler can still fire after the property was cleared, because this vehicle is never
+        // unsubscribed.
+        if (SelectedVehicle == null)
+            return;
+
+        if (e.PropertyName == "Status")
+        {
+            // Position is always updated. Heading is updated only when moving faster than
+            // velocidadeMinima.
+            if (SelectedVehicle.Status.StatusSensorPosicao.Velocidade.Value > velocidadeMinima)
+            {
+                SetVehiclePosition(SelectedVehicle.Status.StatusSensorPosicao.Posicao);
+                SetVehicleHeading(SelectedVehicle.Status.StatusSensorPosicao.Heading);
+            }
+            else
+            {
+                SetVehiclePosition(SelectedVehicle.Status.StatusSensorPosicao.Posicao);
+            }
+
+            // Speed in m/s, doubled. SetVelocity then scales it by 0.3, so 5 m/s gives 10, which
+            // gives 3 scene units.
+            SetVelocity((float)Solribex.Mathematics.Model.Dimensions.Speed.Conversion.ToMetrePerSecond(SelectedVehicle.Status.StatusSensorPosicao.Velocidade).Value * 2);
+        }
+    }
+
+    #endregion
+
+    // ========== Controller Bandeiras ==========
+
+    #region Controller Bandeiras
+    private void Bandeiras_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+    {
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                if (e.NewItems is not null)
+                {
+                    // Removing before adding keeps a repeated Add of the same item from attaching
+                    // its handlers twice.
+                    foreach (ColecaoApontamentoAlarmeResumido item in e.NewItems)
+                    {
+                        ((INotifyCollectionChanged)item.Alarmes).CollectionChanged -= BandeirasAlarmes_CollectionChanged;
+                        item.PropertyChanged -= Bandeiras_PropertyChanged;
+
+                        ((INotifyCollectionChanged)item.Alarmes).CollectionChanged += BandeirasAlarmes_CollectionChanged;
+                        item.PropertyChanged += Bandeiras_PropertyChanged;
+
+                        foreach (ApontamentoAlarmeResumido item2 in item.Alarmes)
+                        {
+                            // Only alarms identified as Bandeira move the flag. Since there is one
+                            // flag, the last match wins.
+                            if (item2.Identidade.IdentidadeAlarme == FabricaIdentidadeAlarmeVeiculo.Bandeira)
+                            {
+                                SetFlagPosition(item2.Geometria);
+                            }
+                        }
+                    }
+                }
+                break;
+            // Remove and Replace leave the flag where it is; only Reset hides it.
+            case NotifyCollectionChangedAction.Reset:
+                ClearFlag();
+                break;
+            default:
+                break;
+        }
+    }
+
+    private void BandeirasAlarmes_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+    {
+        // No collection is bound, so nothing can own a flag; the flag is hidden.
+        if (Bandeiras is null)
+        {
+            ClearFlag();
+            return;
+        }
+
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                if (e.NewItems is not null)
+                {
+                    foreach (ApontamentoAlarmeResumido item in e.NewItems)
+                    {
+                        if (item.Identidade.IdentidadeAlarme == FabricaIdentidadeAlarmeVeiculo.Bandeira)
+                        {
+                            SetFlagPosition(item.Geometria);
+                        }
+                    }
+                }
+                break;
+            case NotifyCollectionChangedAction.Reset:
+                ClearFlag();
+                break;
+            default:
+                break;
+        }
+    }
+
+    private void Bandeiras_PropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+        var colecaoApontamentoAlarmeResumido = (ColecaoApontamentoAlarmeResumido)sender;
+        switch (e.PropertyName)
+        {
+            // Any collection's Visivel drives the single flag, so the last one to change decides.
+            case nameof(ColecaoApontamentoAlarmeResumido.Visivel):
+                SetFlagVisible(colecaoApontamentoAlarmeResumido.Visivel);
+                break;
+            case nameof(ColecaoApontamentoAlarmeResumido.Legenda):
+            default:
+                break;
+        }
+    }
+
+    #endregion
+
+    // ========== Controller Shape Linha Mutable ==========
+
+    #region Controller Shape Linha Mutable
+    private void ColecaoInformacaoShapeLinhaMutable_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+    {
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                if (e.NewItems is not null)
+                {
+                    foreach (InformacaoShapeLinha item in e.NewItems)
+                    {
+                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex);
+                        item.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex);
+
+                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex);
+                        item.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex);
+
+                        // Appends regardless of NewStartingIndex. The drawn order matches the
+                        // source only for adds at the end.
+                        AddLine(item);
+                    }
+                }
+                break;
+            case NotifyCollectionChangedAction.Remove:
+                // Only one entry is removed even when OldItems holds several.
+                RemoveLine(e.OldStartingIndex);
+                break;
+            case NotifyCollectionChangedAction.Reset:
+                ClearLines();
+                break;
+            case NotifyCollectionChangedAction.Replace:
+                if (e.NewItems is not null)
+                {
+                    foreach (InformacaoShapeLinha item in e.NewItems)
+                    {
+                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex);
+                        item.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex);
+
+                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex);
+                        item.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex);
+
+                        SetLine(item, e.NewStartingIndex);
+                    }
+                }
+                break;
+            default:
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Wraps a handler that carries the item's position. Each call returns a new delegate instance,
+    /// so removing one obtained from a separate call matches nothing.
+    /// </summary>
+    private PropertyChangedEventHandler InformacaoShapeLinhaMutable_PropertyChanged(int index)
+    {
+        return new PropertyChangedEventHandler((sender, args) =>
+        {
+            if (sender is not null)
+                InformacaoShapeLinhaMutablePropertyChanged(sender, args, index);
+        });
+    }
+
+    /// <summary>
+    /// None of these properties changes the drawing; visibility, legend and column edits have no
+    /// effect until the item is replaced.
+    /// </summary>
+    private void InformacaoShapeLinhaMutablePropertyChanged(object sender, PropertyChangedEventArgs e, int index)
+    {
+        var informacaoShapeLinha = (InformacaoShapeLinha)sender;
+        switch (e.PropertyName)
+        {
+            case nameof(InformacaoShapeLinha.Visivel):
+                break;
+            case nameof(InformacaoShapeLinha.Legenda):
+                break;
+            case nameof(InformacaoShapeLinha.Coluna):
+                break;
+            default:
+                break;
+        }
+    }
+
+    private NotifyCollectionChangedEventHandler InformacaoShapeLinhaMutable_CollectionChanged(int index)
+    {
+        return new NotifyCollectionChangedEventHandler((sender, args) =>
+        {
+            if (sender is not null)
+                InformacaoShapeLinhaMutableCollectionChanged(sender, args, index);
+        });
+    }
+
+    /// <summary>
+    /// index is the position of the owning item in the outer collection at the time the handler was
+    /// attached.
+    /// </summary>
+    private void InformacaoShapeLinhaMutableCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
+    {
+        if (ColecaoDeInformacaoShapeLinhaMutable is null)
+        {
+            ClearLines();
+            return;
+        }
+
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                // Only the newly added polylines are passed on. ChangeLine replaces the whole
+                // entry with them, keeping the paints of the first entries.
+                var items = new Collection<GeoPolyLine2D>();
+                if (e.NewItems is not null)
+                {
+                    foreach (ShapeLinha item in e.NewItems)
+                    {
+                        items.Add(item.Linha);
+                    }
+                }
+                ChangeLine(items, index);
+                break;
+            case NotifyCollectionChangedAction.Remove:
+                // Any removal inside one item drops that item's entire line set, not just the
+                // removed polyline.
+                RemoveLine(index);
+                break;
+            case NotifyCollectionChangedAction.Reset:
+                RemoveLine(index);
+                break;
+            case NotifyCollectionChangedAction.Replace:
+                if (e.NewItems is not null)
+                {
+                    for (int i = 0; i < e.NewItems.Count; i++)
+                    {
+                        var item = (ShapeLinha)e.NewItems[i];
+                        if (item is not null)
+                        {
+                            // Each replaced polyline keeps the paint of the polyline it replaces
+                            // at the same position.
+                            ChangeLine(index, item.Linha, e.NewStartingIndex + i);
+                        }
+                    }
+                }
+                break;
+            default:
+                break;
+        }
+    }
+    #endregion
+
+    // ========== Controller Shape Polígono Mutable ==========
+
+    #region Controller Shape Polígono Mutable
+    private void ColecaoInformacaoShapePoligonoMutable_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+    {
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                if (e.NewItems is not null)
+                {
+                    foreach (InformacaoShapePoligono item in e.NewItems)
+                    {
+                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex);
+                        item.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex);
+
+                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex);
+                        item.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex);
+
+                        // Appends both the geometry and the legend, at the end of polygons and
+                        // colors.
+                        AddPolygon(item);
+                    }
+                }
+                break;
+            case NotifyCollectionChangedAction.Remove:
+                RemovePolygon(e.OldStartingIndex);
+                break;
+            case NotifyCollectionChangedAction.Reset:
+                ClearPolygons();
+                break;
+            case NotifyCollectionChangedAction.Replace:
+                if (e.NewItems is not null)
+                {
+                    foreach (InformacaoShapePoligono item in e.NewItems)
+                    {
+                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex);
+                        item.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex);
+
+                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex);
+                        item.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex);
+
+                        // Also replaces the stored legend, so later ChangePolygon calls use the
+                        // new one.
+                        SetPolygon(item, e.NewStartingIndex);
+                    }
+                }
+                break;
+            default:
+                break;
+        }
+    }
+
+    private NotifyCollectionChangedEventHandler InformacaoShapePoligonoMutable_CollectionChanged(int index)
+    {
+        return new NotifyCollectionChangedEventHandler((sender, args) =>
+        {
+            if (sender is not null)
+                InformacaoShapePoligonoMutableCollectionChanged(sender, args, index);
+        });
+    }
+
+    private void InformacaoShapePoligonoMutableCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
+    {
+        if (ColecaoDeInformacaoShapePoligonoMutable is null)
+        {
+            ClearPolygons();
+            return;
+        }
+
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                var items = new Collection<GeoPolygon2D>();
+                if (e.NewItems is not null)
+                {
+                    foreach (ShapePoligono item in e.NewItems)
+                    {
+                        items.Add(item.Poligono);
+                    }
+                }
+                // The added polygons replace the whole entry and are painted with the legend
+                // colour for value 0.
+                ChangePolygon(items, index);
+                break;
+            case NotifyCollectionChangedAction.Remove:
+                // Removes the whole polygon entry and its legend for any inner removal.
+                RemovePolygon(index);
+                break;
+            case NotifyCollectionChangedAction.Reset:
+                RemovePolygon(index);
+                break;
+            case NotifyCollectionChangedAction.Replace:
+                if (e.NewItems is not null)
+                {
+                    for (int i = 0; i < e.NewItems.Count; i++)
+                    {
+                        var item = (ShapePoligono)e.NewItems[i];
+                        if (item is not null)
+                        {
+                            ChangePolygon(index, item.Poligono, e.NewStartingIndex + i);
+                        }
+                    }
+                }
+                break;
+            default:
+                break;
+        }
+    }
+
+    private PropertyChangedEventHandler InformacaoShapePoligonoMutable_PropertyChanged(int index)
+    {
+        return new PropertyChangedEventHandler((sender, args) =>
+        {
+            if (sender is not null)
+                InformacaoShapePoligonoMutable_PropertyChanged(sender, args, index);
+        });
+    }
+
+    /// <summary>
+    /// Visibility, legend and column edits are not reflected in the drawing.
+    /// </summary>
+    private void InformacaoShapePoligonoMutable_PropertyChanged(object sender, PropertyChangedEventArgs e, int index)
+    {
+        var informacaoShapePoligono = (InformacaoShapePoligono)sender;
+        switch (e.PropertyName)
+        {
+            case nameof(InformacaoShapePoligono.Visivel):
+                break;
+            case nameof(InformacaoShapePoligono.Legenda):
+                break;
+            case nameof(InformacaoShapePoligono.Coluna):
+                break;
+            default:
+                break;
+        }
+    }
+
+    #endregion
+
+    // ========== Controller Telemetria Continua Resumida ==========
+
+    #region Controller Telemetria Continua Resumida
+    private void ColecaoTelemetriaContinuaResumida_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+    {
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                if (e.NewItems is not null)
+                {
+                    foreach (ColecaoTelemetriaContinuaResumida item in e.NewItems)
+                    {
+                        ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
+                        item.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
+
+                        ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged += TelemetriaContinuaResumida_CollectionChanged;
+                        item.PropertyChanged += TelemetriaContinuaResumida_PropertyChanged;
+
+                        // New collections append their areas. Areas are never removed
+                        // individually, only by a null rebind.
+                        AddPolygonImutable(item);
+                    }
+                }
+                break;
+            case NotifyCollectionChangedAction.Remove:
+                var newItems = new Collection<ColecaoTelemetriaContinuaResumida>();
+                if (e.NewItems is not null)
+                {
+                    foreach (ColecaoTelemetriaContinuaResumida item in e.NewItems)
+                    {
+                        newItems.Add(item);
+                    }
+                }
+
+                var oldItems = new Collection<ColecaoTelemetriaContinuaResumida>();
+                if (e.OldItems is not null)
+                {
+                    foreach (ColecaoTelemetriaContinuaResumida item in e.OldItems)
+                    {
+                        oldItems.Add(item);
+                    }
+                }
+
+                // The difference is computed but nothing is done with it, so removed telemetry
+                // collections stay drawn.
+                var difference = oldItems.Except(newItems);
+                foreach (ColecaoTelemetriaContinuaResumida item in difference)
+                {
+
+                }
+                break;
+            case NotifyCollectionChangedAction.Replace:
+            case NotifyCollectionChangedAction.Reset:
+            case NotifyCollectionChangedAction.Move:
+            default:
+                break;
+        }
+    }
+
+    private void TelemetriaContinuaResumida_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+    {
+        if (ColecaoDeColecaoTelemetriaContinuaResumida is null)
+        {
+            ClearPolygonsImutables();
+            return;
+        }
+
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                if(e.NewItems is not null && e.NewItems.Count > 0)
+                {
+                    // Only the first item's exact type is checked; the cast then assumes every
+                    // item has that type.
+                    if (e.NewItems[0]?.GetType() == typeof(TelemetriaContinuaResumidaGeometria))
+                    {
+                        var newItems = e.NewItems.Cast<TelemetriaContinuaResumidaGeometria>().ToArray();
+                        for (int i = 0; i < newItems.Length; i++)
+                        {
+                            AddPolygonImutable(newItems[i]);
+                        }
+                    }
+                }
+                break;
+            case NotifyCollectionChangedAction.Remove:
+            case NotifyCollectionChangedAction.Replace:
+            case NotifyCollectionChangedAction.Move:
+            case NotifyCollectionChangedAction.Reset:
+            default:
+                // Immutable areas are only ever added. Removals, replacements and resets inside a
+                // collection do not affect the drawing.
+                break;
+        }
+    }
+
+    private void TelemetriaContinuaResumida_PropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+        var colecaoTelemetriaContinuaResumida = (ColecaoTelemetriaContinuaResumida)sender;
+        // No property here alters the drawing; the areas stay white at half alpha.
+        switch (e.PropertyName)
+        {
+            case nameof(ColecaoTelemetriaContinuaResumida.Visivel):
+                break;
+            case nameof(ColecaoTelemetriaContinuaResumida.Legenda):
+                break;
+            case nameof(ColecaoTelemetriaContinuaResumida.IdentidadeSensor):
+                break;
+            default:
+                break;
+        }
+    }
+
+    #endregion
+}

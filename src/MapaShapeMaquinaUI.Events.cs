@@ -1,0 +1,549 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Collections.Specialized;
+using System.Linq;
+
+// Avalonia Namespace
+using Avalonia.Input;
+
+using Solribex.Maquina.Cadastro.Mapas.EventArgs;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontual;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResumida;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitente;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitenteResumida;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinua;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinuaResumida;
+
+namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
+public partial class MapaShapeMaquinaUI
+{
+	/// <summary>
+	/// Mirrors each device's eight alarm and telemetry collections into the matching collection of
+	/// collections. Add appends them and Remove takes them out again. A null aggregate makes that
+	/// kind be skipped for every action.
+	/// </summary>
+	private void DispositivoTrabalhandoPorAplicacao_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
+	{
+		switch (e.Action)
+		{
+			case NotifyCollectionChangedAction.Add:
+				var novosAdicionados = e.NewItems?.OfType<DispositivoTrabalhandoPorAplicacao>();
+				// A null NewItems returns from the whole handler, not only from this case.
+				if (novosAdicionados is null) return;
+
+				foreach (var item in novosAdicionados)
+				{
+					ColecaoDeColecaoApontamentoAlarme?.Add(item.ColecaoApontamentoAlarme);
+					ColecaoDeColecaoTelemetriaPontual?.Add(item.ColecaoTelemetriaPontual);
+					ColecaoDeColecaoTelemetriaIntermitente?.Add(item.ColecaoTelemetriaIntermitente);
+					ColecaoDeColecaoTelemetriaContinua?.Add(item.ColecaoTelemetriaContinua);
+
+					ColecaoDeColecaoApontamentoAlarmeResumido?.Add(item.ColecaoApontamentoAlarmeResumido);
+					ColecaoDeColecaoTelemetriaPontualResumida?.Add(item.ColecaoTelemetriaPontualResumida);
+					ColecaoDeColecaoTelemetriaIntermitenteResumida?.Add(item.ColecaoTelemetriaIntermitenteResumida);
+					ColecaoDeColecaoTelemetriaContinuaResumida?.Add(item.ColecaoTelemetriaContinuaResumida);
+				}
+				break;
+			case NotifyCollectionChangedAction.Remove:
+				var novosRemovidos = e.OldItems?.OfType<DispositivoTrabalhandoPorAplicacao>();
+				if (novosRemovidos is null) return;
+
+				foreach (var item in novosRemovidos)
+				{
+					// IndexOf finds the first matching entry and only that one is removed. The
+					// index is an int? that is null when the aggregate is null, and a null or -1
+					// index fails the >= 0 test, so the removal is skipped.
+					var index = ColecaoDeColecaoApontamentoAlarme?.IndexOf(item.ColecaoApontamentoAlarme);
+					if (index >= 0)
+					{
+						ColecaoDeColecaoApontamentoAlarme?.RemoveAt(index.Value);
+					}
+
+					index = ColecaoDeColecaoTelemetriaPontual?.IndexOf(item.ColecaoTelemetriaPontual);
+					if (index >= 0)
+					{
+						ColecaoDeColecaoTelemetriaPontual?.RemoveAt(index.Value);
+					}
+
+					index = ColecaoDeColecaoTelemetriaIntermitente?.IndexOf(item.ColecaoTelemetriaIntermitente);
+					if (index >= 0)
+					{
+						ColecaoDeColecaoTelemetriaIntermitente?.RemoveAt(index.Value);
+					}
+
+					index = ColecaoDeColecaoTelemetriaContinua?.IndexOf(item.ColecaoTelemetriaContinua);
+					if (index >= 0)
+					{
+						ColecaoDeColecaoTelemetriaContinua?.RemoveAt(index.Value);
+					}
+
+					index = ColecaoDeColecaoApontamentoAlarmeResumido?.IndexOf(item.ColecaoApontamentoAlarmeResumido);
+					if (index >= 0)
+					{
+						ColecaoDeColecaoApontamentoAlarmeResumido?.RemoveAt(index.Value);
+					}
+
+					index = ColecaoDeColecaoTelemetriaPontualResumida?.IndexOf(item.ColecaoTelemetriaPontualResumida);
+					if (index >= 0)
+					{
+						ColecaoDeColecaoTelemetriaPontualResumida?.RemoveAt(index.Value);
+					}
+
+					index = ColecaoDeColecaoTelemetriaIntermitenteResumida?.IndexOf(item.ColecaoTelemetriaIntermitenteResumida);
+					if (index >= 0)
+					{
+						ColecaoDeColecaoTelemetriaIntermitenteResumida?.RemoveAt(index.Value);
+					}
+
+					index = ColecaoDeColecaoTelemetriaContinuaResumida?.IndexOf(item.ColecaoTelemetriaContinuaResumida);
+					if (index >= 0)
+					{
+						ColecaoDeColecaoTelemetriaContinuaResumida?.RemoveAt(index.Value);
+					}
+				}
+				break;
+			case NotifyCollectionChangedAction.Replace:
+				var novosReplaceados = e.NewItems?.OfType<DispositivoTrabalhandoPorAplicacao>();
+				if (novosReplaceados is null) return;
+
+				foreach (var item in novosReplaceados)
+				{
+					// Each slot is looked up from the new item's own collection, and the slot is
+					// left unchanged when that collection is not found.
+					var index = ColecaoDeColecaoApontamentoAlarme?.IndexOf(item.ColecaoApontamentoAlarme);
+					// A null-conditional access cannot be the target of an assignment, so the
+					// aggregate is also checked for null here before it is indexed.
+					if (index >= 0 && ColecaoDeColecaoApontamentoAlarme is not null)
+					{
+						ColecaoDeColecaoApontamentoAlarme[index.Value] = item.ColecaoApontamentoAlarme;
+					}
+
+					index = ColecaoDeColecaoTelemetriaPontual?.IndexOf(item.ColecaoTelemetriaPontual);
+					if (index >= 0 && ColecaoDeColecaoTelemetriaPontual is not null)
+					{
+						ColecaoDeColecaoTelemetriaPontual[index.Value] = item.ColecaoTelemetriaPontual;
+					}
+
+					index = ColecaoDeColecaoTelemetriaIntermitente?.IndexOf(item.ColecaoTelemetriaIntermitente);
+					if (index >= 0 && ColecaoDeColecaoTelemetriaIntermitente is not null)
+					{
+						ColecaoDeColecaoTelemetriaIntermitente[index.Value] = item.ColecaoTelemetriaIntermitente;
+					}
+
+					index = ColecaoDeColecaoTelemetriaContinua?.IndexOf(item.ColecaoTelemetriaContinua);
+					if (index >= 0 && ColecaoDeColecaoTelemetriaContinua is not null)
+					{
+						ColecaoDeColecaoTelemetriaContinua[index.Value] = item.ColecaoTelemetriaContinua;
+					}
+
+					index = ColecaoDeColecaoApontamentoAlarmeResumido?.IndexOf(item.ColecaoApontamentoAlarmeResumido);
+					if (index >= 0 && ColecaoDeColecaoApontamentoAlarmeResumido is not null)
+					{
+						ColecaoDeColecaoApontamentoAlarmeResumido[index.Value] = item.ColecaoApontamentoAlarmeResumido;
+					}
+
+					index = ColecaoDeColecaoTelemetriaPontualResumida?.IndexOf(item.ColecaoTelemetriaPontualResumida);
+					if (index >= 0 && ColecaoDeColecaoTelemetriaPontualResumida is not null)
+					{
+						ColecaoDeColecaoTelemetriaPontualResumida[index.Value] = item.ColecaoTelemetriaPontualResumida;
+					}
+
+					index = ColecaoDeColecaoTelemetriaIntermitenteResumida?.IndexOf(item.ColecaoTelemetriaIntermitenteResumida);
+					if (index >= 0 && ColecaoDeColecaoTelemetriaIntermitenteResumida is not null)
+					{
+						ColecaoDeColecaoTelemetriaIntermitenteResumida[index.Value] = item.ColecaoTelemetriaIntermitenteResumida;
+					}
+
+					index = ColecaoDeColecaoTelemetriaContinuaResumida?.IndexOf(item.ColecaoTelemetriaContinuaResumida);
+					if (index >= 0 && ColecaoDeColecaoTelemetriaContinuaResumida is not null)
+					{
+						ColecaoDeColecaoTelemetriaContinuaResumida[index.Value] = item.ColecaoTelemetriaContinuaResumida;
+					}
+				}
+				break;
+			case NotifyCollectionChangedAction.Reset:
+				// Reset assigns eight new empty collections instead of clearing the current ones,
+				// so any reference to the previous instances still sees their old items. Move is
+				// not handled.
+				ColecaoDeColecaoApontamentoAlarme = [];
+				ColecaoDeColecaoTelemetriaPontual = [];
+				ColecaoDeColecaoTelemetriaIntermitente = [];
+				ColecaoDeColecaoTelemetriaContinua = [];
+
+				ColecaoDeColecaoApontamentoAlarmeResumido = [];
+				ColecaoDeColecaoTelemetriaPontualResumida = [];
+				ColecaoDeColecaoTelemetriaIntermitenteResumida = [];
+				ColecaoDeColecaoTelemetriaContinuaResumida = [];
+				break;
+		}
+	}
+
+	/// <summary>
+	/// Builds a handler that captures the layer index and records it under the key. When the key
+	/// already exists, the stored handler is replaced. The dictionary then holds only the newest
+	/// handler for that key, and the older one is not detached here.
+	/// </summary>
+	private NotifyCollectionChangedEventHandler InformacaoShapePonto_CollectionChanged(int index, string key)
+	{
+		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
+		{
+			// Events raised without a sender are ignored.
+			if (sender is null) return;
+			InformacaoShapePontoCollectionChanged(sender, args, index);
+		});
+
+		if (eventCollectionHandlerDictionary.TryAdd(key, method))
+			return method;
+
+		_ = eventCollectionHandlerDictionary.Remove(key);
+		eventCollectionHandlerDictionary.Add(key, method);
+		return method;
+	}
+
+	private void InformacaoShapePontoCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e, int index)
+	{
+		// Only additions reach this layer. Remove, Replace and Reset are ignored, so the layer
+		// only grows from this handler.
+		if (e.Action != NotifyCollectionChangedAction.Add) return;
+		// Cast throws InvalidCastException if an added item is not a ShapePonto, unlike the OfType
+		// filter in the device handler. A null NewItems is passed on as null.
+		var novosAdicionados = e.NewItems?.Cast<ShapePonto>().Select(x => x.Ponto).ToArray();
+
+		MapaComponentMaquina.AddToLayerKdTreePontos(index, novosAdicionados);
+	}
+
+	private NotifyCollectionChangedEventHandler InformacaoShapeLinha_CollectionChanged(int index, string key)
+	{
+		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
+		{
+			if (sender is null) return;
+			InformacaoShapeLinhaCollectionChanged(sender, args, index);
+		});
+
+		if (eventCollectionHandlerDictionary.TryAdd(key, method))
+			return method;
+
+		_ = eventCollectionHandlerDictionary.Remove(key);
+		eventCollectionHandlerDictionary.Add(key, method);
+		return method;
+	}
+
+	private void InformacaoShapeLinhaCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e, int index)
+	{
+		if (e.Action != NotifyCollectionChangedAction.Add) return;
+		// Cast throws if an added item is not a ShapeLinha. Only additions are forwarded.
+		var novosAdicionados = e.NewItems?.Cast<ShapeLinha>().Select(x => x.Linha).ToArray();
+
+		MapaComponentMaquina.AddToLayerKdTreePolyline(index, novosAdicionados);
+	}
+
+	private NotifyCollectionChangedEventHandler InformacaoShapePoligono_CollectionChanged(int index, string key)
+	{
+		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
+		{
+			if (sender is null) return;
+			InformacaoShapePoligonoCollectionChanged(sender, args, index);
+		});
+
+		if (eventCollectionHandlerDictionary.TryAdd(key, method))
+			return method;
+
+		_ = eventCollectionHandlerDictionary.Remove(key);
+		eventCollectionHandlerDictionary.Add(key, method);
+		return method;
+	}
+
+	private void InformacaoShapePoligonoCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e, int index)
+	{
+		if (e.Action != NotifyCollectionChangedAction.Add) return;
+		// Cast throws if an added item is not a ShapePoligono. Only additions are forwarded.
+		var novosAdicionados = e.NewItems?.Cast<ShapePoligono>().Select(x => x.Poligono).ToArray();
+
+		MapaComponentMaquina.AddToLayerKdTreePolygonos(index, novosAdicionados);
+	}
+
+	private NotifyCollectionChangedEventHandler InformacaoShapePontoMutable_CollectionChanged(int index, string key)
+	{
+		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
+		{
+			if (sender is null) return;
+			InformacaoShapePontoMutableCollectionChanged(sender, args, index);
+		});
+
+		if (eventCollectionHandlerDictionary.TryAdd(key, method))
+			return method;
+
+		_ = eventCollectionHandlerDictionary.Remove(key);
+		eventCollectionHandlerDictionary.Add(key, method);
+		return method;
+	}
+
+	private void InformacaoShapePontoMutableCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e, int index)
+	{
+		// Move is not handled, so a reorder does not reach the layer.
+		switch (e.Action)
+		{
+			case NotifyCollectionChangedAction.Add:
+				var novos = e.NewItems?.Cast<ShapePonto>().Select(x => x.Ponto).ToArray();
+				MapaComponentMaquina.AddToLayerPontosMutable(index, novos);
+				break;
+			case NotifyCollectionChangedAction.Remove:
+				// Any removal clears the whole layer at this index, not just the removed points.
+				MapaComponentMaquina.ClearSpecificLayerPontosMutable(index);
+				break;
+			case NotifyCollectionChangedAction.Reset:
+				MapaComponentMaquina.ClearSpecificLayerPontosMutablePontos(index);
+				break;
+			case NotifyCollectionChangedAction.Replace:
+				if (e.NewItems is not null)
+				{
+					for (int i = 0; i < e.NewItems.Count; i++)
+					{
+						if (e.NewItems[i] is ShapePonto shapePonto)
+						{
+							// The layer position is the collection's starting index plus the
+							// offset within the batch. For example, NewStartingIndex 3 with two
+							// new items writes positions 3 and 4, so the layer must keep the same
+							// order as the collection. Entries that are not ShapePonto still
+							// advance i.
+							MapaComponentMaquina.ReplacePontoToLayerPontosMutable(index, e.NewStartingIndex + i, shapePonto.Ponto);
+						}
+					}
+				}
+				break;
+		}
+	}
+
+	private NotifyCollectionChangedEventHandler InformacaoShapeLinhaMutable_CollectionChanged(int index, string key)
+	{
+		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
+		{
+			if (sender is null) return;
+			InformacaoShapeLinhaMutableCollectionChanged(sender, args, index);
+		});
+
+		if (eventCollectionHandlerDictionary.TryAdd(key, method))
+			return method;
+
+		_ = eventCollectionHandlerDictionary.Remove(key);
+		eventCollectionHandlerDictionary.Add(key, method);
+		return method;
+	}
+
+	private void InformacaoShapeLinhaMutableCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e, int index)
+	{
+		switch (e.Action)
+		{
+			case NotifyCollectionChangedAction.Add:
+				var novos = e.NewItems?.Cast<ShapeLinha>().Select(x => x.Linha).ToArray();
+				MapaComponentMaquina.AddToLayerPolylineMutable(index, novos);
+				break;
+			case NotifyCollectionChangedAction.Remove:
+				// Any removal clears the whole line layer at this index.
+				MapaComponentMaquina.ClearSpecificLayerPolylineMutable(index);
+				break;
+			case NotifyCollectionChangedAction.Reset:
+				MapaComponentMaquina.ClearSpecificLayerPolylineMutablePolyline(index);
+				break;
+			case NotifyCollectionChangedAction.Replace:
+				if (e.NewItems is not null)
+				{
+					for (int i = 0; i < e.NewItems.Count; i++)
+					{
+						if (e.NewItems[i] is ShapeLinha shapeLinha)
+						{
+							// The position is NewStartingIndex plus the offset, so the layer must
+							// keep the collection's order.
+							MapaComponentMaquina.ReplacePolylineToLayerPolylineMutable(index, e.NewStartingIndex + i, shapeLinha.Linha);
+						}
+					}
+				}
+				break;
+		}
+	}
+
+	private NotifyCollectionChangedEventHandler InformacaoShapePoligonoMutable_CollectionChanged(int index, string key)
+	{
+		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
+		{
+			if (sender is null) return;
+			InformacaoShapePoligonoMutableCollectionChanged(sender, args, index);
+		});
+
+		if (eventCollectionHandlerDictionary.TryAdd(key, method))
+			return method;
+
+		_ = eventCollectionHandlerDictionary.Remove(key);
+		eventCollectionHandlerDictionary.Add(key, method);
+		return method;
+	}
+
+	private void InformacaoShapePoligonoMutableCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e, int index)
+	{
+		switch (e.Action)
+		{
+			case NotifyCollectionChangedAction.Add:
+				var novos = e.NewItems?.Cast<ShapePoligono>().Select(x => x.Poligono).ToArray();
+				MapaComponentMaquina.AddToLayerPolygonosMutable(index, novos);
+				break;
+			case NotifyCollectionChangedAction.Remove:
+				// Any removal clears the whole polygon layer at this index.
+				MapaComponentMaquina.ClearSpecificLayerPolygonMutable(index);
+				break;
+			case NotifyCollectionChangedAction.Reset:
+				MapaComponentMaquina.ClearSpecificLayerPolygonMutablePolygon(index);
+				break;
+			case NotifyCollectionChangedAction.Replace:
+				if (e.NewItems is not null)
+				{
+					for (int i = 0; i < e.NewItems.Count; i++)
+					{
+						if (e.NewItems[i] is ShapePoligono shapePolygon)
+						{
+							// The position is NewStartingIndex plus the offset, so the layer must
+							// keep the collection's order.
+							MapaComponentMaquina.ReplacePolygonToLayerPolygonMutable(index, e.NewStartingIndex + i, shapePolygon.Poligono);
+						}
+					}
+				}
+				break;
+		}
+	}
+
+	/// <summary>
+	/// Same keyed registration as the collection handlers, held in the property-handler dictionary.
+	/// A repeated key replaces the stored handler.
+	/// </summary>
+	private PropertyChangedEventHandler InformacaoShapePonto_PropertyChanged(int index, string key)
+	{
+		var method = new PropertyChangedEventHandler((sender, args) =>
+		{
+			if (sender is null) return;
+			InformacaoShapePontoPropertyChanged(sender, args, index);
+		});
+
+		if (eventPropertyHandlerDictionary.TryAdd(key, method))
+			return method;
+
+		_ = eventPropertyHandlerDictionary.Remove(key);
+		eventPropertyHandlerDictionary.Add(key, method);
+		return method;
+	}
+
+	private void InformacaoShapePontoPropertyChanged(object sender, PropertyChangedEventArgs e, int index)
+	{
+		// The cast throws if the sender is not an InformacaoShapePonto.
+		var informacao = (InformacaoShapePonto)sender;
+		// Property names are matched as literal strings, so renaming Visivel, Legenda or Coluna on
+		// the model silently stops these updates.
+		switch (e.PropertyName)
+		{
+			case "Visivel":
+				MapaComponentMaquina.ShowHideSpecificLayerShapePontos(index, informacao.Visivel);
+				break;
+			case "Legenda":
+				MapaComponentMaquina.SetNewLegendaInformacaoShapePonto(index, informacao.Legenda);
+				break;
+			case "Coluna":
+				// The layer column is zero-based while Coluna is one-based. Coluna 1 becomes
+				// column 0, and Coluna 0 would become -1.
+				MapaComponentMaquina.SetNewColunaInformacaoShapePonto(index, (int)informacao.Coluna - 1);
+				break;
+		}
+	}
+
+	private PropertyChangedEventHandler InformacaoShapeLinha_PropertyChanged(int index, string key)
+	{
+		var method = new PropertyChangedEventHandler((sender, args) =>
+		{
+			if (sender is null) return;
+			InformacaoShapeLinhaPropertyChanged(sender, args, index);
+		});
+
+		if (eventPropertyHandlerDictionary.TryAdd(key, method))
+			return method;
+
+		_ = eventPropertyHandlerDictionary.Remove(key);
+		eventPropertyHandlerDictionary.Add(key, method);
+		return method;
+	}
+
+	private void InformacaoShapeLinhaPropertyChanged(object sender, PropertyChangedEventArgs e, int index)
+	{
+		var informacao = (InformacaoShapeLinha)sender;
+		switch (e.PropertyName)
+		{
+			case "Visivel":
+				MapaComponentMaquina.ShowHideSpecificLayerShapeLinha(index, informacao.Visivel);
+				break;
+			case "Legenda":
+				MapaComponentMaquina.SetNewLegendaInformacaoShapeLinha(index, informacao.Legenda);
+				break;
+			case "Coluna":
+				// The same one-based to zero-based shift as for points applies here, so Coluna 2
+				// becomes column 1.
+				MapaComponentMaquina.SetColunaInformacaoShapeLinha(index, (int)informacao.Coluna - 1);
+				break;
+		}
+	}
+
+	private PropertyChangedEventHandler InformacaoShapePoligono_PropertyChanged(int index, string key)
+	{
+		var method = new PropertyChangedEventHandler((sender, args) =>
+		{
+			if (sender is null) return;
+			InformacaoShapePoligonoPropertyChanged(sender, args, index);
+		});
+
+		if (eventPropertyHandlerDictionary.TryAdd(key, method))
+			return method;
+
+		_ = eventPropertyHandlerDictionary.Remove(key);
+		eventPropertyHandlerDictionary.Add(key, method);
+		return method;
+	}
+
+	private void InformacaoShapePoligonoPropertyChanged(object sender, PropertyChangedEventArgs e, int index)
+	{
+		var informacao = (InformacaoShapePoligono)sender;
+		switch (e.PropertyName)
+		{
+			case "Visivel":
+				MapaComponentMaquina.ShowHideSpecificLayerShapePolygon(index, informacao.Visivel);
+				break;
+			case "Legenda":
+				MapaComponentMaquina.SetNewLegendaInformacaoShapePolygono(index, informacao.Legenda);
+				break;
+			case "Coluna":
+				// The same one-based to zero-based shift applies to polygons.
+				MapaComponentMaquina.SetColunaInformacaoShapePolygono(index, (int)informacao.Coluna - 1);
+				break;
+		}
+	}
+
+	/// <summary>
+	/// Registers the property handler for the mutable point layer at this index under the key,
+	/// replacing any handler already stored for it.
+	/// </summary>
+	private PropertyChangedEventHandler InformacaoShapePontoMutable_PropertyChanged(int index, string key)
+	{
+		var method = new PropertyChangedEventHandler((sender, args) =>
+		{
+			if (sender is null) return;
+			InformacaoShapePontoMutablePropertyChanged(sender, args, index);
+		});
+
+		if (eventPropertyHandlerDictionary.TryAdd(key, method))
+			return method;
+
+		_ = eventPropertyHandlerDictionary.Remove(key);
+		eventPropertyHandlerDictionary.Add(key, method);
+		return method;
+	}
+}

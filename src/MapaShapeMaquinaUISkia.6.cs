@@ -1,0 +1,581 @@
+using Avalonia.Platform;
+using SkiaSharp;
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Linq;
+using Solribex.Apresentacao.Graficos.Avalonia;
+using Solribex.Drawing.Application.Shapes.Geographics;
+using Solribex.Drawing.Engine.Avn.Skia;
+using Solribex.Drawing.Engine.SkiaSharp.Service;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.Mapas.Flows;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinua;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinuaResumida;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitente;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitenteResumida;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontual;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResumida;
+using Solribex.Mathematics.Model.Geographic;
+using Solribex.Maquina.Cadastro.Mapas;
+
+namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
+
+public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
+{
+    #region Métodos Privados
+    /// <summary>
+    /// Keeps the mutable polygon layers and their per-item subscriptions in step with the outer
+    /// polygon collection. Each item's handlers are stored under a key made of the handler name and
+    /// a position, so they can be found again and detached.
+    /// </summary>
+    private void ColecaoInformacaoShapePoligonoMutable_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+    {
+        // The key is the handler name followed by the starting index, e.g.
+        // "InformacaoShapePoligonoMutable_CollectionChanged3" for index 3. On Remove,
+        // NewStartingIndex is -1, so the removal branch builds its own keys from OldStartingIndex.
+        var keyInformacaoCollectionChanged = $"{nameof(InformacaoShapePoligonoMutable_CollectionChanged)}{e.NewStartingIndex}";
+        var keyInformacaoPropertyChanged = $"{nameof(InformacaoShapePoligonoMutable_PropertyChanged)}{e.NewStartingIndex}";
+
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                if (e.NewItems is null) break;
+                foreach (InformacaoShapePoligono newItem in e.NewItems)
+                {
+                    // The factory registers the handler under the key, replacing any earlier
+                    // entry, so Remove and Replace can later fetch this exact delegate.
+                    newItem.Poligonos.CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex, keyInformacaoCollectionChanged);
+                    newItem.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex, keyInformacaoPropertyChanged);
+                    // Add passes -1 here, while Replace passes the item's position.
+                    CriarOuReemplazarLayerPolygonosMutable(newItem, -1);
+                }
+                break;
+
+            case NotifyCollectionChangedAction.Remove:
+                // The layer at the old position is cleared even when OldItems is null; only the
+                // unsubscribing depends on OldItems.
+                MapaComponentMaquina.ClearSpecificLayerPolygonMutable(e.OldStartingIndex);
+
+                if (e.OldItems != null)
+                {
+                    var keyInformacaoShapePoligono = $"{nameof(InformacaoShapePoligonoMutable_CollectionChanged)}{e.OldStartingIndex}";
+                    var keyInformacaoShapePropertyChanged = $"{nameof(InformacaoShapePoligonoMutable_PropertyChanged)}{e.OldStartingIndex}";
+
+                    foreach (InformacaoShapePoligono item in e.OldItems)
+                    {
+                        // A delegate can only be detached by the instance that was attached, so it
+                        // is looked up by key rather than rebuilt. When no entry exists, nothing
+                        // is detached.
+                        if (eventCollectionHandlerDictionary.TryGetValue(keyInformacaoShapePoligono, out var handler))
+                        {
+                            item.Poligonos.CollectionChanged -= handler;
+                        }
+
+                        if (eventPropertyHandlerDictionary.TryGetValue(keyInformacaoShapePropertyChanged, out var handlerProperty))
+                        {
+                            item.PropertyChanged -= handlerProperty;
+                        }
+                    }
+                }
+
+                break;
+
+            case NotifyCollectionChangedAction.Reset:
+                // Reset carries no OldItems, so only the layers are cleared here and no per-item
+                // handler is detached.
+                MapaComponentMaquina.ClearAllLayersPolygonoPrimitivesMutable();
+                break;
+
+            case NotifyCollectionChangedAction.Replace:
+                if (e.NewItems is null) break;
+                foreach (InformacaoShapePoligono newItem in e.NewItems)
+                {
+                    // Detaching first keeps a second subscription off the item when it already
+                    // holds the handler stored under this key. Removing a delegate that was never
+                    // attached has no effect.
+                    if (eventCollectionHandlerDictionary.TryGetValue(keyInformacaoCollectionChanged, out var handler))
+                    {
+                        newItem.Poligonos.CollectionChanged -= handler;
+                    }
+
+                    if (eventPropertyHandlerDictionary.TryGetValue(keyInformacaoPropertyChanged, out var handlerProperty))
+                    {
+                        newItem.PropertyChanged -= handlerProperty;
+                    }
+
+                    // These calls overwrite the dictionary entries for this key, so the handlers
+                    // found later are the ones attached here.
+                    newItem.Poligonos.CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex, keyInformacaoCollectionChanged);
+                    newItem.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex, keyInformacaoPropertyChanged);
+                    CriarOuReemplazarLayerPolygonosMutable(newItem, e.NewStartingIndex);
+                }
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Mirrors each working device's eight alarm and telemetry collections into the matching
+    /// collections of collections. When one of those is null, that kind is skipped through the
+    /// null-conditional calls.
+    /// </summary>
+    private void DispositivoTrabalhandoPorAplicacao_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+    {
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                if (e.NewItems is null) return;
+
+                foreach (DispositivoTrabalhandoPorAplicacao newItem in e.NewItems)
+                {
+                    ColecaoDeColecaoApontamentoAlarme?.Add(newItem.ColecaoApontamentoAlarme);
+                    ColecaoDeColecaoTelemetriaPontual?.Add(newItem.ColecaoTelemetriaPontual);
+                    ColecaoDeColecaoTelemetriaIntermitente?.Add(newItem.ColecaoTelemetriaIntermitente);
+                    ColecaoDeColecaoTelemetriaContinua?.Add(newItem.ColecaoTelemetriaContinua);
+                    ColecaoDeColecaoApontamentoAlarmeResumido?.Add(newItem.ColecaoApontamentoAlarmeResumido);
+                    ColecaoDeColecaoTelemetriaPontualResumida?.Add(newItem.ColecaoTelemetriaPontualResumida);
+                    ColecaoDeColecaoTelemetriaIntermitenteResumida?.Add(newItem.ColecaoTelemetriaIntermitenteResumida);
+                    ColecaoDeColecaoTelemetriaContinuaResumida?.Add(newItem.ColecaoTelemetriaContinuaResumida);
+                }
+
+                break;
+            case NotifyCollectionChangedAction.Remove:
+                if (e.OldItems is null) return;
+
+                foreach (DispositivoTrabalhandoPorAplicacao newItem in e.OldItems)
+                {
+                    // The result is null when the aggregate is null and -1 when the collection is
+                    // not in it. Only a non-negative result removes anything, so a device whose
+                    // collections were never added is ignored.
+                    int? removeIndex = ColecaoDeColecaoApontamentoAlarme?.IndexOf(newItem.ColecaoApontamentoAlarme);
+
+                    if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoApontamentoAlarme?.RemoveAt((int)removeIndex);
+
+                    removeIndex = ColecaoDeColecaoTelemetriaPontual?.IndexOf(newItem.ColecaoTelemetriaPontual);
+
+                    if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoTelemetriaPontual?.RemoveAt((int)removeIndex);
+
+                    removeIndex = ColecaoDeColecaoTelemetriaIntermitente?.IndexOf(newItem.ColecaoTelemetriaIntermitente);
+
+                    if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoTelemetriaIntermitente?.RemoveAt((int)removeIndex);
+
+                    removeIndex = ColecaoDeColecaoTelemetriaContinua?.IndexOf(newItem.ColecaoTelemetriaContinua);
+
+                    if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoTelemetriaContinua?.RemoveAt((int)removeIndex);
+
+                    removeIndex = ColecaoDeColecaoApontamentoAlarmeResumido?.IndexOf(newItem.ColecaoApontamentoAlarmeResumido);
+
+                    if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoApontamentoAlarmeResumido?.RemoveAt((int)removeIndex);
+
+                    removeIndex = ColecaoDeColecaoTelemetriaPontualResumida?.IndexOf(newItem.ColecaoTelemetriaPontualResumida);
+
+                    if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoTelemetriaPontualResumida?.RemoveAt((int)removeIndex);
+
+                    removeIndex = ColecaoDeColecaoTelemetriaIntermitenteResumida?.IndexOf(newItem.ColecaoTelemetriaIntermitenteResumida);
+
+                    if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoTelemetriaIntermitenteResumida?.RemoveAt((int)removeIndex);
+
+                    removeIndex = ColecaoDeColecaoTelemetriaContinuaResumida?.IndexOf(newItem.ColecaoTelemetriaContinuaResumida);
+
+                    if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoTelemetriaContinuaResumida?.RemoveAt((int)removeIndex);
+                }
+                break;
+            case NotifyCollectionChangedAction.Replace:
+                if (e.NewItems is null) return;
+
+                foreach (DispositivoTrabalhandoPorAplicacao newItem in e.NewItems)
+                {
+                    // Only slots that already hold the new item's collection are rewritten. A
+                    // collection not yet in the aggregate is not added here.
+                    int? replaceIndex = ColecaoDeColecaoApontamentoAlarme?.IndexOf(newItem.ColecaoApontamentoAlarme);
+                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoApontamentoAlarme != null) ColecaoDeColecaoApontamentoAlarme[(int)replaceIndex] = newItem.ColecaoApontamentoAlarme;
+
+                    replaceIndex = ColecaoDeColecaoTelemetriaPontual?.IndexOf(newItem.ColecaoTelemetriaPontual);
+                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoTelemetriaPontual != null) ColecaoDeColecaoTelemetriaPontual[(int)replaceIndex] = newItem.ColecaoTelemetriaPontual;
+
+                    replaceIndex = ColecaoDeColecaoTelemetriaIntermitente?.IndexOf(newItem.ColecaoTelemetriaIntermitente);
+                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoTelemetriaIntermitente != null) ColecaoDeColecaoTelemetriaIntermitente[(int)replaceIndex] = newItem.ColecaoTelemetriaIntermitente;
+
+                    replaceIndex = ColecaoDeColecaoTelemetriaContinua?.IndexOf(newItem.ColecaoTelemetriaContinua);
+                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoTelemetriaContinua != null) ColecaoDeColecaoTelemetriaContinua[(int)replaceIndex] = newItem.ColecaoTelemetriaContinua;
+
+                    replaceIndex = ColecaoDeColecaoApontamentoAlarmeResumido?.IndexOf(newItem.ColecaoApontamentoAlarmeResumido);
+                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoApontamentoAlarmeResumido != null) ColecaoDeColecaoApontamentoAlarmeResumido[(int)replaceIndex] = newItem.ColecaoApontamentoAlarmeResumido;
+
+                    replaceIndex = ColecaoDeColecaoTelemetriaPontualResumida?.IndexOf(newItem.ColecaoTelemetriaPontualResumida);
+                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoTelemetriaPontualResumida != null) ColecaoDeColecaoTelemetriaPontualResumida[(int)replaceIndex] = newItem.ColecaoTelemetriaPontualResumida;
+
+                    replaceIndex = ColecaoDeColecaoTelemetriaIntermitenteResumida?.IndexOf(newItem.ColecaoTelemetriaIntermitenteResumida);
+                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoTelemetriaIntermitenteResumida != null) ColecaoDeColecaoTelemetriaIntermitenteResumida[(int)replaceIndex] = newItem.ColecaoTelemetriaIntermitenteResumida;
+
+                    replaceIndex = ColecaoDeColecaoTelemetriaContinuaResumida?.IndexOf(newItem.ColecaoTelemetriaContinuaResumida);
+                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoTelemetriaContinuaResumida != null) ColecaoDeColecaoTelemetriaContinuaResumida[(int)replaceIndex] = newItem.ColecaoTelemetriaContinuaResumida;
+                }
+
+                break;
+            case NotifyCollectionChangedAction.Reset:
+                // Reset assigns new empty instances instead of clearing the old ones. Code holding
+                // the previous instances keeps them and gets no change notification from them.
+                ColecaoDeColecaoApontamentoAlarme = [];
+                ColecaoDeColecaoTelemetriaPontual = [];
+                ColecaoDeColecaoTelemetriaIntermitente = [];
+                ColecaoDeColecaoTelemetriaContinua = [];
+                ColecaoDeColecaoApontamentoAlarmeResumido = [];
+                ColecaoDeColecaoTelemetriaPontualResumida = [];
+                ColecaoDeColecaoTelemetriaIntermitenteResumida = [];
+                ColecaoDeColecaoTelemetriaContinuaResumida = [];
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Builds the handler for a point collection at a fixed layer position. The index is captured
+    /// when the handler is created, so events are routed by that position and not by the sender's
+    /// current place.
+    /// </summary>
+    private NotifyCollectionChangedEventHandler InformacaoShapePonto_CollectionChanged(int index, string key)
+    {
+        var handler = new NotifyCollectionChangedEventHandler((sender, args) =>
+        {
+            if (sender != null)
+            {
+                InformacaoShapePontoCollectionChanged(sender, args, index);
+            }
+        });
+
+        // TryAdd fails when the key already exists; the entry is then overwritten, and only the
+        // newest handler can be found under the key.
+        if (eventCollectionHandlerDictionary.TryAdd(key, handler))
+        {
+            return handler;
+        }
+
+        eventCollectionHandlerDictionary.Remove(key);
+        eventCollectionHandlerDictionary.Add(key, handler);
+        return handler;
+    }
+
+    /// <summary>
+    /// Only Add reaches the layer. Remove, Replace and Reset on this collection leave the layer
+    /// untouched.
+    /// </summary>
+    private void InformacaoShapePontoCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
+    {
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                // For Add, NewItems is set by the collection. The cast throws if an item is not a
+                // ShapePonto.
+                Position2D[] colecao = e.NewItems.Cast<ShapePonto>().Select(x => x.Ponto).ToArray();
+                MapaComponentMaquina.AddToLayerKdTreePontos(index, colecao);
+                break;
+        }
+    }
+
+    private NotifyCollectionChangedEventHandler InformacaoShapeLinha_CollectionChanged(int index, string key)
+    {
+        var handler = new NotifyCollectionChangedEventHandler((sender, args) =>
+        {
+            if (sender != null)
+            {
+                InformacaoShapeLinhaCollectionChanged(sender, args, index);
+            }
+        });
+
+        if (eventCollectionHandlerDictionary.TryAdd(key, handler))
+        {
+            return handler;
+        }
+
+        eventCollectionHandlerDictionary.Remove(key);
+        eventCollectionHandlerDictionary.Add(key, handler);
+        return handler;
+    }
+
+    /// <summary>
+    /// As with points, only Add updates the line layer.
+    /// </summary>
+    private void InformacaoShapeLinhaCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
+    {
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                GeoPolyLine2D[] colecao = e.NewItems.Cast<ShapeLinha>().Select(x => x.Linha).ToArray();
+                MapaComponentMaquina.AddToLayerKdTreePolyline(index, colecao);
+                break;
+        }
+    }
+
+    private NotifyCollectionChangedEventHandler InformacaoShapePoligono_CollectionChanged(int index, string key)
+    {
+        var handler = new NotifyCollectionChangedEventHandler((sender, args) =>
+        {
+            if (sender != null)
+            {
+                InformacaoShapePoligonoCollectionChanged(sender, args, index);
+            }
+        });
+
+        if (eventCollectionHandlerDictionary.TryAdd(key, handler))
+        {
+            return handler;
+        }
+
+        eventCollectionHandlerDictionary.Remove(key);
+        eventCollectionHandlerDictionary.Add(key, handler);
+        return handler;
+    }
+
+    /// <summary>
+    /// As with points, only Add updates the polygon layer.
+    /// </summary>
+    private void InformacaoShapePoligonoCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
+    {
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                GeoPolygon2D[] colecao = e.NewItems.Cast<ShapePoligono>().Select(x => x.Poligono).ToArray();
+                MapaComponentMaquina.AddToLayerKdTreePolygonos(index, colecao);
+                break;
+        }
+    }
+
+    private NotifyCollectionChangedEventHandler InformacaoShapePontoMutable_CollectionChanged(int index, string key)
+    {
+        var handler = new NotifyCollectionChangedEventHandler((sender, args) =>
+        {
+            if (sender != null)
+            {
+                InformacaoShapePontoMutableCollectionChanged(sender, args, index);
+            }
+        });
+
+        if (eventCollectionHandlerDictionary.TryAdd(key, handler))
+        {
+            return handler;
+        }
+
+        eventCollectionHandlerDictionary.Remove(key);
+        eventCollectionHandlerDictionary.Add(key, handler);
+        return handler;
+
+    }
+
+    /// <summary>
+    /// The mutable point layer follows every change kind. Remove and Reset call different layer
+    /// methods, and neither receives the removed items or their positions.
+    /// </summary>
+    private void InformacaoShapePontoMutableCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
+    {
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                Position2D[] colecao = e.NewItems.Cast<ShapePonto>().Select(x => x.Ponto).ToArray();
+                MapaComponentMaquina.AddToLayerPontosMutable(index, colecao);
+                break;
+
+            case NotifyCollectionChangedAction.Remove:
+                MapaComponentMaquina.ClearSpecificLayerPontosMutable(index);
+                break;
+
+            case NotifyCollectionChangedAction.Reset:
+                MapaComponentMaquina.ClearSpecificLayerPontosMutablePontos(index);
+                break;
+
+            case NotifyCollectionChangedAction.Replace:
+                if (e.NewItems is not null)
+                {
+                    for (int i = 0; i < e.NewItems.Count; i++)
+                    {
+                        // A null entry passes the cast and is then skipped by the check below.
+                        var newItem = (ShapePonto)e.NewItems[i]!;
+
+                        if (newItem is not null)
+                        {
+                            // Items of one Replace are consecutive, so their positions follow from
+                            // the starting index. For example, two items replaced from index 4 go
+                            // to 4 and 5.
+                            int newIndex = e.NewStartingIndex + i;
+                            MapaComponentMaquina.ReplacePontoToLayerPontosMutable(index, newIndex, newItem.Ponto);
+                        }
+                    }
+                }
+                break;
+        }
+    }
+
+    private NotifyCollectionChangedEventHandler InformacaoShapeLinhaMutable_CollectionChanged(int index, string key)
+    {
+        var handler = new NotifyCollectionChangedEventHandler((sender, args) =>
+        {
+            if (sender != null)
+            {
+                InformacaoShapeLinhaMutableCollectionChanged(sender, args, index);
+            }
+        });
+
+        if (eventCollectionHandlerDictionary.TryAdd(key, handler))
+        {
+            return handler;
+        }
+
+        eventCollectionHandlerDictionary.Remove(key);
+        eventCollectionHandlerDictionary.Add(key, handler);
+        return handler;
+    }
+
+    /// <summary>
+    /// Same rules as the mutable point handler, applied to the polyline layer.
+    /// </summary>
+    private void InformacaoShapeLinhaMutableCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
+    {
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                GeoPolyLine2D[] colecao = e.NewItems.Cast<ShapeLinha>().Select(x => x.Linha).ToArray();
+                MapaComponentMaquina.AddToLayerPolylineMutable(index, colecao);
+                break;
+
+            case NotifyCollectionChangedAction.Remove:
+                MapaComponentMaquina.ClearSpecificLayerPolylineMutable(index);
+                break;
+
+            case NotifyCollectionChangedAction.Reset:
+                MapaComponentMaquina.ClearSpecificLayerPolylineMutablePolyline(index);
+                break;
+
+            case NotifyCollectionChangedAction.Replace:
+                if (e.NewItems is not null)
+                {
+                    for (int i = 0; i < e.NewItems.Count; i++)
+                    {
+                        var newItem = (ShapeLinha)e.NewItems[i]!;
+
+                        if (newItem is not null)
+                        {
+                            // For example, three lines replaced from index 2 go to positions 2, 3
+                            // and 4.
+                            int newIndex = e.NewStartingIndex + i;
+                            MapaComponentMaquina.ReplacePolylineToLayerPolylineMutable(index, newIndex, newItem.Linha);
+                        }
+                    }
+                }
+                break;
+        }
+    }
+
+    private NotifyCollectionChangedEventHandler InformacaoShapePoligonoMutable_CollectionChanged(int index, string key)
+    {
+        var handler = new NotifyCollectionChangedEventHandler((sender, args) =>
+        {
+            if (sender != null)
+            {
+                InformacaoShapePoligonoMutableCollectionChanged(sender, args, index);
+            }
+        });
+
+        if (eventCollectionHandlerDictionary.TryAdd(key, handler))
+        {
+            return handler;
+        }
+
+        eventCollectionHandlerDictionary.Remove(key);
+        eventCollectionHandlerDictionary.Add(key, handler);
+        return handler;
+    }
+
+    /// <summary>
+    /// Same rules as the mutable point handler, applied to the polygon layer.
+    /// </summary>
+    private void InformacaoShapePoligonoMutableCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
+    {
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                GeoPolygon2D[] colecao = e.NewItems.Cast<ShapePoligono>().Select(x => x.Poligono).ToArray();
+                MapaComponentMaquina.AddToLayerPolygonosMutable(index, colecao);
+                break;
+
+            case NotifyCollectionChangedAction.Remove:
+                MapaComponentMaquina.ClearSpecificLayerPolygonMutable(index);
+                break;
+
+            case NotifyCollectionChangedAction.Reset:
+                MapaComponentMaquina.ClearSpecificLayerPolygonMutablePolygon(index);
+
+                break;
+
+            case NotifyCollectionChangedAction.Replace:
+                if (e.NewItems is not null)
+                {
+                    for (int i = 0; i < e.NewItems.Count; i++)
+                    {
+                        var newItem = (ShapePoligono)e.NewItems[i]!;
+
+                        if (newItem is not null)
+                        {
+                            // For example, one polygon replaced at index 7 goes to position 7.
+                            int newIndex = e.NewStartingIndex + i;
+                            MapaComponentMaquina.ReplacePolygonToLayerPolygonMutable(index, newIndex, newItem.Poligono);
+                        }
+                    }
+                }
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Same registration rules as the collection-handler factories, but kept in the
+    /// property-handler dictionary.
+    /// </summary>
+    private PropertyChangedEventHandler InformacaoShapePonto_PropertyChanged(int index, string key)
+    {
+        var handler = new PropertyChangedEventHandler((sender, args) =>
+        {
+            if (sender != null)
+            {
+                InformacaoShapePontoPropertyChanged(sender, args, index);
+            }
+        });
+
+        if (eventPropertyHandlerDictionary.TryAdd(key, handler))
+        {
+            return handler;
+        }
+
+        eventPropertyHandlerDictionary.Remove(key);
+        eventPropertyHandlerDictionary.Add(key, handler);
+        return handler;
+
+    }
+
+    private void InformacaoShapePontoPropertyChanged(object sender, PropertyChangedEventArgs e, int index)
+    {
+        // The cast throws if the sender is not an InformacaoShapePonto.
+        var shape = (InformacaoShapePonto)sender;
+
+        // Property names are matched as literal strings, so renaming Visivel, Legenda or Coluna
+        // stops these updates without any error. Other properties are ignored.
+        switch (e.PropertyName)
+        {
+            case "Visivel":
+                MapaComponentMaquina.ShowHideSpecificLayerShapePontos(index, shape.Visivel);
+                break;
+            case "Legenda":
+                MapaComponentMaquina.SetNewLegendaInformacaoShapePonto(index, shape.Legenda);
+                break;
+            case "Coluna":
+                // Coluna counts from 1 and the layer counts from 0. The value is cast before
+                // subtracting, so Coluna 3 selects column 2.
+                MapaComponentMaquina.SetNewColunaInformacaoShapePonto(index, (int)shape.Coluna - 1);
+                break;
+        }
+
+    }
+
+    #endregion
+}
