@@ -32,6 +32,12 @@ public class JanelaPrincipal : Window
         Title = "Mapas";
         Width = 1000;
         Height = 700;
-        Content = new TabControl();
+        Content = new TabControl
+        {
+            // One tab per map control; each control's issue adds its tab.
+            ItemsSource = new List<TabItem>
+            {
+            },
+        };
     }
 }
