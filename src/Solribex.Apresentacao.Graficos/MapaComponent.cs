@@ -223,6 +223,7 @@ public class MapaComponent
         floorLines = on;
         if (on && SelectedVehicleIndex >= 0)
             trail.Add(Vehicles[SelectedVehicleIndex].Position);
+        Changed();
     }
 
     /// <summary>Clears the floor-line trail.</summary>
