@@ -6,7 +6,6 @@ using Arch.Core.Extensions;
 using static SolribexEngine.Scene;
 using Arch.Core;
 using System.Runtime.CompilerServices;
-using Solribex.Drawing.Application;
 using Arch.Relationships;
 
 namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;

@@ -1,5 +1,4 @@
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
-using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.Alarmes;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinuaResumida;
@@ -246,8 +245,8 @@ public partial class Mapa3DComponent
         switch (e.Action)
         {
             case NotifyCollectionChangedAction.Add:
-                // Only the newly added polylines are passed on. ChangeLine replaces the whole
-                // entry with them, keeping the paints of the first entries.
+                // Only the newly added polylines are passed on. ChangeLine appends them to the
+                // entry, keeping the paints of the first entries.
                 var items = new Collection<GeoPolyLine2D>();
                 if (e.NewItems is not null)
                 {
@@ -259,9 +258,8 @@ public partial class Mapa3DComponent
                 ChangeLine(items, index);
                 break;
             case NotifyCollectionChangedAction.Remove:
-                // Any removal inside one item drops that item's entire line set, not just the
-                // removed polyline.
-                RemoveLine(index);
+                // Drops only the removed polyline from that item's line set.
+                lines[index].RemoveAt(e.OldStartingIndex);
                 break;
             case NotifyCollectionChangedAction.Reset:
                 RemoveLine(index);
@@ -367,13 +365,13 @@ public partial class Mapa3DComponent
                         items.Add(item.Poligono);
                     }
                 }
-                // The added polygons replace the whole entry and are painted with the legend
-                // colour for value 0.
+                // The added polygons are appended to the entry, painted with the legend colour
+                // for value 0.
                 ChangePolygon(items, index);
                 break;
             case NotifyCollectionChangedAction.Remove:
-                // Removes the whole polygon entry and its legend for any inner removal.
-                RemovePolygon(index);
+                // Removes only the removed polygon from that item's entry.
+                polygons[index].RemoveAt(e.OldStartingIndex);
                 break;
             case NotifyCollectionChangedAction.Reset:
                 RemovePolygon(index);

@@ -9,31 +9,23 @@ using SolribexEngine.Renderer;
 using SolribexEngine.Systems;
 using SolribexEngine.Geometry;
 using Avalonia;
-using Arch;
 using Arch.Core;
 using Arch.Core.Extensions;
 using System.Collections.Generic;
 using Avalonia.Controls;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.VeiculoSacode;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinuaResumida;
 using Solribex.Maquina.Cadastro.Mapas;   
 using Solribex.Mathematics.Model.Geographic;
 using Solribex.Mathematics.Model.Geometry;
-using Solribex.Mathematics.Model.Geometry.SinglePrecision;
-using Solribex.Mathematics.Model.Geometry.DoublePrecision;
 using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
-using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.Alarmes;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosResumido;
-using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinuaResumida.Dados;
-using Solribex.Apresentacao.Graficos.Relatorio;
 using Solribex.Apresentacao.Graficos.Legendas;
+using Solribex.Apresentacao.Graficos.MapaShape;
 using Solribex.Mathematics.Model.Drawing;
-using Solribex.Mathematics.Model.Units;
 
 namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 
@@ -417,11 +409,8 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
     #region Construtor
 
-    public Mapa3DComponent()
+    static Mapa3DComponent()
     {
-        // Must run before OnInit, which loads shaders and models through ResourceLoader.
-        ResourceLoader.Init(typeof(Mapa3DComponent).Assembly);
-
         SelectedVehicleProperty.Changed.AddClassHandler<Mapa3DComponent>(SelectedVehiclePropertyChanged);
         PontoAProperty.Changed.AddClassHandler<Mapa3DComponent>(PontoAPropertyChanged);
         PontoBProperty.Changed.AddClassHandler<Mapa3DComponent>(PontoBPropertyChanged);
@@ -430,6 +419,13 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         ColecaoDeInformacaoShapeLinhaMutableProperty.Changed.AddClassHandler<Mapa3DComponent>(ColecaoDeInformacaoShapeLinhaMutablePropertyChanged);
         ColecaoDeInformacaoShapePoligonoMutableProperty.Changed.AddClassHandler<Mapa3DComponent>(ColecaoDeInformacaoShapePoligonoMutablePropertyChanged);
         ColecaoDeColecaoTelemetriaContinuaResumidaProperty.Changed.AddClassHandler<Mapa3DComponent>(ColecaoDeColecaoTelemetriaContinuaResumidaPropertyChanged);
+    }
+
+    public Mapa3DComponent()
+    {
+        // Must run before OnInit, which loads shaders and models through ResourceLoader.
+        ResourceLoader.Init(typeof(Mapa3DComponent).Assembly);
+
         // An empty subscriber lets OnInit raise the event without a null check.
         Map3DInitialized += delegate { };
     }
@@ -540,7 +536,7 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         emitter = new Emitter(50);
 
         // Subscribers may now call the Set* methods. Calls made earlier were dropped, not queued.
-        Map3DInitialized(this, EventArgs.Empty);
+        Map3DInitialized(this, System.EventArgs.Empty);
     }
 
     protected override void OnRender()
@@ -823,13 +819,13 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     }
 
     /// <summary>
-    /// Reuses each existing polyline's thickness and colour by position i. The new collection must
-    /// not hold more polylines than lines[index], or the index runs out of range.
+    /// Appends the polylines to lines[index], the i-th reusing the thickness and colour of the
+    /// entry's polyline at position i. lines[index] must not be empty, or the index runs out of range.
     /// </summary>
     public void ChangeLine(Collection<GeoPolyLine2D> polylines, int index)
     {
         var geoPolyline = polylines.ToArray();
-        var geometries = new List<Polyline3D>();
+        var geometries = lines[index];
         for (int i = 0; i < geoPolyline.Length; i++)
         {
             // Converts 0..1 float channels back to 0..255. For example, 1.0 gives 255 and 0.5
@@ -847,12 +843,10 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
     public void ChangeLine(int index, GeoPolyLine2D polyline, int lineIdex)
     {
-        // The colour channels here are passed in W, X, Y, Z order, whereas the overload above
-        // passes them in X, Y, Z, W order.
-        var paint = new Paint(lines[index][lineIdex].Thickness, new Color((int)(255.999 * lines[index][lineIdex].Color.W),
-                                                                     (int)(255.999 * lines[index][lineIdex].Color.X),
+        var paint = new Paint(lines[index][lineIdex].Thickness, new Color((int)(255.999 * lines[index][lineIdex].Color.X),
                                                                      (int)(255.999 * lines[index][lineIdex].Color.Y),
-                                                                     (int)(255.999 * lines[index][lineIdex].Color.Z)));
+                                                                     (int)(255.999 * lines[index][lineIdex].Color.Z),
+                                                                     (int)(255.999 * lines[index][lineIdex].Color.W)));
 
         lines[index][lineIdex] = GeoPolyLineToPolyline3D(polyline, paint);
     }
@@ -937,13 +931,14 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     }
 
     /// <summary>
-    /// The parameter shadows the field, so the field is reached through this.polygons. Every
-    /// polygon is repainted with the legend's colour for value 0, not its own sensor value.
+    /// The parameter shadows the field, so the field is reached through this.polygons. The
+    /// polygons are appended to this.polygons[index], each painted with the legend's colour for
+    /// value 0, not its own sensor value.
     /// </summary>
     public void ChangePolygon(Collection<GeoPolygon2D> polygons, int index)
     {
         var geoPolygon = polygons.ToArray();
-        var geometries = new List<Polygon3D>();
+        var geometries = this.polygons[index];
         for (int i = 0; i < geoPolygon.Length; i++)
         {
             var paint = colors[index].GetPaint(0);
@@ -957,10 +952,10 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     {
         // The first argument, size, is 0 for polygon paint. The channel order follows the line
         // overload above.
-        var paint = new Paint(0f, new Color((int)(255.999 * polygons[index][lineIdex].Color.W),
-                                          (int)(255.999 * polygons[index][lineIdex].Color.X),
+        var paint = new Paint(0f, new Color((int)(255.999 * polygons[index][lineIdex].Color.X),
                                           (int)(255.999 * polygons[index][lineIdex].Color.Y),
-                                          (int)(255.999 * polygons[index][lineIdex].Color.Z)));
+                                          (int)(255.999 * polygons[index][lineIdex].Color.Z),
+                                          (int)(255.999 * polygons[index][lineIdex].Color.W)));
 
         polygons[index][lineIdex] = GeoPolygonToPolygon3D(polygon, paint);
     }
@@ -1176,6 +1171,11 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
         return new Polygon3D(geometry, color);
     }
+
+    /// <summary>
+    /// The first position ever received anchors the relative UTM projection; later calls leave it.
+    /// </summary>
+    private void UpdateReferencePositionIfNull(Position2D position) => currentReferencePosition ??= new UtmZoneRelative(position);
 
     private float AngleBetweenVectors(Vector2 vector1, Vector2 vector2)
     {
