@@ -13,6 +13,7 @@ public abstract class GPUAcceleratedComponent : Control
 {
     private readonly Stopwatch clock = new();
     private bool initialized;
+    private bool frameDue = true;
 
     protected abstract void OnInit();
 
@@ -34,13 +35,19 @@ public abstract class GPUAcceleratedComponent : Control
 
     public override void Render(DrawingContext context)
     {
-        if (!initialized)
+        // Other invalidations (layout, the first show) may render again; only a due frame runs.
+        if (!initialized || !frameDue)
             return;
+        frameDue = false;
         Time.DeltaTime = Time.FixedDeltaTime ?? (float)clock.Elapsed.TotalSeconds;
         clock.Restart();
+        Time.FrameCount++;
         GPUContext.GL.Calls.Clear();
         OnRender();
-        // The next frame is drawn when the next one is due.
-        TopLevel.GetTopLevel(this)?.RequestAnimationFrame(_ => InvalidateVisual());
+        TopLevel.GetTopLevel(this)?.RequestAnimationFrame(_ =>
+        {
+            frameDue = true;
+            InvalidateVisual();
+        });
     }
 }

@@ -156,6 +156,9 @@ namespace SolribexEngine.Util
         /// <summary>Seconds since the previous frame; the host sets it before each frame.</summary>
         public static float DeltaTime { get; set; }
 
+        /// <summary>Frames run so far; the host counts them.</summary>
+        public static long FrameCount { get; set; }
+
         /// <summary>When set, the host uses it as every frame's DeltaTime instead of the clock (for checks).</summary>
         public static float? FixedDeltaTime { get; set; }
     }
