@@ -35,7 +35,7 @@ using static SolribexEngine.Scene;
 namespace Solribex.Mapas.Tests;
 
 /// <summary>
-/// The 3D map in a headless window, one frame per render tick. Positions are given in metres
+/// The 3D map in a headless window, its frames pumped by render ticks. Positions are in metres
 /// (x east, y north) from (0°, 45° W), where the first position received anchors the scene, so
 /// (x, y) lands at (-y, 0, -x) * 0.3 in the scene.
 /// </summary>

@@ -1,0 +1,79 @@
+using System.Collections.ObjectModel;
+using Avalonia.Threading;
+using Solribex.Apresentacao.Graficos.Legendas;
+using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
+using Solribex.Dominio.Mensagens.ModuloSensoriamento.SensorStatus;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.Alarmes;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinuaResumida;
+using Solribex.Maquina.Cadastro.Mapas.Avalonia;
+using Solribex.Maquina.Mensagens.ModuloOperacao;
+using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinuaResumida.Dados;
+using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
+using Solribex.Mathematics.Model.Dimensions.Speed;
+using Solribex.Mathematics.Model.Drawing;
+using Solribex.Mathematics.Model.Geographic;
+
+namespace Exemplo;
+
+/// <summary>
+/// The 3D map on a field near 21° S, 47.5° W: a tractor driving north-east over a worked strip,
+/// marks A and B, a flag, a boundary line and a plot polygon.
+/// </summary>
+public static class Exemplo3D
+{
+    /// <summary>A position north and east of the field's corner, in metres.</summary>
+    private static Position2D Campo(double norte, double leste) =>
+        new(-21.0 + norte / 110_720.0, -47.5 + leste / 103_970.0);
+
+    private static GeoPolygon2D Anel(params Position2D[] vertices)
+    {
+        var anel = new GeoPolyLine2D(vertices);
+        return new GeoPolygon2D(ref anel);
+    }
+
+    private static StatusDispositivoTrabalhando Status(double metros) =>
+        new(new StatusSensorPosicao(Campo(metros * 0.7071, metros * 0.7071), new ArcDegree(45), new KilometrePerHour(10)));
+
+    public static Mapa3DComponent Criar()
+    {
+        var legenda = new LegendWithPaint([10], [new Paint(2, new Color(0, 160, 255, 255)), new Paint(2, new Color(255, 120, 0, 255))]);
+
+        var linha = new InformacaoShapeLinha(legenda);
+        linha.Linhas.Add(new ShapeLinha(new GeoPolyLine2D(Campo(0, 0), Campo(0, 120), Campo(120, 120), Campo(120, 0), Campo(0, 0))) { Coluna1 = 5 });
+        var poligono = new InformacaoShapePoligono(legenda);
+        poligono.Poligonos.Add(new ShapePoligono(Anel(Campo(60, 10), Campo(60, 50), Campo(100, 50), Campo(100, 10))) { Coluna1 = 15 });
+        var telemetria = new ColecaoTelemetriaContinuaResumida(legenda);
+        telemetria.Telemetrias.Add(new TelemetriaContinuaResumidaGeometria(Anel(Campo(0, 0), Campo(4, -4), Campo(84, 76), Campo(80, 80)), [new MediaSensorSecao(8)]));
+        var bandeira = new ColecaoApontamentoAlarmeResumido(legenda);
+        bandeira.Alarmes.Add(new ApontamentoAlarmeResumido(new IdentidadeApontamentoAlarme(FabricaIdentidadeAlarmeVeiculo.Bandeira), Campo(40, 80), []));
+        var bandeiras = new ObservableCollection<ColecaoApontamentoAlarmeResumido>();
+        var veiculo = new DispositivoTrabalhando(new IdentidadeDispositivo("Trator"), Status(0));
+
+        var mapa = new Mapa3DComponent
+        {
+            SelectedVehicle = veiculo,
+            Bandeiras = bandeiras,
+            ColecaoDeInformacaoShapeLinhaMutable = [linha],
+            ColecaoDeInformacaoShapePoligonoMutable = [poligono],
+            ColecaoDeColecaoTelemetriaContinuaResumida = [telemetria],
+        };
+        // Marks and flags are placed only once the scene exists.
+        mapa.Map3DInitialized += (_, _) =>
+        {
+            mapa.PontoA = Campo(10, 10);
+            mapa.PontoB = Campo(110, 110);
+            bandeiras.Add(bandeira);
+        };
+
+        // A new reading every 200 ms: 10 km/h north-east, back to the corner after 150 m.
+        double percorrido = 0;
+        var timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(200) };
+        timer.Tick += (_, _) => veiculo.Status = Status(percorrido = (percorrido + 10 / 3.6 * 0.2) % 150);
+        timer.Start();
+        return mapa;
+    }
+}
