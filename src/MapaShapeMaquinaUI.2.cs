@@ -30,10 +30,6 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 public partial class MapaShapeMaquinaUI : MapaShapeUI
 {
     #region Perpriedades Dependencia
-    /// <summary>
-    /// Polygon shape data, passed to the map as a mutable observable collection.
-    /// </summary>
-    public ObservableCollection<InformacaoShapePoligono> ColecaoDeInformacaoShapePoligonoMutable { get => GetValue(ColecaoDeInformacaoShapePoligonoMutableProperty); set => SetValue(ColecaoDeInformacaoShapePoligonoMutableProperty, value); }
     public ManobraInfo ManobraInfo { get => GetValue(ManobraInfoProperty); set => SetValue(ManobraInfoProperty, value); }
     public ObservableCollection<DispositivoTrabalhandoPorAplicacao> DispositivosTrabalhandoPorAplicacao { get => GetValue(DispositivosTrabalhandoPorAplicacaoProperty); set => SetValue(DispositivosTrabalhandoPorAplicacaoProperty, value); }
 
@@ -54,7 +50,7 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
     /// </summary>
     public void ClearAllPrimitivesAndVehicles()
     {
-        MapaComponentMaquina.ClearAllImplements();
+        ClearAllImplements();
         MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontual();
         MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarme();
         MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarmeResumido();
@@ -73,9 +69,8 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
 
         // Icons, vehicles and primitives are cleared after the layers.
         MapaComponentMaquina.ClearIcons();
-        // This calls the map component directly and not the ClearAllVehicles override, so
-        // VehiclesIndexDictionary and CurrentVehiclesIndex are left unchanged.
-        MapaComponentMaquina.ClearAllVehicles();
+        // The ClearAllVehicles override also resets VehiclesIndexDictionary and CurrentVehiclesIndex.
+        ClearAllVehicles();
         MapaComponentMaquina.ClearAllPrimitives();
     }
 
@@ -424,12 +419,12 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         // ClearAllImages removes every image, not only flags, so any other image shown on the map
         // is dropped here as well.
         mapaShapeMaquinaUi.ClearAllImages();
-        if (mapaShapeMaquinaUi.ColecaoDeColecaoApontamentoAlarmeResumido is null)
+        if (colecao is null)
         {
             return;
         }
         // A null collection or an empty one leaves the map with no images.
-        foreach (var colecaoItem in mapaShapeMaquinaUi.ColecaoDeColecaoApontamentoAlarmeResumido)
+        foreach (var colecaoItem in colecao)
         {
             foreach (var item in colecaoItem.Alarmes)
             {

@@ -273,8 +273,8 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
             for (var i = 0; i < newValue.Count; i++)
             {
                 var ptr = newValue[i];
-                var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged)}{i}";
-                var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged)}{i}";
+                var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged)}{i}";
+                var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged)}{i}";
                 ((INotifyCollectionChanged)ptr.Pontos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(i, eventCollectionHandlerKey);
                 ptr.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(i, eventPropertyHandlerKey);
             }
@@ -346,8 +346,8 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
             {
                 var ptr = newValue[i];
 
-                var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_CollectionChanged)}{i}";
-                var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_PropertyChanged)}{i}";
+                var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged)}{i}";
+                var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged)}{i}";
                 ((INotifyCollectionChanged)ptr.Linhas).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged(i, eventCollectionHandlerKey);
                 ptr.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged(i, eventPropertyHandlerKey);
             }
@@ -416,8 +416,8 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
             {
                 var ptr = newValue[i];
 
-                var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_CollectionChanged)}{i}";
-                var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_PropertyChanged)}{i}";
+                var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged)}{i}";
+                var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged)}{i}";
                 ((INotifyCollectionChanged)ptr.Poligonos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged(i, eventCollectionHandlerKey);
                 ptr.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged(i, eventPropertyHandlerKey);
             }

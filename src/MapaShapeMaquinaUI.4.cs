@@ -382,7 +382,8 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                                 colecao.Telemetrias.CollectionChanged += TelemetriasContinuas_CollectionChanged;
                             }
 
-                            MapaComponentMaquina.CriarOuReemplazarTelemetriaContinua(colecao);
+                            if (colecao.LegendaSecao) MapaComponentMaquina.CriarOuReemplazarTelemetriaContinuaPorSecao(colecao);
+                            else MapaComponentMaquina.CriarOuReemplazarTelemetriaContinua(colecao);
                         }
 
                     break;

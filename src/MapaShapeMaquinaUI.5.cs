@@ -218,8 +218,8 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
             /// </summary>
             private void ColecaoInformacaoShapeLinha_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
             {
-                var eventCollectionApontamentosName = $"InformacaoShapeLinhaMutable_CollectionChanged{e.NewStartingIndex}";
-                var eventPropertyApontamentosName = $"InformacaoShapeLinhaMutable_PropertyChanged{e.NewStartingIndex}";
+                var eventCollectionApontamentosName = $"InformacaoShapeLinha_CollectionChanged{e.NewStartingIndex}";
+                var eventPropertyApontamentosName = $"InformacaoShapeLinha_PropertyChanged{e.NewStartingIndex}";
 
                 switch (e.Action)
                 {

@@ -324,9 +324,8 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
         }
         private void Bandeiras_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // The guard reads the summarised alarm collection, not Bandeiras, so an empty
-            // summarised collection stops flag visibility changes.
-            if (ColecaoDeColecaoApontamentoAlarmeResumido?.Count == 0) return;
+            // An empty Bandeiras collection stops flag visibility changes.
+            if (Bandeiras?.Count == 0) return;
             var bandeiras = (ColecaoApontamentoAlarmeResumido)sender!;
             switch (e.PropertyName)
             {
@@ -486,12 +485,15 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
         }
 
          /// <summary>
-         /// Each call returns a new closure bound to one controller's identity, so the shared
-         /// OnSecoesControladorCollectionChanged knows which implement's sections changed.
+         /// Returns the closure bound to one controller's identity, so the shared
+         /// OnSecoesControladorCollectionChanged knows which implement's sections changed. The
+         /// closure is kept under the identity, so a later -= removes the one += attached.
          /// </summary>
          private NotifyCollectionChangedEventHandler OnSecoesControlador_CollectionChanged(IdentidadeDispositivoControlando identidadeControlador)
          {
-             return (sender, args) =>
+             var key = $"{nameof(OnSecoesControlador_CollectionChanged)}{identidadeControlador}";
+             if (eventCollectionHandlerDictionary.TryGetValue(key, out var handler)) return handler;
+             return eventCollectionHandlerDictionary[key] = (sender, args) =>
              {
                  // Section events raised with a null sender are dropped.
                  if (sender != null)

@@ -294,8 +294,8 @@ public partial class MapaShapeMaquinaUI
 				MapaComponentMaquina.AddToLayerPontosMutable(index, novos);
 				break;
 			case NotifyCollectionChangedAction.Remove:
-				// Any removal clears the whole layer at this index, not just the removed points.
-				MapaComponentMaquina.ClearSpecificLayerPontosMutable(index);
+				// A removal rebuilds the layer at this index from the points that remain.
+				CriarOuReemplazarLayerPontosMutable(ColecaoDeInformacaoShapePontoMutable[index], index);
 				break;
 			case NotifyCollectionChangedAction.Reset:
 				MapaComponentMaquina.ClearSpecificLayerPontosMutablePontos(index);
@@ -345,8 +345,8 @@ public partial class MapaShapeMaquinaUI
 				MapaComponentMaquina.AddToLayerPolylineMutable(index, novos);
 				break;
 			case NotifyCollectionChangedAction.Remove:
-				// Any removal clears the whole line layer at this index.
-				MapaComponentMaquina.ClearSpecificLayerPolylineMutable(index);
+				// A removal rebuilds the line layer at this index from the lines that remain.
+				CriarOuReemplazarLayerPolyLineMutable(ColecaoDeInformacaoShapeLinhaMutable[index], index);
 				break;
 			case NotifyCollectionChangedAction.Reset:
 				MapaComponentMaquina.ClearSpecificLayerPolylineMutablePolyline(index);
@@ -393,8 +393,8 @@ public partial class MapaShapeMaquinaUI
 				MapaComponentMaquina.AddToLayerPolygonosMutable(index, novos);
 				break;
 			case NotifyCollectionChangedAction.Remove:
-				// Any removal clears the whole polygon layer at this index.
-				MapaComponentMaquina.ClearSpecificLayerPolygonMutable(index);
+				// A removal rebuilds the polygon layer at this index from the polygons that remain.
+				CriarOuReemplazarLayerPolygonosMutable(ColecaoDeInformacaoShapePoligonoMutable[index], index);
 				break;
 			case NotifyCollectionChangedAction.Reset:
 				MapaComponentMaquina.ClearSpecificLayerPolygonMutablePolygon(index);

@@ -56,7 +56,7 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
 
     /// <summary>
     /// Changing the selected vehicle goes through SelectedVehiclePropertyChanged, which is
-    /// registered in the constructor.
+    /// registered in the static constructor.
     /// </summary>
     public DispositivoTrabalhando SelectedVehicle { get => GetValue(SelectedVehicleProperty); set => SetValue(SelectedVehicleProperty, value); }
 
@@ -95,11 +95,13 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         // constructor above. If the base stores or swaps in another component type, the cast
         // throws InvalidCastException during construction.
         MapaComponentMaquina = (MapaComponentMaquina)MapaComponent;
+    }
 
+    static MapaShapeMaquinaUI()
+    {
         // Changed is one stream shared by every instance of the property, and AddClassHandler
         // filters only by sender type. Because each lambda forwards sender, every handler acts on
-        // the control whose value changed, not necessarily on the instance being constructed. A
-        // handler is added each time this constructor runs.
+        // the control whose value changed. The handlers are added once, for the class.
         SelectedVehicleProperty.Changed.AddClassHandler<MapaShapeMaquinaUI>((sender, e) => SelectedVehiclePropertyChanged(sender, e));
         ColecaoDeColecaoApontamentoAlarmeProperty.Changed.AddClassHandler<MapaShapeMaquinaUI>((sender, e) => ColecaoDeColecaoApontamentoAlarmePropertyChanged(sender, e));
         ColecaoDeColecaoTelemetriaPontualProperty.Changed.AddClassHandler<MapaShapeMaquinaUI>((sender, e) => ColecaoDeColecaoTelemetriaPontualPropertyChanged(sender, e));
@@ -114,8 +116,7 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         ImplementsProperty.Changed.AddClassHandler<MapaShapeMaquinaUI>((sender, e) => ImplementsPropertyChanged(sender, e));
 
         // The shape collections are wired after the vehicle, implement and telemetry collections.
-        // All of them are in place before the constructor returns, so any later assignment is
-        // seen.
+        // All of them are in place before any instance exists, so any assignment is seen.
         ColecaoDeInformacaoShapePontoProperty.Changed.AddClassHandler<MapaShapeMaquinaUI>((sender, e) => ColecaoDeInformacaoShapePontoPropertyChanged(sender, e));
         ColecaoDeInformacaoShapeLinhaProperty.Changed.AddClassHandler<MapaShapeMaquinaUI>((sender, e) => ColecaoDeInformacaoShapeLinhaPropertyChanged(sender, e));
         ColecaoDeInformacaoShapePoligonoProperty.Changed.AddClassHandler<MapaShapeMaquinaUI>((sender, e) => ColecaoDeInformacaoShapePoligonoPropertyChanged(sender, e));
