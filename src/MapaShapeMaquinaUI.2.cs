@@ -2,7 +2,6 @@ using Avalonia;
 using System.Collections.ObjectModel;
 using Solribex.Apresentacao.Graficos.Avalonia;
 using Solribex.Apresentacao.Graficos.MapaShape;
-using Solribex.Apresentacao.Graficos.MapaShape.Vehicles.vehicleClasses;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
@@ -14,13 +13,7 @@ using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloVeiculo.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
-using Solribex.Maquina.Mensagens.ModuloOperacao.DispositivoTrabalhandoPorTrabalho;
-using Solribex.Maquina.Mensagens.ModuloOperacao.Trabalhos.AplicacoesComuns;
-using Solribex.Maquina.Mensagens.Primitivos;
-using Solribex.Apresentacao.Graficos.MapaShape.ControleImagens;
 using Solribex.Drawing.Engine;
-using Brush = Solribex.Drawing.Engine.Brush;
-using Pen = Solribex.Drawing.Engine.Pen;
 
 namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 

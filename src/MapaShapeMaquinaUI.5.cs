@@ -5,53 +5,18 @@ using System.Collections.Specialized;
 
 using Solribex.Apresentacao.Graficos;
 using Solribex.Apresentacao.Graficos.Avalonia;
-using Solribex.Bibliotecas.Trabalhos.Projetos.Application;
 using Solribex.Dominio.Mensagens;
-using Solribex.Dominio.Mensagens.Carimbos;
-using Solribex.Dominio.Mensagens.Carimbos.Performances;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados.Areas;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados.Campos;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados.Mapas;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados.ShapeFiles;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.Topografias;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
-using Solribex.Maquina.Cadastro.Mapas.Avalonia.DesenhadorMapa.Geral.Performances;
 using Solribex.Maquina.Cadastro.Mapas.MapaShape;
-using Solribex.Maquina.Cadastro.Mapas.Mapas;
-using Solribex.Maquina.Cadastro.Mapas.ModeloRecursos;
-using Solribex.Maquina.Cadastro.Mapas.ShapeFiles;
-using Solribex.Maquina.Cadastro.Mapas.Topografias;
-using Solribex.Maquina.Mensagens.Sobreposicoes;
-using Solribex.Maquina.Mensagens.Sobreposicoes.Opcoes;
 using Solribex.Mathematics.Model;
-using Solribex.Mathematics.Model.Geometrics.Points;
-using Solribex.Mathematics.Model.Geometrics.Points.Pointers;
-using Solribex.Maquina.Embarcado.Componentes.Leitura.Freqency;
-using Solribex.Maquina.Embarcado.Componentes.Mensagens;
 
 using Avalonia;
-using Avalonia.Media;
-using Avalonia.Platform;
 
 using Solribex.Drawing.Engine.Avn;
-using Solribex.Drawing.Application.Deprecated;
-using Solribex.Drawing.Application;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.Arqueologias;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.Plantios;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.SiteSpecifics;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.Trabalhos;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.Trabalhos.Dados.Especificacoes;
-using Solribex.Maquina.Cadastro.Mapas.Mapas.Shapes;
-using Solribex.Maquina.DominioOperacao.Mensagens.Registros;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
-using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ControladorConstrucoes.Estacoes.Atuadores;
-using Solribex.Maquina.DominioControlador.Mensagens.ControladorConstrucoes;
 using ColorModel = Solribex.Drawing.ColorModel;
-using GeometryFactory = Solribex.Bibliotecas.Layers.Geometries.GeometryFactory;
-using SKColors = Solribex.Drawing.SKColors;
-using ShapeType = Solribex.Bibliotecas.Layers.Types.ShapeType;
 
 public partial class MapaShapeMaquinaUI : MapaShapeUI
         {

@@ -13,10 +13,8 @@ using Solribex.Maquina.Cadastro.DominioControlador.Mensagens;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
 using Solribex.Maquina.Cadastro.Mapas;
-using Solribex.Maquina.Cadastro.Mapas.ControllersGeoPoints;
 using Solribex.Maquina.Cadastro.Mapas.MapaShape;
 using Solribex.Maquina.Mensagens;
-using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloObjeto.Mensagens;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
 using Solribex.Mathematics.Model.Geographic;
 

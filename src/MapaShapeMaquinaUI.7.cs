@@ -1,6 +1,5 @@
 using Avalonia;
 using Solribex.Apresentacao.Graficos;
-using Solribex.Dominio.Mensagens.ModuloBase.Elementos;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;

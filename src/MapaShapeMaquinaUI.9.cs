@@ -5,7 +5,6 @@ using Avalonia.Media.Imaging;
 using System.Collections.ObjectModel;
 using Solribex.Apresentacao.Graficos;
 using Solribex.Apresentacao.Graficos.Avalonia;
-using Solribex.Drawing.Application;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;

@@ -7,7 +7,6 @@ using System.Linq;
 // Avalonia Namespace
 using Avalonia.Input;
 
-using Solribex.Maquina.Cadastro.Mapas.EventArgs;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;

@@ -1,0 +1,331 @@
+using System.Collections.ObjectModel;
+using System.Runtime.InteropServices;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Platform;
+using Solribex.Apresentacao.Graficos.Legendas;
+using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
+using Solribex.Dominio.Mensagens.ModuloSensoriamento.SensorStatus;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloVeiculo.Dados;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.Alarmes;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
+using Solribex.Maquina.Cadastro.Mapas.Avalonia;
+using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao;
+using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinuaResumida.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasIntermitente.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasIntermitenteResumida.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasPontual.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasPontualResumida.Dados;
+using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
+using Solribex.Mathematics.Model.Dimensions.Speed;
+using Solribex.Mathematics.Model.Drawing;
+using Solribex.Mathematics.Model.Geographic;
+using Xunit;
+
+namespace Solribex.Mapas.Tests;
+
+/// <summary>The Avalonia 2D map control in a headless window, fed as the example feeds it.</summary>
+public class MapaShapeMaquinaUITests
+{
+    private static readonly LegendWithPaint Legenda = new([10], [new Paint(6, new Color(255, 0, 0, 255)), new Paint(6, new Color(0, 0, 255, 255))]);
+    private static readonly LegendWithPaint LegendaVerde = new([10], [new Paint(6, new Color(0, 160, 0, 255))]);
+    private static readonly (int, int, int) Vermelho = (255, 0, 0), Azul = (0, 0, 255), Branco = (255, 255, 255);
+
+    private static Position2D P(double norte, double leste) => new(-21 + norte / 110_750, -47.5 + leste / 104_000);
+    private static GeoPolyLine2D L(params (double N, double E)[] v) => new([.. v.Select(x => P(x.N, x.E))]);
+    private static GeoPolygon2D Q(double norte, double leste, double lado = 30)
+    {
+        var anel = L((norte, leste), (norte, leste + lado), (norte + lado, leste + lado), (norte + lado, leste));
+        return new GeoPolygon2D(ref anel);
+    }
+    private static StatusDispositivoTrabalhando St(double norte, double leste, double kmh = 0, double heading = 0) =>
+        new(new StatusSensorPosicao(P(norte, leste), new ArcDegree(heading), new KilometrePerHour(kmh)));
+    private static DispositivoTrabalhando Veiculo(string nome, double norte, double leste) => new(new IdentidadeDispositivo(nome), St(norte, leste));
+
+    private static Window Mostrar(MapaShapeMaquinaUI mapa)
+    {
+        var w = new Window { Content = mapa, Width = 400, Height = 300 };
+        w.Show();
+        return w;
+    }
+
+    /// <summary>The colour of a fresh frame at a position's screen point, shifted by (dx, dy) pixels.</summary>
+    private static (int R, int G, int B) Cor(Window w, MapaShapeMaquinaUI mapa, Position2D p, float dx = 0, float dy = 0)
+    {
+        using var frame = w.CaptureRenderedFrame()!;
+        var s = mapa.MapaComponentMaquina.ToScreen(p);
+        using var fb = frame.Lock();
+        var px = new byte[4];
+        Marshal.Copy(fb.Address + (int)(s.Y + dy) * fb.RowBytes + (int)(s.X + dx) * 4, px, 0, 4);
+        return fb.Format == PixelFormat.Rgba8888 ? (px[0], px[1], px[2]) : (px[2], px[1], px[0]);
+    }
+
+    private static void Perto((int R, int G, int B) esperado, (int R, int G, int B) cor) =>
+        Assert.True(Math.Abs(cor.R - esperado.R) + Math.Abs(cor.G - esperado.G) + Math.Abs(cor.B - esperado.B) < 60, $"{cor} is not {esperado}");
+
+    [AvaloniaFact]
+    public void VeiculosESelecionadoSeguindoStatus()
+    {
+        DispositivoTrabalhando a = Veiculo("a", 0, 0), b = Veiculo("b", 100, 100);
+        var mapa = new MapaShapeMaquinaUI { Veiculos = [a, b] };
+        mapa.SelectedVehicle = a;
+        var w = Mostrar(mapa);
+        var indices = mapa.MapaComponentMaquina.VehiclesIndexDictionary;
+        Assert.Equal(new[] { 0, 1 }, new[] { indices[a.Identidade], indices[b.Identidade] });
+        Perto((255, 140, 0), Cor(w, mapa, a.Status.StatusSensorPosicao.Posicao));
+        Perto((30, 90, 220), Cor(w, mapa, b.Status.StatusSensorPosicao.Posicao));
+
+        // Only the selected vehicle follows its Status.
+        a.Status = St(50, 20);
+        b.Status = St(0, 100);
+        Perto((255, 140, 0), Cor(w, mapa, P(50, 20)));
+        Perto((30, 90, 220), Cor(w, mapa, P(100, 100)));
+
+        mapa.Veiculos.Remove(b);
+        Assert.False(indices.ContainsKey(b.Identidade));
+        mapa.Veiculos.Add(b);
+        Assert.Equal(1, indices[b.Identidade]);
+    }
+
+    [AvaloniaFact]
+    public void ImplementosEEstadoDasSecoes()
+    {
+        var a = Veiculo("a", 0, 0);
+        var secoes = new ObservableCollection<ControladorSecao>([new(true), new(false)]);
+        var controlador = new Controlador(new IdentidadeDispositivoControlando("barra"), secoes);
+        var mapa = new MapaShapeMaquinaUI { Veiculos = [a, Veiculo("b", -60, 60)], Implements = [controlador] };
+        mapa.SelectedVehicle = a;
+        var w = Mostrar(mapa);
+        Assert.Equal(0, mapa.MapaComponentMaquina.ImplementIndexDictionary[controlador.Identidade]);
+        // The implement's cells lie behind the selected vehicle, one per section.
+        Perto((0, 180, 0), Cor(w, mapa, P(0, 0), -4.5f, 24.3f));
+        Perto((120, 120, 120), Cor(w, mapa, P(0, 0), 4.5f, 24.3f));
+
+        secoes[1] = new ControladorSecao(true);
+        Perto((0, 180, 0), Cor(w, mapa, P(0, 0), 4.5f, 24.3f));
+
+        // Removing an implement re-adds the others, which keep following their sections.
+        var outro = new Controlador(new IdentidadeDispositivoControlando("outro"), []);
+        mapa.Implements.Add(outro);
+        mapa.Implements.Remove(outro);
+        secoes[0] = new ControladorSecao(false);
+        Perto((120, 120, 120), Cor(w, mapa, P(0, 0), -4.5f, 24.3f));
+    }
+
+    [AvaloniaFact]
+    public void TelemetriasEAlarmesPorDispositivo()
+    {
+        _ = new MapaShapeMaquinaUI(); // another live control must not double the handlers
+        var d = new DispositivoTrabalhandoPorAplicacao(Legenda);
+        var alarme = new IdentidadeApontamentoAlarme(new IdentidadeAlarme("x"));
+        d.ColecaoApontamentoAlarme.Alarmes.Add(new ApontamentoAlarme(alarme, P(0, 0), [0]));
+        d.ColecaoApontamentoAlarmeResumido.Alarmes.Add(new ApontamentoAlarmeResumido(alarme, P(0, 20), [0]));
+        d.ColecaoTelemetriaPontual.Telemetrias.Add(new TelemetriaPontual(P(0, 40), [0]));
+        d.ColecaoTelemetriaPontualResumida.Telemetrias.Add(new TelemetriaPontualResumida(P(0, 60), [0]));
+        d.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(L((40, 0), (40, 100)), [20]));
+        d.ColecaoTelemetriaIntermitenteResumida.Telemetrias.Add(new TelemetriaIntermitenteResumida(L((60, 0), (60, 100)), [20]));
+        d.ColecaoTelemetriaContinua.Telemetrias.Add(new TelemetriaContinuaGeometria(Q(80, 0), [0]));
+        d.ColecaoTelemetriaContinuaResumida.Telemetrias.Add(new TelemetriaContinuaResumidaGeometria(Q(80, 60), [new(20)]));
+        var mapa = new MapaShapeMaquinaUI { DispositivosTrabalhandoPorAplicacao = [d] };
+        var w = Mostrar(mapa);
+        var k = mapa.MapaComponentMaquina.LayerPrimitiveKdTree;
+        IEnumerable<System.Collections.IList> Familias() =>
+        [
+            k.LayerPontosKdTreeApontamentoAlarme, k.LayerPontosKdTreeApontamentoAlarmeResumido, k.LayerPontosKdTreeTelemetriaPontual,
+            k.LayerPontosKdTreeTelemetriaPontualResumida, k.LayerPolylineKdTreeTelemetriaIntermitente,
+            k.LayerPolylineKdTreeTelemetriaIntermitenteResumida, k.LayerPolygonoKdTreeTelemetriaContinua, k.LayerPolygonoKdTreeTelemetriaContinuaResumida,
+        ];
+        Assert.All(Familias(), f => Assert.Single(f));
+        Perto(Vermelho, Cor(w, mapa, P(0, 40)));
+        Perto(Azul, Cor(w, mapa, P(40, 50)));
+        Perto((255, 127, 127), Cor(w, mapa, P(95, 15))); // filled at half alpha over white
+        Perto((127, 127, 255), Cor(w, mapa, P(95, 75)));
+
+        // Records added later join their layer, once.
+        d.ColecaoTelemetriaPontual.Telemetrias.Add(new TelemetriaPontual(P(20, 40), [20]));
+        Assert.Equal(2, k.LayerPontosKdTreeTelemetriaPontual[0].Items.Count);
+        Perto(Azul, Cor(w, mapa, P(20, 40)));
+
+        // Legend, sensor and visibility changes reach the layer.
+        d.ColecaoTelemetriaPontual.Legenda = LegendaVerde;
+        d.ColecaoTelemetriaPontual.IdentidadeSensor = 1;
+        d.ColecaoTelemetriaIntermitente.Visivel = false;
+        Assert.Same(LegendaVerde, k.LayerPontosKdTreeTelemetriaPontual[0].Legenda);
+        Assert.Equal(1, k.LayerPontosKdTreeTelemetriaPontual[0].Coluna);
+        Perto(Branco, Cor(w, mapa, P(40, 50)));
+
+        // A device added later gets its slot; a sectioned continuous collection is drawn per section.
+        var e = new DispositivoTrabalhandoPorAplicacao(Legenda);
+        e.ColecaoTelemetriaContinua.LegendaSecao = true;
+        mapa.DispositivosTrabalhandoPorAplicacao.Add(e);
+        Assert.All(Familias(), f => Assert.Equal(2, f.Count));
+        Assert.True(k.LayerPolygonoKdTreeTelemetriaContinua[1].PorSecao);
+
+        mapa.DispositivosTrabalhandoPorAplicacao.Remove(d);
+        Assert.All(Familias(), f => Assert.Single(f));
+        Assert.Equal(0, mapa.MapaComponentMaquina.IndexTelemetriaContinuaDictionary[e.ColecaoTelemetriaContinua.Identidade]);
+    }
+
+    [AvaloniaFact]
+    public void BandeirasEVisibilidadeDasImagens()
+    {
+        var colecao = new ColecaoApontamentoAlarmeResumido(Legenda);
+        ApontamentoAlarmeResumido Bandeira(double norte, double leste) =>
+            new(new IdentidadeApontamentoAlarme(FabricaIdentidadeAlarmeVeiculo.Bandeira), P(norte, leste), [0]);
+        colecao.Alarmes.Add(Bandeira(0, 0));
+        colecao.Alarmes.Add(new ApontamentoAlarmeResumido(new IdentidadeApontamentoAlarme(new IdentidadeAlarme("x")), P(50, 50), [0]));
+        var mapa = new MapaShapeMaquinaUI { Veiculos = [Veiculo("a", -20, -20), Veiculo("b", 120, 120)], Bandeiras = [colecao] };
+        var w = Mostrar(mapa);
+        var imagens = mapa.MapaComponentMaquina.ImageIndexDictionary;
+        Assert.Equal(0, imagens["Bandeira"]); // only the flag alarm is a flag
+        const float fx = 3, fy = -12; // inside the flag's cloth
+        Perto((220, 30, 30), Cor(w, mapa, P(0, 0), fx, fy));
+
+        colecao.Alarmes.Add(Bandeira(0, 100));
+        Assert.Equal(1, imagens["Bandeira"]);
+        mapa.HideShowBandera(false);
+        Perto(Branco, Cor(w, mapa, P(0, 100), fx, fy));
+        Perto((220, 30, 30), Cor(w, mapa, P(0, 0), fx, fy));
+
+        mapa.HideShowAllImages(false);
+        Perto(Branco, Cor(w, mapa, P(0, 0), fx, fy));
+        mapa.HideShowAllImages(true);
+        Perto((220, 30, 30), Cor(w, mapa, P(0, 100), fx, fy));
+
+        // A collection added later brings its flags; its Visivel shows or hides all images.
+        var outra = new ColecaoApontamentoAlarmeResumido(Legenda) { Alarmes = { Bandeira(100, 0) } };
+        mapa.Bandeiras.Add(outra);
+        Assert.Equal(2, imagens["Bandeira"]);
+        outra.Visivel = false;
+        Perto(Branco, Cor(w, mapa, P(0, 0), fx, fy));
+    }
+
+    [AvaloniaFact]
+    public void ShapesFixosComLegendaColunaEVisibilidade()
+    {
+        InformacaoShapePonto Pontos() => new(Legenda) { Pontos = { new ShapePonto(P(0, 0)) { Coluna2 = 20 } } };
+        InformacaoShapeLinha Linhas() => new(Legenda) { Linhas = { new ShapeLinha(L((50, 0), (50, 100))) { Coluna2 = 20 } } };
+        InformacaoShapePoligono Poligonos() => new(Legenda) { Poligonos = { new ShapePoligono(Q(80, 0)) { Coluna2 = 20 } } };
+        var (ponto, linha, poligono) = (Pontos(), Linhas(), Poligonos());
+        var mapa = new MapaShapeMaquinaUI
+        {
+            ColecaoDeInformacaoShapePonto = [ponto], ColecaoDeInformacaoShapeLinha = [linha], ColecaoDeInformacaoShapePoligono = [poligono],
+        };
+        var w = Mostrar(mapa);
+        var k = mapa.MapaComponentMaquina.LayerPrimitiveKdTree;
+        Perto(Vermelho, Cor(w, mapa, P(0, 0))); // column 1 (value 0) colours them at first
+
+        ponto.Coluna = linha.Coluna = poligono.Coluna = ColunaSelecionada.Coluna2;
+        Assert.Equal(new[] { 1, 1, 1 }, new[] { k.LayerPontosKdTreeShapePontos[0].Coluna, k.LayerPolylineKdTreeShapeLinha[0].Coluna, k.LayerPolygonoKdTreeShapePolygon[0].Coluna });
+        Perto(Azul, Cor(w, mapa, P(0, 0)));
+        Perto(Azul, Cor(w, mapa, P(50, 50)));
+        Perto((127, 127, 255), Cor(w, mapa, P(95, 15)));
+
+        poligono.Legenda = LegendaVerde;
+        Assert.Same(LegendaVerde, k.LayerPolygonoKdTreeShapePolygon[0].Legenda);
+        linha.Visivel = false;
+        Assert.False(k.LayerPolylineKdTreeShapeLinha[0].Visivel);
+
+        // Once the collections are replaced, the old items no longer reach the new layers.
+        mapa.ColecaoDeInformacaoShapePonto = [Pontos()];
+        mapa.ColecaoDeInformacaoShapeLinha = [Linhas()];
+        mapa.ColecaoDeInformacaoShapePoligono = [Poligonos()];
+        ponto.Visivel = linha.Visivel = poligono.Visivel = false;
+        Assert.True(k.LayerPontosKdTreeShapePontos[0].Visivel && k.LayerPolylineKdTreeShapeLinha[0].Visivel && k.LayerPolygonoKdTreeShapePolygon[0].Visivel);
+
+        mapa.ColecaoDeInformacaoShapeLinha.Add(Linhas());
+        Assert.Equal(2, k.LayerPolylineKdTreeShapeLinha.Count);
+        mapa.ColecaoDeInformacaoShapeLinha.RemoveAt(0);
+        Assert.Single(k.LayerPolylineKdTreeShapeLinha);
+    }
+
+    [AvaloniaFact]
+    public void ShapesEditaveisItemAItem()
+    {
+        var ponto = new InformacaoShapePonto(Legenda) { Pontos = { new ShapePonto(P(0, 0)), new ShapePonto(P(0, 50)), new ShapePonto(P(0, 100)) } };
+        var linha = new InformacaoShapeLinha(Legenda) { Linhas = { new ShapeLinha(L((40, 0), (40, 100))), new ShapeLinha(L((60, 0), (60, 100))) } };
+        var poligono = new InformacaoShapePoligono(Legenda) { Poligonos = { new ShapePoligono(Q(80, 0)), new ShapePoligono(Q(80, 60)) } };
+        var mapa = new MapaShapeMaquinaUI
+        {
+            ColecaoDeInformacaoShapePontoMutable = [ponto], ColecaoDeInformacaoShapeLinhaMutable = [linha], ColecaoDeInformacaoShapePoligonoMutable = [poligono],
+        };
+        var w = Mostrar(mapa);
+        var k = mapa.MapaComponentMaquina.LayerPrimitiveKdTree;
+        Perto(Vermelho, Cor(w, mapa, P(0, 50)));
+
+        ponto.Pontos.Add(new ShapePonto(P(20, 0)));
+        ponto.Pontos[0] = new ShapePonto(P(20, 100));
+        Assert.Equal(new[] { P(20, 100), P(0, 50), P(0, 100), P(20, 0) }, k.LayerPontosMutable[0].Items);
+        Perto(Vermelho, Cor(w, mapa, P(20, 100)));
+
+        // Removing an item keeps the layer and the other items.
+        ponto.Pontos.RemoveAt(1);
+        linha.Linhas.RemoveAt(0);
+        poligono.Poligonos.RemoveAt(0);
+        Assert.Equal(new[] { P(20, 100), P(0, 100), P(20, 0) }, k.LayerPontosMutable[0].Items);
+        Assert.Single(k.LayerPolylineMutable[0].Items);
+        Assert.Single(k.LayerPolygonoMutable[0].Items);
+        Perto(Branco, Cor(w, mapa, P(0, 50)));
+        Perto(Vermelho, Cor(w, mapa, P(60, 50)));
+
+        ponto.Legenda = LegendaVerde;
+        ponto.Coluna = ColunaSelecionada.Coluna3;
+        ponto.Visivel = false;
+        var camada = k.LayerPontosMutable[0];
+        Assert.True(camada.Legenda == LegendaVerde && camada.Coluna == 2 && !camada.Visivel);
+
+        ponto.Pontos.Clear();
+        Assert.Empty(k.LayerPontosMutable[0].Items);
+        mapa.ColecaoDeInformacaoShapePontoMutable.RemoveAt(0);
+        Assert.Empty(k.LayerPontosMutable);
+    }
+
+    [AvaloniaFact]
+    public void Manobra()
+    {
+        var mapa = new MapaShapeMaquinaUI { Veiculos = [Veiculo("a", 0, 0)] };
+        mapa.ManobraInfo = new ManobraInfo { Size = 30, Paint = new Paint(30, new Color(0, 160, 0, 255)), Position = P(0, 20) };
+        var w = Mostrar(mapa);
+        Perto((0, 160, 0), Cor(w, mapa, P(0, 20), 0, 15)); // the arrow's stem
+
+        mapa.ManobraInfo = null!; // no new marker: the old one stays
+        Perto((0, 160, 0), Cor(w, mapa, P(0, 20), 0, 15));
+    }
+
+    [AvaloniaFact]
+    public void LimparTudoPermiteReadicionarOsMesmosVeiculos()
+    {
+        DispositivoTrabalhando a = Veiculo("a", 0, 0), b = Veiculo("b", 100, 100);
+        var controlador = new Controlador(new IdentidadeDispositivoControlando("barra"), [new(true)]);
+        var d = new DispositivoTrabalhandoPorAplicacao(Legenda);
+        d.ColecaoTelemetriaPontual.Telemetrias.Add(new TelemetriaPontual(P(50, 50), [0]));
+        var mapa = new MapaShapeMaquinaUI
+        {
+            Veiculos = [a, b], Implements = [controlador], DispositivosTrabalhandoPorAplicacao = [d],
+            ColecaoDeInformacaoShapePonto = [new InformacaoShapePonto(Legenda) { Pontos = { new ShapePonto(P(50, 0)) } }],
+        };
+        var w = Mostrar(mapa);
+        var m = mapa.MapaComponentMaquina;
+
+        mapa.ClearAllPrimitivesAndVehicles();
+        Assert.Empty(m.VehiclesIndexDictionary);
+        Assert.Empty(m.ImplementIndexDictionary);
+        Assert.Empty(m.LayerPrimitiveKdTree.LayerPontosKdTreeTelemetriaPontual);
+        Assert.Empty(m.LayerPrimitiveKdTree.LayerPontosKdTreeShapePontos);
+
+        mapa.Veiculos.Add(a);
+        mapa.Implements.Add(controlador);
+        Assert.Equal(0, m.VehiclesIndexDictionary[a.Identidade]);
+        Assert.Equal(0, m.ImplementIndexDictionary[controlador.Identidade]);
+        Perto((30, 90, 220), Cor(w, mapa, P(0, 0)));
+    }
+}
