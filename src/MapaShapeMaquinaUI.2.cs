@@ -1,7 +1,6 @@
 using Avalonia;
 using System.Collections.ObjectModel;
 using Solribex.Apresentacao.Graficos.Avalonia;
-using Solribex.Apresentacao.Graficos.MapaShape;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
@@ -9,11 +8,7 @@ using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinua;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitente;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontual;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResumida;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloVeiculo.Dados;
-using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados;
-using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
-using Solribex.Drawing.Engine;
 
 namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 
@@ -62,7 +57,8 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
 
         // Icons, vehicles and primitives are cleared after the layers.
         MapaComponentMaquina.ClearIcons();
-        // The ClearAllVehicles override also resets VehiclesIndexDictionary and CurrentVehiclesIndex.
+        // The ClearAllVehicles override also resets VehiclesIndexDictionary and
+        // CurrentVehiclesIndex.
         ClearAllVehicles();
         MapaComponentMaquina.ClearAllPrimitives();
     }

@@ -2,8 +2,6 @@ using Solribex.Apresentacao.Graficos.Avalonia;
 using System.Collections.ObjectModel;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
 using Avalonia;
-using Avalonia.Layout;
-using Solribex.Maquina.Cadastro.Mapas.MapaShape;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitenteResumida;
 using System.Collections.Specialized;

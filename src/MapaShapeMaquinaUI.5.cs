@@ -1,22 +1,10 @@
 namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 
-using System;
 using System.Collections.Specialized;
 
-using Solribex.Apresentacao.Graficos;
 using Solribex.Apresentacao.Graficos.Avalonia;
-using Solribex.Dominio.Mensagens;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
-using Solribex.Maquina.Cadastro.Mapas.MapaShape;
-using Solribex.Mathematics.Model;
-
-using Avalonia;
-
-using Solribex.Drawing.Engine.Avn;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
-using ColorModel = Solribex.Drawing.ColorModel;
 
 public partial class MapaShapeMaquinaUI : MapaShapeUI
         {

@@ -1,20 +1,11 @@
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
-using Solribex.Apresentacao.Graficos;
 using System.Linq;
-using System.Collections.Generic;
 using Solribex.Apresentacao.Graficos.MapaShape;
 using Solribex.Apresentacao.Graficos.Avalonia;
-using Solribex.Dominio.Mensagens;
-using Solribex.Drawing.Engine.Avn;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
-using Solribex.Maquina.Cadastro.DominioControlador.Mensagens;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
-using Solribex.Maquina.Cadastro.Mapas;
-using Solribex.Maquina.Cadastro.Mapas.MapaShape;
-using Solribex.Maquina.Mensagens;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
 using Solribex.Mathematics.Model.Geographic;
 
