@@ -38,6 +38,7 @@ public class JanelaPrincipal : Window
             ItemsSource = new List<TabItem>
             {
                 new TabItem { Header = "3D", Content = Exemplo3D.Criar() },
+                new TabItem { Header = "2D Avalonia", Content = ExemploMapaUI.Criar() },
             },
         };
     }

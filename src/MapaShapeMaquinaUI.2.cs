@@ -1,8 +1,6 @@
 using Avalonia;
 using System.Collections.ObjectModel;
 using Solribex.Apresentacao.Graficos.Avalonia;
-using Solribex.Apresentacao.Graficos.MapaShape;
-using Solribex.Apresentacao.Graficos.MapaShape.Vehicles.vehicleClasses;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
@@ -10,17 +8,7 @@ using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinua;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitente;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontual;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResumida;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloVeiculo.Dados;
-using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados;
-using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
-using Solribex.Maquina.Mensagens.ModuloOperacao.DispositivoTrabalhandoPorTrabalho;
-using Solribex.Maquina.Mensagens.ModuloOperacao.Trabalhos.AplicacoesComuns;
-using Solribex.Maquina.Mensagens.Primitivos;
-using Solribex.Apresentacao.Graficos.MapaShape.ControleImagens;
-using Solribex.Drawing.Engine;
-using Brush = Solribex.Drawing.Engine.Brush;
-using Pen = Solribex.Drawing.Engine.Pen;
 
 namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 
@@ -30,10 +18,6 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 public partial class MapaShapeMaquinaUI : MapaShapeUI
 {
     #region Perpriedades Dependencia
-    /// <summary>
-    /// Polygon shape data, passed to the map as a mutable observable collection.
-    /// </summary>
-    public ObservableCollection<InformacaoShapePoligono> ColecaoDeInformacaoShapePoligonoMutable { get => GetValue(ColecaoDeInformacaoShapePoligonoMutableProperty); set => SetValue(ColecaoDeInformacaoShapePoligonoMutableProperty, value); }
     public ManobraInfo ManobraInfo { get => GetValue(ManobraInfoProperty); set => SetValue(ManobraInfoProperty, value); }
     public ObservableCollection<DispositivoTrabalhandoPorAplicacao> DispositivosTrabalhandoPorAplicacao { get => GetValue(DispositivosTrabalhandoPorAplicacaoProperty); set => SetValue(DispositivosTrabalhandoPorAplicacaoProperty, value); }
 
@@ -54,7 +38,7 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
     /// </summary>
     public void ClearAllPrimitivesAndVehicles()
     {
-        MapaComponentMaquina.ClearAllImplements();
+        ClearAllImplements();
         MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontual();
         MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarme();
         MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarmeResumido();
@@ -73,9 +57,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
 
         // Icons, vehicles and primitives are cleared after the layers.
         MapaComponentMaquina.ClearIcons();
-        // This calls the map component directly and not the ClearAllVehicles override, so
-        // VehiclesIndexDictionary and CurrentVehiclesIndex are left unchanged.
-        MapaComponentMaquina.ClearAllVehicles();
+        // The ClearAllVehicles override also resets VehiclesIndexDictionary and
+        // CurrentVehiclesIndex.
+        ClearAllVehicles();
         MapaComponentMaquina.ClearAllPrimitives();
     }
 
@@ -424,12 +408,12 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         // ClearAllImages removes every image, not only flags, so any other image shown on the map
         // is dropped here as well.
         mapaShapeMaquinaUi.ClearAllImages();
-        if (mapaShapeMaquinaUi.ColecaoDeColecaoApontamentoAlarmeResumido is null)
+        if (colecao is null)
         {
             return;
         }
         // A null collection or an empty one leaves the map with no images.
-        foreach (var colecaoItem in mapaShapeMaquinaUi.ColecaoDeColecaoApontamentoAlarmeResumido)
+        foreach (var colecaoItem in colecao)
         {
             foreach (var item in colecaoItem.Alarmes)
             {

@@ -1,6 +1,3 @@
-using Avalonia;
-using Solribex.Apresentacao.Graficos;
-using Solribex.Dominio.Mensagens.ModuloBase.Elementos;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
@@ -11,11 +8,9 @@ using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitent
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitenteResumida;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontual;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResumida;
-using Solribex.Maquina.Cadastro.Mapas.MapaShape;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
-using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasPontual.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasPontualResumida.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinuaResumida.Dados;
@@ -324,9 +319,8 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
         }
         private void Bandeiras_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // The guard reads the summarised alarm collection, not Bandeiras, so an empty
-            // summarised collection stops flag visibility changes.
-            if (ColecaoDeColecaoApontamentoAlarmeResumido?.Count == 0) return;
+            // An empty Bandeiras collection stops flag visibility changes.
+            if (Bandeiras?.Count == 0) return;
             var bandeiras = (ColecaoApontamentoAlarmeResumido)sender!;
             switch (e.PropertyName)
             {
@@ -486,12 +480,15 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
         }
 
          /// <summary>
-         /// Each call returns a new closure bound to one controller's identity, so the shared
-         /// OnSecoesControladorCollectionChanged knows which implement's sections changed.
+         /// Returns the closure bound to one controller's identity, so the shared
+         /// OnSecoesControladorCollectionChanged knows which implement's sections changed. The
+         /// closure is kept under the identity, so a later -= removes the one += attached.
          /// </summary>
          private NotifyCollectionChangedEventHandler OnSecoesControlador_CollectionChanged(IdentidadeDispositivoControlando identidadeControlador)
          {
-             return (sender, args) =>
+             var key = $"{nameof(OnSecoesControlador_CollectionChanged)}{identidadeControlador}";
+             if (eventCollectionHandlerDictionary.TryGetValue(key, out var handler)) return handler;
+             return eventCollectionHandlerDictionary[key] = (sender, args) =>
              {
                  // Section events raised with a null sender are dropped.
                  if (sender != null)

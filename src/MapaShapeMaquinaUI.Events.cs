@@ -1,24 +1,9 @@
-using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Collections.Specialized;
 using System.Linq;
 
-// Avalonia Namespace
-using Avalonia.Input;
-
-using Solribex.Maquina.Cadastro.Mapas.EventArgs;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontual;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResumida;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitente;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitenteResumida;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinua;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinuaResumida;
 
 namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 public partial class MapaShapeMaquinaUI
@@ -294,8 +279,8 @@ public partial class MapaShapeMaquinaUI
 				MapaComponentMaquina.AddToLayerPontosMutable(index, novos);
 				break;
 			case NotifyCollectionChangedAction.Remove:
-				// Any removal clears the whole layer at this index, not just the removed points.
-				MapaComponentMaquina.ClearSpecificLayerPontosMutable(index);
+				// A removal rebuilds the layer at this index from the points that remain.
+				CriarOuReemplazarLayerPontosMutable(ColecaoDeInformacaoShapePontoMutable[index], index);
 				break;
 			case NotifyCollectionChangedAction.Reset:
 				MapaComponentMaquina.ClearSpecificLayerPontosMutablePontos(index);
@@ -345,8 +330,8 @@ public partial class MapaShapeMaquinaUI
 				MapaComponentMaquina.AddToLayerPolylineMutable(index, novos);
 				break;
 			case NotifyCollectionChangedAction.Remove:
-				// Any removal clears the whole line layer at this index.
-				MapaComponentMaquina.ClearSpecificLayerPolylineMutable(index);
+				// A removal rebuilds the line layer at this index from the lines that remain.
+				CriarOuReemplazarLayerPolyLineMutable(ColecaoDeInformacaoShapeLinhaMutable[index], index);
 				break;
 			case NotifyCollectionChangedAction.Reset:
 				MapaComponentMaquina.ClearSpecificLayerPolylineMutablePolyline(index);
@@ -393,8 +378,8 @@ public partial class MapaShapeMaquinaUI
 				MapaComponentMaquina.AddToLayerPolygonosMutable(index, novos);
 				break;
 			case NotifyCollectionChangedAction.Remove:
-				// Any removal clears the whole polygon layer at this index.
-				MapaComponentMaquina.ClearSpecificLayerPolygonMutable(index);
+				// A removal rebuilds the polygon layer at this index from the polygons that remain.
+				CriarOuReemplazarLayerPolygonosMutable(ColecaoDeInformacaoShapePoligonoMutable[index], index);
 				break;
 			case NotifyCollectionChangedAction.Reset:
 				MapaComponentMaquina.ClearSpecificLayerPolygonMutablePolygon(index);
