@@ -68,8 +68,8 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             {
                 var newItem = newCollection[i];
 
-                var keyCollection = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_CollectionChanged)}{i}";
-                var keyProperty = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_PropertyChanged)}{i}";
+                var keyCollection = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged)}{i}";
+                var keyProperty = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged)}{i}";
 
                 // The factory call creates a handler bound to index i and keeps it under the key.
                 // Keys follow list position, so the item at position i must be the one that owns

@@ -166,7 +166,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
     /// </summary>
     public void ClearAllPrimitivesAndVehicles()
     {
-        MapaComponentMaquina.ClearAllImplements();
+        ClearAllImplements();
 
         MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontual();
         MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarme();
@@ -187,7 +187,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         // Icons and vehicles are cleared after the layers. Clearing a layer does not remove
         // vehicles or icons.
         MapaComponentMaquina.ClearIcons();
-        MapaComponentMaquina.ClearAllVehicles();
+        ClearAllVehicles();
         MapaComponentMaquina.ClearAllPrimitives();
     }
 

@@ -412,9 +412,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 var informacaoShapePonto = newValue[index];
 
                 // These keys are passed to the handler factories with the index. For example,
-                // index 0 gives the literal prefix followed by 0.
-                var informacaoShapePorMutableEventDictionaryKeyCollection = $"{"InformacaoShapePontoMutable_CollectionChanged"}{index}";
-                var informacaoShapePorMutableEventDictionaryKeyProperty = $"{"InformacaoShapePontoMutable_PropertyChanged"}{index}";
+                // index 0 gives the handler name followed by 0.
+                var informacaoShapePorMutableEventDictionaryKeyCollection = $"{nameof(InformacaoShapePonto_CollectionChanged)}{index}";
+                var informacaoShapePorMutableEventDictionaryKeyProperty = $"{nameof(InformacaoShapePonto_PropertyChanged)}{index}";
 
                 ((INotifyCollectionChanged)informacaoShapePonto.Pontos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(index,
                     informacaoShapePorMutableEventDictionaryKeyCollection);
@@ -490,10 +490,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             {
                 var informacaoShapeLinha = newValue[index];
 
-                // These key strings are built from literal text rather than nameof, so the keys
-                // passed on depend on these exact literals.
-                var informacaoShapePorMutableEventDictionaryKeyCollection = $"{"InformacaoShapePoligonoMutable_CollectionChanged"}{index}";
-                var informacaoShapePorMutableEventDictionaryKeyProperty = $"{"InformacaoShapePoligonoMutable_PropertyChanged"}{index}";
+                // These keys are the ones the removal loop above looks up.
+                var informacaoShapePorMutableEventDictionaryKeyCollection = $"{nameof(InformacaoShapeLinha_CollectionChanged)}{index}";
+                var informacaoShapePorMutableEventDictionaryKeyProperty = $"{nameof(InformacaoShapeLinha_PropertyChanged)}{index}";
 
                 ((INotifyCollectionChanged)informacaoShapeLinha.Linhas).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged(index,
                     informacaoShapePorMutableEventDictionaryKeyCollection);

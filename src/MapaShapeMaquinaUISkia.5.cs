@@ -2,7 +2,6 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 
 using Solribex.Apresentacao.Graficos.Avalonia;
-using Solribex.Apresentacao.Graficos.Avalonia.Mensagens;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
@@ -102,7 +101,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                                 ((INotifyCollectionChanged)ColecaoTelemetria.Telemetrias).CollectionChanged += TelemetriasContinuasSecao_CollectionChanged;
                             else
                                 ((INotifyCollectionChanged)ColecaoTelemetria.Telemetrias).CollectionChanged += TelemetriasContinuas_CollectionChanged;
-                            MapaComponentMaquina.CriarOuReemplazarTelemetriaContinua(ColecaoTelemetria);
+                            if (ColecaoTelemetria.LegendaSecao)
+                                MapaComponentMaquina.CriarOuReemplazarTelemetriaContinuaPorSecao(ColecaoTelemetria);
+                            else
+                                MapaComponentMaquina.CriarOuReemplazarTelemetriaContinua(ColecaoTelemetria);
                         }
                     }
                     break;

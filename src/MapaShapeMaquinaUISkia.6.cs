@@ -6,12 +6,8 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using Solribex.Apresentacao.Graficos.Avalonia;
-using Solribex.Drawing.Application.Shapes.Geographics;
-using Solribex.Drawing.Engine.Avn.Skia;
-using Solribex.Drawing.Engine.SkiaSharp.Service;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
-using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.Mapas.Flows;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinua;
@@ -366,8 +362,8 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
     }
 
     /// <summary>
-    /// The mutable point layer follows every change kind. Remove and Reset call different layer
-    /// methods, and neither receives the removed items or their positions.
+    /// The mutable point layer follows every change kind. Remove rebuilds the layer in place from
+    /// its shape, and Reset empties it.
     /// </summary>
     private void InformacaoShapePontoMutableCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
     {
@@ -379,7 +375,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 break;
 
             case NotifyCollectionChangedAction.Remove:
-                MapaComponentMaquina.ClearSpecificLayerPontosMutable(index);
+                CriarOuReemplazarLayerPontosMutable(ColecaoDeInformacaoShapePontoMutable[index], index);
                 break;
 
             case NotifyCollectionChangedAction.Reset:
@@ -441,7 +437,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 break;
 
             case NotifyCollectionChangedAction.Remove:
-                MapaComponentMaquina.ClearSpecificLayerPolylineMutable(index);
+                CriarOuReemplazarLayerPolyLineMutable(ColecaoDeInformacaoShapeLinhaMutable[index], index);
                 break;
 
             case NotifyCollectionChangedAction.Reset:
@@ -501,7 +497,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 break;
 
             case NotifyCollectionChangedAction.Remove:
-                MapaComponentMaquina.ClearSpecificLayerPolygonMutable(index);
+                CriarOuReemplazarLayerPolygonosMutable(ColecaoDeInformacaoShapePoligonoMutable[index], index);
                 break;
 
             case NotifyCollectionChangedAction.Reset:

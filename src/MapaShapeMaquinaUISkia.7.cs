@@ -5,7 +5,6 @@ using System.Linq;
 using Solribex.Apresentacao.Graficos.Avalonia;
 using Solribex.Apresentacao.Graficos.MapaShape;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Tecnologias;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
@@ -53,14 +52,14 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
                 x.Coluna5
             }));
 
-            // The selected column becomes an integer index, for example Coluna3 gives 3. Any value
-            // not listed, Coluna5 included, gives 0.
+            // The selected column becomes a zero-based index, for example Coluna3 gives 2. Any
+            // value not listed, Coluna1 included, gives 0.
             var colunaIndex = informacaoShapePoligono.Coluna switch
             {
-                ColunaSelecionada.Coluna1 => 1,
-                ColunaSelecionada.Coluna2 => 2,
-                ColunaSelecionada.Coluna3 => 3,
-                ColunaSelecionada.Coluna4 => 4,
+                ColunaSelecionada.Coluna2 => 1,
+                ColunaSelecionada.Coluna3 => 2,
+                ColunaSelecionada.Coluna4 => 3,
+                ColunaSelecionada.Coluna5 => 4,
                 _ => 0
             };
 

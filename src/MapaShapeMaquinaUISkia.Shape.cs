@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using static Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Drawing.Engine;
 using Solribex.Mathematics;
 using Solribex.Apresentacao.Graficos.MapaShape;
