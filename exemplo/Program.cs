@@ -37,6 +37,7 @@ public class JanelaPrincipal : Window
             // One tab per map control; each control's issue adds its tab.
             ItemsSource = new List<TabItem>
             {
+                new TabItem { Header = "2D Skia", Content = ExemploMapaSkia.Criar() },
             },
         };
     }
