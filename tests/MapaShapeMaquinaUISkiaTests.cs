@@ -1,0 +1,370 @@
+using System.Collections.ObjectModel;
+using System.Numerics;
+using System.Runtime.InteropServices;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Platform;
+using Solribex.Apresentacao.Graficos.Legendas;
+using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
+using Solribex.Dominio.Mensagens.ModuloSensoriamento.SensorStatus;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloVeiculo.Dados;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
+using Solribex.Maquina.Cadastro.Mapas.Avalonia;
+using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasIntermitente.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasPontual.Dados;
+using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
+using Solribex.Mathematics.Model.Dimensions.Speed;
+using Solribex.Mathematics.Model.Drawing;
+using Solribex.Mathematics.Model.Geographic;
+using Xunit;
+
+namespace Solribex.Mapas.Tests;
+
+/// <summary>The Skia-drawn map control in a headless window, as the example uses it.</summary>
+public class MapaShapeMaquinaUISkiaTests
+{
+    // Values below 10 are red, from 10 on blue.
+    private static readonly LegendWithPaint Legenda = new([10], [new Paint(4, new Color(255, 0, 0, 255)), new Paint(4, new Color(0, 0, 255, 255))]);
+    private static readonly (int, int, int) Vermelho = (255, 0, 0), Azul = (0, 0, 255), VermelhoMeio = (255, 128, 128), AzulMeio = (128, 128, 255),
+        Veiculo = (30, 90, 220), Selecionado = (255, 140, 0), Ligada = (0, 180, 0), Desligada = (120, 120, 120), Fundo = (255, 255, 255);
+
+    private static readonly Vector2 Centro = new(200, 150);
+
+    /// <summary>A position given in metres north and east of a corner at lat -21.0, lon -47.5.</summary>
+    private static Position2D P(double norte, double leste) => new(-21.0 + norte / 110_750, -47.5 + leste / 104_000);
+
+    private static GeoPolygon2D Retangulo(double norte, double leste, double lado)
+    {
+        var anel = new GeoPolyLine2D(P(norte, leste), P(norte, leste + lado), P(norte + lado, leste + lado), P(norte + lado, leste));
+        return new GeoPolygon2D(ref anel);
+    }
+
+    private static StatusDispositivoTrabalhando Status(double norte, double leste, double heading = 0) =>
+        new(new StatusSensorPosicao(P(norte, leste), new ArcDegree(heading), new KilometrePerHour(5)));
+
+    private static DispositivoTrabalhando Carro(string nome, double norte, double leste) => new(new IdentidadeDispositivo(nome), Status(norte, leste));
+
+    private static Window Mostrar(MapaShapeMaquinaUISkia mapa)
+    {
+        var janela = new Window { Content = mapa, Width = 400, Height = 300 };
+        janela.Show();
+        return janela;
+    }
+
+    /// <summary>Renders a frame and returns a reader of its pixels.</summary>
+    private static Func<Vector2, (int, int, int)> Quadro(Window janela)
+    {
+        using var quadro = janela.CaptureRenderedFrame()!;
+        using var fb = quadro.Lock();
+        var bytes = new byte[fb.RowBytes * fb.Size.Height];
+        Marshal.Copy(fb.Address, bytes, 0, bytes.Length);
+        bool bgra = fb.Format == PixelFormat.Bgra8888;
+        int linha = fb.RowBytes;
+        return p =>
+        {
+            int i = (int)MathF.Round(p.Y) * linha + (int)MathF.Round(p.X) * 4;
+            return bgra ? (bytes[i + 2], bytes[i + 1], bytes[i]) : (bytes[i], bytes[i + 1], bytes[i + 2]);
+        };
+    }
+
+    private static void Cor((int R, int G, int B) esperada, (int R, int G, int B) lida) =>
+        Assert.True(Math.Abs(esperada.R - lida.R) + Math.Abs(esperada.G - lida.G) + Math.Abs(esperada.B - lida.B) <= 30, $"expected {esperada}, read {lida}");
+
+    private static Vector2 Tela(MapaShapeMaquinaUISkia mapa, Position2D p) => mapa.MapaComponentMaquina.ToScreen(p);
+
+    [AvaloniaFact]
+    public void Veiculos_AllFollowTheirStatus_RemoveByPositionRenumbers_ResetClears()
+    {
+        DispositivoTrabalhando a = Carro("A", 0, 0), b = Carro("B", 50, 50), c = Carro("C", 100, 0);
+        var veiculos = new ObservableCollection<DispositivoTrabalhando> { a, b };
+        var mapa = new MapaShapeMaquinaUISkia { Veiculos = veiculos };
+        var janela = Mostrar(mapa);
+        var px = Quadro(janela);
+        Cor(Veiculo, px(Tela(mapa, P(0, 0))));
+        Cor(Veiculo, px(Tela(mapa, P(50, 50))));
+
+        // Without a selection every vehicle follows its own Status.
+        b.Status = Status(100, 100);
+        px = Quadro(janela);
+        Cor(Veiculo, px(Tela(mapa, P(100, 100))));
+
+        veiculos.RemoveAt(0);
+        veiculos.Add(c);
+        Assert.Equal(new Dictionary<IdentidadeDispositivo, int> { [b.Identidade] = 0, [c.Identidade] = 1 }, mapa.MapaComponentMaquina.VehiclesIndexDictionary);
+        b.Status = Status(0, 100);
+        px = Quadro(janela);
+        Cor(Veiculo, px(Tela(mapa, P(0, 100))));
+        Cor(Veiculo, px(Tela(mapa, P(100, 0))));
+        Cor(Fundo, px(Tela(mapa, P(0, 0))));
+
+        veiculos.Clear();
+        Assert.Empty(mapa.MapaComponentMaquina.VehiclesIndexDictionary);
+        Cor(Fundo, Quadro(janela)(Tela(mapa, P(0, 100))));
+    }
+
+    [AvaloniaFact]
+    public void SelectedVehicle_IsFollowedInNavigationMode_MovesOnlyWhileUpdateSelectedVehicleStatus_AndAerialViewLeavesIt()
+    {
+        DispositivoTrabalhando a = Carro("A", 0, 0), b = Carro("B", 0, 20);
+        var mapa = new MapaShapeMaquinaUISkia { Veiculos = [a, b], SelectedVehicle = a };
+        var janela = Mostrar(mapa);
+        var px = Quadro(janela);
+        Assert.True(mapa.NavigationMode);
+        Cor(Selecionado, px(Centro));
+        Cor(Veiculo, px(Centro + new Vector2(100, 0))); // 20 m east at 5 px/m
+
+        a.Status = Status(10, 0);
+        Quadro(janela);
+        Assert.NotEqual(Centro, Tela(mapa, P(10, 0)));
+
+        mapa.UpdateSelectedVehicleStatus = true;
+        a.Status = Status(20, 0, 90);
+        px = Quadro(janela);
+        Assert.Equal(Centro, Tela(mapa, P(20, 0)));
+        Cor(Selecionado, px(Centro));
+
+        mapa.ForceVistaAerea = 1;
+        Assert.False(mapa.NavigationMode);
+        px = Quadro(janela);
+        Cor(Selecionado, px(Tela(mapa, P(20, 0))));
+        Cor(Veiculo, px(Tela(mapa, P(0, 20))));
+
+        // Selecting another vehicle turns the navigation back on, centred on it.
+        mapa.SelectedVehicle = b;
+        px = Quadro(janela);
+        Assert.True(mapa.NavigationMode);
+        Assert.Equal(Centro, Tela(mapa, P(0, 20)));
+        Cor(Selecionado, px(Centro));
+    }
+
+    [AvaloniaFact]
+    public void FloorLines_TraceTheSelectedVehicle_UntilClearAllPrimitivesAndVehicles_AfterWhichTheSameVehiclesComeBack()
+    {
+        DispositivoTrabalhando a = Carro("A", 0, 0), b = Carro("B", 0, 100);
+        var secoes = new ObservableCollection<ControladorSecao> { new(true) };
+        var mapa = new MapaShapeMaquinaUISkia
+        {
+            UpdateSelectedVehicleStatus = true,
+            SetUpdateSelectedVehicleFloorLines = true,
+            Veiculos = [a, b],
+            Implements = [new Controlador(new IdentidadeDispositivoControlando("I"), secoes)],
+            SelectedVehicle = a,
+            ForceVistaAerea = 1,
+        };
+        var janela = Mostrar(mapa);
+        a.Status = Status(100, 0);
+        a.Status = Status(100, 50);
+        var px = Quadro(janela);
+        Vector2 meio = (Tela(mapa, P(100, 0)) + Tela(mapa, P(100, 50))) / 2;
+        Assert.True(Enumerable.Range(-1, 3).Min(d => px(meio + new Vector2(d, 0)).Item1) < 160);
+
+        mapa.ClearAllPrimitivesAndVehicles();
+        Assert.Empty(mapa.MapaComponentMaquina.VehiclesIndexDictionary);
+        Assert.Empty(mapa.MapaComponentMaquina.ImplementIndexDictionary);
+        Cor(Fundo, Quadro(janela)(meio));
+
+        mapa.Veiculos = [b, a];
+        mapa.Implements = [new Controlador(new IdentidadeDispositivoControlando("I"), secoes)];
+        Assert.Equal(new Dictionary<IdentidadeDispositivo, int> { [b.Identidade] = 0, [a.Identidade] = 1 }, mapa.MapaComponentMaquina.VehiclesIndexDictionary);
+        Assert.Single(mapa.MapaComponentMaquina.ImplementIndexDictionary);
+    }
+
+    [AvaloniaFact]
+    public void Implements_DrawTheirSectionsBehindTheSelectedVehicle_AndMirrorEachSectionsState()
+    {
+        var a = Carro("A", 0, 0);
+        var secoes = new ObservableCollection<ControladorSecao> { new(true), new(false), new(true) };
+        var mapa = new MapaShapeMaquinaUISkia
+        {
+            Veiculos = [a],
+            Implements = [new Controlador(new IdentidadeDispositivoControlando("I"), secoes)],
+            SelectedVehicle = a,
+        };
+        var janela = Mostrar(mapa);
+        // Cells of 0.5 vehicle sizes (18 px), 1.35 sizes behind the vehicle's centre.
+        Vector2 Celula(int k) => Centro + new Vector2(18 * (-0.5f + 0.5f * k), 18 * 1.35f);
+        var px = Quadro(janela);
+        Cor(Ligada, px(Celula(0)));
+        Cor(Desligada, px(Celula(1)));
+        Cor(Ligada, px(Celula(2)));
+
+        secoes[1] = new ControladorSecao(true);
+        secoes[2] = new ControladorSecao(false);
+        px = Quadro(janela);
+        Cor(Ligada, px(Celula(1)));
+        Cor(Desligada, px(Celula(2)));
+    }
+
+    [AvaloniaFact]
+    public void DispositivosTrabalhandoPorAplicacao_DrawEachRecordInItsLegendColour_OneSlotPerDevice()
+    {
+        var d1 = new DispositivoTrabalhandoPorAplicacao(Legenda);
+        d1.ColecaoTelemetriaPontual.Telemetrias.Add(new TelemetriaPontual(P(0, 0), [20]));
+        d1.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(new(P(100, 0), P(100, 100)), [5]));
+        d1.ColecaoTelemetriaContinua.Telemetrias.Add(new TelemetriaContinuaGeometria(Retangulo(20, 40, 60), [20]));
+        var dispositivos = new ObservableCollection<DispositivoTrabalhandoPorAplicacao> { d1 };
+        var mapa = new MapaShapeMaquinaUISkia { DispositivosTrabalhandoPorAplicacao = dispositivos };
+        var janela = Mostrar(mapa);
+        var px = Quadro(janela);
+        Cor(Azul, px(Tela(mapa, P(0, 0))));
+        Cor(Vermelho, px(Tela(mapa, P(100, 50))));
+        Cor(AzulMeio, px(Tela(mapa, P(50, 70))));
+
+        // New records go to their device's layer.
+        d1.ColecaoTelemetriaPontual.Telemetrias.Add(new TelemetriaPontual(P(0, 100), [1]));
+        Cor(Vermelho, Quadro(janela)(Tela(mapa, P(0, 100))));
+
+        var k = mapa.MapaComponentMaquina.LayerPrimitiveKdTree;
+        int[] Slots() => [k.LayerPontosKdTreeApontamentoAlarme.Count, k.LayerPontosKdTreeTelemetriaPontual.Count, k.LayerPontosKdTreeApontamentoAlarmeResumido.Count,
+            k.LayerPontosKdTreeTelemetriaPontualResumida.Count, k.LayerPolylineKdTreeTelemetriaIntermitente.Count, k.LayerPolylineKdTreeTelemetriaIntermitenteResumida.Count,
+            k.LayerPolygonoKdTreeTelemetriaContinua.Count, k.LayerPolygonoKdTreeTelemetriaContinuaResumida.Count];
+        var d2 = new DispositivoTrabalhandoPorAplicacao(Legenda);
+        d2.ColecaoTelemetriaContinua.LegendaSecao = true;
+        dispositivos.Add(d2);
+        Assert.All(Slots(), n => Assert.Equal(2, n));
+        Assert.True(k.LayerPolygonoKdTreeTelemetriaContinua[1].PorSecao);
+
+        dispositivos.Remove(d1);
+        Assert.All(Slots(), n => Assert.Equal(1, n));
+        Assert.Empty(k.LayerPontosKdTreeTelemetriaPontual[0].Items);
+        Assert.Equal(0, mapa.MapaComponentMaquina.IndexTelemetriaContinuaDictionary[d2.ColecaoTelemetriaContinua.Identidade]);
+        Cor(Fundo, Quadro(janela)(Tela(mapa, P(100, 50))));
+    }
+
+    [AvaloniaFact]
+    public void Bandeiras_EachPositionAddsAFlag_ThatHideShowBanderaAndHideShowAllImagesToggle()
+    {
+        // Two vehicles in the other corners hold the aerial view still.
+        var mapa = new MapaShapeMaquinaUISkia { Veiculos = [Carro("A", 100, 0), Carro("B", 0, 100)], Bandeiras = P(0, 0) };
+        mapa.Bandeiras = P(60, 60);
+        mapa.Bandeiras = null;
+        var janela = Mostrar(mapa);
+        Assert.Equal(1, mapa.MapaComponentMaquina.ImageIndexDictionary["Bandeira"]);
+        // The pennant sits up and right of the flag's foot.
+        Vector2 Flamula(Position2D p) => Tela(mapa, p) + new Vector2(3.7f, -12.8f);
+        (int, int, int) bandeira = (220, 30, 30);
+        var px = Quadro(janela);
+        Cor(bandeira, px(Flamula(P(0, 0))));
+        Cor(bandeira, px(Flamula(P(60, 60))));
+
+        mapa.HideShowBandera(false);
+        px = Quadro(janela);
+        Cor(bandeira, px(Flamula(P(0, 0))));
+        Cor(Fundo, px(Flamula(P(60, 60))));
+
+        mapa.HideShowAllImages(false);
+        Cor(Fundo, Quadro(janela)(Flamula(P(0, 0))));
+        mapa.HideShowAllImages(true);
+        Cor(bandeira, Quadro(janela)(Flamula(P(60, 60))));
+    }
+
+    [AvaloniaFact]
+    public void ShapeLayers_AreColouredByLegendAndColumn_FollowTheirItems_AndAReplacedCollectionIsLetGo()
+    {
+        var pontos = new InformacaoShapePonto(Legenda) { Coluna = ColunaSelecionada.Coluna2 };
+        pontos.Pontos.Add(new ShapePonto(P(0, 0)) { Coluna1 = 20, Coluna2 = 5 });
+        pontos.Pontos.Add(new ShapePonto(P(100, 100)) { Coluna2 = 20 });
+        var linhas = new InformacaoShapeLinha(Legenda);
+        linhas.Linhas.Add(new ShapeLinha(new(P(100, 0), P(0, 100))) { Coluna1 = 20 });
+        var mapa = new MapaShapeMaquinaUISkia { ColecaoDeInformacaoShapePonto = [pontos], ColecaoDeInformacaoShapeLinha = [linhas] };
+        var janela = Mostrar(mapa);
+        var px = Quadro(janela);
+        Cor(Vermelho, px(Tela(mapa, P(0, 0))));
+        Cor(Azul, px(Tela(mapa, P(100, 100))));
+        Cor(Azul, px(Tela(mapa, P(50, 50))));
+
+        pontos.Coluna = ColunaSelecionada.Coluna1;
+        linhas.Visivel = false;
+        pontos.Pontos.Add(new ShapePonto(P(50, 0)));
+        px = Quadro(janela);
+        Cor(Azul, px(Tela(mapa, P(0, 0))));
+        Cor(Vermelho, px(Tela(mapa, P(50, 0))));
+        Cor(Fundo, px(Tela(mapa, P(75, 25))));
+
+        // The old layer's items no longer reach the map once the collection is replaced.
+        var outros = new InformacaoShapePonto(Legenda);
+        outros.Pontos.Add(new ShapePonto(P(0, 0)));
+        mapa.ColecaoDeInformacaoShapePonto = [outros];
+        pontos.Pontos.Add(new ShapePonto(P(100, 0)));
+        pontos.Visivel = false;
+        var camada = Assert.Single(mapa.MapaComponentMaquina.LayerPrimitiveKdTree.LayerPontosKdTreeShapePontos);
+        Assert.Single(camada.Items);
+        Assert.True(camada.Visivel);
+    }
+
+    [AvaloniaFact]
+    public void MutableShapeLayers_UseTheChosenColumn_AndKeepTheLayerWhenOneItemIsRemovedOrReplaced()
+    {
+        var poligonos = new InformacaoShapePoligono(Legenda) { Coluna = ColunaSelecionada.Coluna5 };
+        poligonos.Poligonos.Add(new ShapePoligono(Retangulo(0, 0, 40)) { Coluna1 = 20, Coluna5 = 5 });
+        poligonos.Poligonos.Add(new ShapePoligono(Retangulo(60, 60, 40)) { Coluna5 = 20 });
+        var pontos = new InformacaoShapePonto(Legenda);
+        pontos.Pontos.Add(new ShapePonto(P(100, 0)) { Coluna1 = 20 });
+        pontos.Pontos.Add(new ShapePonto(P(0, 100)));
+        var mapa = new MapaShapeMaquinaUISkia { ColecaoDeInformacaoShapePoligonoMutable = [poligonos], ColecaoDeInformacaoShapePontoMutable = [pontos] };
+        var janela = Mostrar(mapa);
+        var px = Quadro(janela);
+        Cor(VermelhoMeio, px(Tela(mapa, P(20, 20))));
+        Cor(AzulMeio, px(Tela(mapa, P(80, 80))));
+
+        poligonos.Poligonos[1] = new ShapePoligono(Retangulo(60, 0, 40)) { Coluna5 = 20 };
+        poligonos.Poligonos.RemoveAt(0);
+        pontos.Pontos.RemoveAt(1);
+        pontos.Pontos.Add(new ShapePonto(P(50, 100)));
+        var camadas = mapa.MapaComponentMaquina.LayerPrimitiveKdTree;
+        Assert.Equal(P(60, 0), Assert.Single(Assert.Single(camadas.LayerPolygonoMutable).Items)[0]);
+        Assert.Equal([P(100, 0), P(50, 100)], Assert.Single(camadas.LayerPontosMutable).Items);
+        px = Quadro(janela);
+        Cor(AzulMeio, px(Tela(mapa, P(80, 20))));
+        Cor(Azul, px(Tela(mapa, P(100, 0))));
+        Cor(Vermelho, px(Tela(mapa, P(50, 100))));
+    }
+
+    [AvaloniaFact]
+    public void ManobraInfo_DrawsTheManoeuvreMarkerInItsPaint()
+    {
+        var mapa = new MapaShapeMaquinaUISkia { Bandeiras = P(0, 0), ManobraInfo = new ManobraInfo { Size = 28, Position = P(50, 50), Paint = new Paint(4, new Color(0, 160, 0, 255)) } };
+        mapa.Bandeiras = P(100, 100);
+        Cor((0, 160, 0), Quadro(Mostrar(mapa))(Tela(mapa, P(50, 50))));
+    }
+
+    [AvaloniaFact]
+    public void Click_SendsTheHitGeometrysValuesToValoresGeometriaClickada_AndShowsTheBalloon()
+    {
+        var pontos = new InformacaoShapePonto(Legenda);
+        pontos.Pontos.Add(new ShapePonto(P(0, 0)) { Coluna1 = 1, Coluna2 = 2, Coluna3 = 3, Coluna4 = 4, Coluna5 = 5 });
+        pontos.Pontos.Add(new ShapePonto(P(100, 100)));
+        var mapa = new MapaShapeMaquinaUISkia { SetMostrarGloboClickado = true, ColecaoDeInformacaoShapePonto = [pontos] };
+        var janela = Mostrar(mapa);
+        Quadro(janela);
+        var ponto = Tela(mapa, P(0, 0));
+        Assert.Equal([0f, 0f, 0f], mapa.ValoresGeometriaClickada);
+
+        janela.MouseDown(new Point(ponto.X + 2, ponto.Y), MouseButton.Left);
+        Assert.Equal([1f, 2f, 3f, 4f, 5f], mapa.ValoresGeometriaClickada);
+        Cor((255, 230, 120), Quadro(janela)(ponto + new Vector2(0, -19)));
+    }
+
+    [AvaloniaFact]
+    public void PropertiesFoundByName_ReachTheirHandlers()
+    {
+        var a = Carro("A", 0, 0);
+        var mapa = new MapaShapeMaquinaUISkia();
+        Mostrar(mapa);
+        AvaloniaProperty Propriedade(string nome) => AvaloniaPropertyRegistry.Instance.FindRegistered(mapa, nome)!;
+        mapa.SetValue(Propriedade(nameof(mapa.Veiculos)), new ObservableCollection<DispositivoTrabalhando> { a });
+        mapa.SetValue(Propriedade(nameof(mapa.SelectedVehicle)), a);
+        Assert.True(mapa.NavigationMode);
+        mapa.SetValue(Propriedade(nameof(mapa.ForceVistaAerea)), 1);
+        Assert.False(mapa.NavigationMode);
+        Assert.Single(AvaloniaPropertyRegistry.Instance.GetRegistered(mapa), p => p.Name == nameof(mapa.Veiculos));
+    }
+}
