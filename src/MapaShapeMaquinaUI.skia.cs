@@ -1,10 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using global::Avalonia;
-using global::Avalonia.Media;
 using Solribex.Apresentacao.Graficos.Avalonia;
-using Solribex.Apresentacao.Graficos.MapaShape;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloVeiculo.Dados;
@@ -16,7 +13,6 @@ using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitent
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitenteResumida;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontual;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResumida;
-using Solribex.Maquina.Cadastro.Mapas;
 
 namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 

@@ -9,7 +9,6 @@ using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResu
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinuaResumida;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitenteResumida;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResumida;
-using Solribex.Maquina.Cadastro.Mapas.MapaShape;
 
 namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 

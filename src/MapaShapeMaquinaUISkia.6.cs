@@ -1,23 +1,10 @@
-using Avalonia.Platform;
-using SkiaSharp;
-using System;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using Solribex.Apresentacao.Graficos.Avalonia;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinua;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinuaResumida;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitente;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitenteResumida;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontual;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResumida;
 using Solribex.Mathematics.Model.Geographic;
-using Solribex.Maquina.Cadastro.Mapas;
 
 namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 

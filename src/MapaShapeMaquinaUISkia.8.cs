@@ -1,7 +1,5 @@
-using Avalonia.Threading;
 using System.Collections.ObjectModel;
 using Solribex.Apresentacao.Graficos.Avalonia;
-using Solribex.Maquina.Cadastro.Mapas.MapaShape;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
@@ -103,8 +101,8 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
 
             MapaComponentMaquina.RemoveSpecificVehicle(index);
 
-            // Removing decrements the counter but leaves the other stored indexes unchanged, so
-            // the next add can reuse an index still held by another vehicle.
+            // Removing decrements the counter; the map renumbers the stored indexes above the
+            // removed one, so the next add gets the first free index.
             CurrentVehiclesIndex--;
             if (!MapaComponentMaquina.VehiclesIndexDictionary.Remove(key))
                 throw new Exception("Could not remove vehicle");

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
-using Solribex.Drawing.Engine;
-using Solribex.Mathematics;
 using Solribex.Apresentacao.Graficos.MapaShape;
-using static Solribex.Apresentacao.Graficos.MapaShape.Sensors;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 using Solribex.Mathematics.Model.Geographic;

@@ -1,11 +1,6 @@
-using System.Buffers;
 using System.Collections.ObjectModel;
-using System.Drawing.Drawing2D;
 using Solribex.Apresentacao.Graficos.Avalonia;
-using Solribex.Dominio;
-using Solribex.Dominio.Mensagens;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloVeiculo.Dados;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
@@ -18,20 +13,8 @@ using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitent
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontual;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResumida;
 using Solribex.Mathematics.Model.Geographic;
-using Solribex.Maquina.Mensagens;
-using Solribex.Dominio.Mensagens.ModuloSensoriamento.SensorStatus;
 using Avalonia;
-using Avalonia.Interactivity;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
-using Solribex.Apresentacao.Graficos;
-using System.Linq.Expressions;
-using SkiaSharp;
-using Avalonia.Media.Immutable;
-using Avalonia.Media;
-using Avalonia.Controls;
-using Color = System.Drawing.Color;
-using Avalonia.Media.Imaging;
-using Bitmap = Avalonia.Media.Imaging.Bitmap;
 
 namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
 {
