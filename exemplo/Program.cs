@@ -39,6 +39,7 @@ public class JanelaPrincipal : Window
             {
                 new TabItem { Header = "3D", Content = Exemplo3D.Criar() },
                 new TabItem { Header = "2D Avalonia", Content = ExemploMapaUI.Criar() },
+                new TabItem { Header = "2D Skia", Content = ExemploMapaSkia.Criar() },
             },
         };
     }

@@ -1,10 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using global::Avalonia;
-using global::Avalonia.Media;
 using Solribex.Apresentacao.Graficos.Avalonia;
-using Solribex.Apresentacao.Graficos.MapaShape;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloVeiculo.Dados;
@@ -16,7 +13,6 @@ using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitent
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitenteResumida;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontual;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResumida;
-using Solribex.Maquina.Cadastro.Mapas;
 
 namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 
@@ -68,8 +64,8 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             {
                 var newItem = newCollection[i];
 
-                var keyCollection = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_CollectionChanged)}{i}";
-                var keyProperty = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_PropertyChanged)}{i}";
+                var keyCollection = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged)}{i}";
+                var keyProperty = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged)}{i}";
 
                 // The factory call creates a handler bound to index i and keeps it under the key.
                 // Keys follow list position, so the item at position i must be the one that owns

@@ -1,12 +1,9 @@
 using Avalonia;
-using Avalonia.Data;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
-using Solribex.Apresentacao.Graficos;
 using Solribex.Apresentacao.Graficos.Avalonia;
-using Solribex.Apresentacao.Graficos.MapaShape;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
@@ -166,7 +163,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
     /// </summary>
     public void ClearAllPrimitivesAndVehicles()
     {
-        MapaComponentMaquina.ClearAllImplements();
+        ClearAllImplements();
 
         MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontual();
         MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarme();
@@ -187,7 +184,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         // Icons and vehicles are cleared after the layers. Clearing a layer does not remove
         // vehicles or icons.
         MapaComponentMaquina.ClearIcons();
-        MapaComponentMaquina.ClearAllVehicles();
+        ClearAllVehicles();
         MapaComponentMaquina.ClearAllPrimitives();
     }
 

@@ -9,7 +9,6 @@ using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResu
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinuaResumida;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitenteResumida;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResumida;
-using Solribex.Maquina.Cadastro.Mapas.MapaShape;
 
 namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 
@@ -412,9 +411,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 var informacaoShapePonto = newValue[index];
 
                 // These keys are passed to the handler factories with the index. For example,
-                // index 0 gives the literal prefix followed by 0.
-                var informacaoShapePorMutableEventDictionaryKeyCollection = $"{"InformacaoShapePontoMutable_CollectionChanged"}{index}";
-                var informacaoShapePorMutableEventDictionaryKeyProperty = $"{"InformacaoShapePontoMutable_PropertyChanged"}{index}";
+                // index 0 gives the handler name followed by 0.
+                var informacaoShapePorMutableEventDictionaryKeyCollection = $"{nameof(InformacaoShapePonto_CollectionChanged)}{index}";
+                var informacaoShapePorMutableEventDictionaryKeyProperty = $"{nameof(InformacaoShapePonto_PropertyChanged)}{index}";
 
                 ((INotifyCollectionChanged)informacaoShapePonto.Pontos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(index,
                     informacaoShapePorMutableEventDictionaryKeyCollection);
@@ -490,10 +489,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             {
                 var informacaoShapeLinha = newValue[index];
 
-                // These key strings are built from literal text rather than nameof, so the keys
-                // passed on depend on these exact literals.
-                var informacaoShapePorMutableEventDictionaryKeyCollection = $"{"InformacaoShapePoligonoMutable_CollectionChanged"}{index}";
-                var informacaoShapePorMutableEventDictionaryKeyProperty = $"{"InformacaoShapePoligonoMutable_PropertyChanged"}{index}";
+                // These keys are the ones the removal loop above looks up.
+                var informacaoShapePorMutableEventDictionaryKeyCollection = $"{nameof(InformacaoShapeLinha_CollectionChanged)}{index}";
+                var informacaoShapePorMutableEventDictionaryKeyProperty = $"{nameof(InformacaoShapeLinha_PropertyChanged)}{index}";
 
                 ((INotifyCollectionChanged)informacaoShapeLinha.Linhas).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged(index,
                     informacaoShapePorMutableEventDictionaryKeyCollection);

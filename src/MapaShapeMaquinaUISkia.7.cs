@@ -5,7 +5,6 @@ using System.Linq;
 using Solribex.Apresentacao.Graficos.Avalonia;
 using Solribex.Apresentacao.Graficos.MapaShape;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Tecnologias;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
@@ -16,7 +15,6 @@ using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResu
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitente;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitenteResumida;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinuaResumida;
-using Solribex.Maquina.Cadastro.Mapas.MapaShape;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
@@ -53,14 +51,14 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
                 x.Coluna5
             }));
 
-            // The selected column becomes an integer index, for example Coluna3 gives 3. Any value
-            // not listed, Coluna5 included, gives 0.
+            // The selected column becomes a zero-based index, for example Coluna3 gives 2. Any
+            // value not listed, Coluna1 included, gives 0.
             var colunaIndex = informacaoShapePoligono.Coluna switch
             {
-                ColunaSelecionada.Coluna1 => 1,
-                ColunaSelecionada.Coluna2 => 2,
-                ColunaSelecionada.Coluna3 => 3,
-                ColunaSelecionada.Coluna4 => 4,
+                ColunaSelecionada.Coluna2 => 1,
+                ColunaSelecionada.Coluna3 => 2,
+                ColunaSelecionada.Coluna4 => 3,
+                ColunaSelecionada.Coluna5 => 4,
                 _ => 0
             };
 
