@@ -12,10 +12,9 @@ using Solribex.Maquina.Cadastro.Mapas.Avalonia;
 using Solribex.Maquina.Mensagens.ModuloOperacao;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinuaResumida.Dados;
-using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
-using Solribex.Mathematics.Model.Dimensions.Speed;
 using Solribex.Mathematics.Model.Drawing;
-using Solribex.Mathematics.Model.Geographic;
+
+using static Exemplo.Amostras;
 
 namespace Exemplo;
 
@@ -25,31 +24,20 @@ namespace Exemplo;
 /// </summary>
 public static class Exemplo3D
 {
-    /// <summary>A position north and east of the field's corner, in metres.</summary>
-    private static Position2D Campo(double norte, double leste) =>
-        new(-21.0 + norte / 110_720.0, -47.5 + leste / 103_970.0);
-
-    private static GeoPolygon2D Anel(params Position2D[] vertices)
-    {
-        var anel = new GeoPolyLine2D(vertices);
-        return new GeoPolygon2D(ref anel);
-    }
-
-    private static StatusDispositivoTrabalhando Status(double metros) =>
-        new(new StatusSensorPosicao(Campo(metros * 0.7071, metros * 0.7071), new ArcDegree(45), new KilometrePerHour(10)));
+    private static StatusDispositivoTrabalhando Status(double metros) => Amostras.Status(metros * 0.7071, metros * 0.7071, 45, 10);
 
     public static Mapa3DComponent Criar()
     {
         var legenda = new LegendWithPaint([10], [new Paint(2, new Color(0, 160, 255, 255)), new Paint(2, new Color(255, 120, 0, 255))]);
 
         var linha = new InformacaoShapeLinha(legenda);
-        linha.Linhas.Add(new ShapeLinha(new GeoPolyLine2D(Campo(0, 0), Campo(0, 120), Campo(120, 120), Campo(120, 0), Campo(0, 0))) { Coluna1 = 5 });
+        linha.Linhas.Add(new ShapeLinha(Linha((0, 0), (0, 120), (120, 120), (120, 0), (0, 0))) { Coluna1 = 5 });
         var poligono = new InformacaoShapePoligono(legenda);
-        poligono.Poligonos.Add(new ShapePoligono(Anel(Campo(60, 10), Campo(60, 50), Campo(100, 50), Campo(100, 10))) { Coluna1 = 15 });
+        poligono.Poligonos.Add(new ShapePoligono(Anel((60, 10), (60, 50), (100, 50), (100, 10))) { Coluna1 = 15 });
         var telemetria = new ColecaoTelemetriaContinuaResumida(legenda);
-        telemetria.Telemetrias.Add(new TelemetriaContinuaResumidaGeometria(Anel(Campo(0, 0), Campo(4, -4), Campo(84, 76), Campo(80, 80)), [new MediaSensorSecao(8)]));
+        telemetria.Telemetrias.Add(new TelemetriaContinuaResumidaGeometria(Anel((0, 0), (4, -4), (84, 76), (80, 80)), [new MediaSensorSecao(8)]));
         var bandeira = new ColecaoApontamentoAlarmeResumido(legenda);
-        bandeira.Alarmes.Add(new ApontamentoAlarmeResumido(new IdentidadeApontamentoAlarme(FabricaIdentidadeAlarmeVeiculo.Bandeira), Campo(40, 80), []));
+        bandeira.Alarmes.Add(new ApontamentoAlarmeResumido(new IdentidadeApontamentoAlarme(FabricaIdentidadeAlarmeVeiculo.Bandeira), P(40, 80), []));
         var bandeiras = new ObservableCollection<ColecaoApontamentoAlarmeResumido>();
         var veiculo = new DispositivoTrabalhando(new IdentidadeDispositivo("Trator"), Status(0));
 
@@ -64,8 +52,8 @@ public static class Exemplo3D
         // Marks and flags are placed only once the scene exists.
         mapa.Map3DInitialized += (_, _) =>
         {
-            mapa.PontoA = Campo(10, 10);
-            mapa.PontoB = Campo(110, 110);
+            mapa.PontoA = P(10, 10);
+            mapa.PontoB = P(110, 110);
             bandeiras.Add(bandeira);
         };
 

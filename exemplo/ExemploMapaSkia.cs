@@ -1,8 +1,6 @@
 using System.Collections.ObjectModel;
 using Avalonia.Threading;
-using Solribex.Apresentacao.Graficos.Legendas;
 using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
-using Solribex.Dominio.Mensagens.ModuloSensoriamento.SensorStatus;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
@@ -13,35 +11,18 @@ using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasIntermitente.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasPontual.Dados;
-using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
-using Solribex.Mathematics.Model.Dimensions.Speed;
-using Solribex.Mathematics.Model.Drawing;
-using Solribex.Mathematics.Model.Geographic;
+
+using static Exemplo.Amostras;
 
 namespace Exemplo;
 
 /// <summary>The "2D Skia" tab: MapaShapeMaquinaUISkia bound to a small field around lat -21.0, lon -47.5.</summary>
 public static class ExemploMapaSkia
 {
-    private static readonly LegendWithPaint Legenda = new([10, 20],
-        [new Paint(5, new Color(220, 50, 50, 255)), new Paint(5, new Color(240, 190, 30, 255)), new Paint(5, new Color(40, 160, 60, 255))]);
-
-    /// <summary>A position given in metres north and east of the field's corner.</summary>
-    private static Position2D P(double norte, double leste) => new(-21.0 + norte / 110_750, -47.5 + leste / 104_000);
-
-    private static GeoPolygon2D Retangulo(double norte, double leste, double altura, double largura)
-    {
-        var anel = new GeoPolyLine2D(P(norte, leste), P(norte, leste + largura), P(norte + altura, leste + largura), P(norte + altura, leste));
-        return new GeoPolygon2D(ref anel);
-    }
-
-    private static StatusDispositivoTrabalhando Status(double norte, double leste, double heading) =>
-        new(new StatusSensorPosicao(P(norte, leste), new ArcDegree(heading), new KilometrePerHour(8)));
-
     public static MapaShapeMaquinaUISkia Criar()
     {
-        var trator = new DispositivoTrabalhando(new IdentidadeDispositivo("Trator"), Status(40, 60, 0));
-        var pulverizador = new DispositivoTrabalhando(new IdentidadeDispositivo("Pulverizador"), Status(250, 300, 180));
+        var trator = new DispositivoTrabalhando(new IdentidadeDispositivo("Trator"), Status(40, 60, 0, 8));
+        var pulverizador = new DispositivoTrabalhando(new IdentidadeDispositivo("Pulverizador"), Status(250, 300, 180, 8));
         var secoes = new ObservableCollection<ControladorSecao>([new(true), new(true), new(false), new(true)]);
 
         var dispositivo = new DispositivoTrabalhandoPorAplicacao(Legenda);
@@ -50,13 +31,13 @@ public static class ExemploMapaSkia
             dispositivo.ColecaoTelemetriaPontual.Telemetrias.Add(new TelemetriaPontual(P(30 + 40 * i, 20), [i * 8]));
             dispositivo.ColecaoTelemetriaContinua.Telemetrias.Add(new TelemetriaContinuaGeometria(Retangulo(20 + 25 * i, 120, 25, 60), [i * 7]));
         }
-        dispositivo.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(new(P(20, 250), P(120, 250), P(200, 270)), [15]));
+        dispositivo.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(Linha((20, 250), (120, 250), (200, 270)), [15]));
 
         var pontos = new InformacaoShapePonto(Legenda) { Coluna = ColunaSelecionada.Coluna2 };
         pontos.Pontos.Add(new ShapePonto(P(240, 40)) { Coluna2 = 5 });
         pontos.Pontos.Add(new ShapePonto(P(240, 80)) { Coluna2 = 25 });
         var linhas = new InformacaoShapeLinha(Legenda);
-        linhas.Linhas.Add(new ShapeLinha(new(P(0, 0), P(0, 400), P(300, 400), P(300, 0), P(0, 0))) { Coluna1 = 15 });
+        linhas.Linhas.Add(new ShapeLinha(Linha((0, 0), (0, 400), (300, 400), (300, 0), (0, 0))) { Coluna1 = 15 });
         var poligonos = new InformacaoShapePoligono(Legenda);
         poligonos.Poligonos.Add(new ShapePoligono(Retangulo(220, 180, 50, 80)) { Coluna1 = 25 });
 
@@ -84,7 +65,7 @@ public static class ExemploMapaSkia
         {
             passo++;
             double volta = passo % 100;
-            trator.Status = Status(40 + (volta < 50 ? volta : 100 - volta) * 4, 60, volta < 50 ? 0 : 180);
+            trator.Status = Status(40 + (volta < 50 ? volta : 100 - volta) * 4, 60, volta < 50 ? 0 : 180, 8);
             if (passo % 10 == 0)
                 secoes[2] = new ControladorSecao(!secoes[2].Status);
         };

@@ -1,8 +1,6 @@
 using System.Collections.ObjectModel;
 using Avalonia.Threading;
-using Solribex.Apresentacao.Graficos.Legendas;
 using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
-using Solribex.Dominio.Mensagens.ModuloSensoriamento.SensorStatus;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
@@ -21,33 +19,15 @@ using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasIntermitente.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasIntermitenteResumida.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasPontual.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasPontualResumida.Dados;
-using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
-using Solribex.Mathematics.Model.Dimensions.Speed;
-using Solribex.Mathematics.Model.Drawing;
 using Solribex.Mathematics.Model.Geographic;
+
+using static Exemplo.Amostras;
 
 namespace Exemplo;
 
 /// <summary>The "2D Avalonia" tab: MapaShapeMaquinaUI bound to a field of a few hundred metres.</summary>
 public static class ExemploMapaUI
 {
-    private static readonly LegendWithPaint Legenda = new([10, 20],
-        [new Paint(5, new Color(220, 50, 50, 255)), new Paint(5, new Color(240, 190, 30, 255)), new Paint(5, new Color(40, 160, 60, 255))]);
-
-    /// <summary>A position given in metres north and east of the field's corner (lat -21.0, lon -47.5).</summary>
-    private static Position2D P(double norte, double leste) => new(-21.0 + norte / 110_750, -47.5 + leste / 104_000);
-
-    private static GeoPolyLine2D Linha(params (double N, double E)[] pontos) => new([.. pontos.Select(p => P(p.N, p.E))]);
-
-    private static GeoPolygon2D Retangulo(double norte, double leste, double altura, double largura)
-    {
-        var anel = Linha((norte, leste), (norte, leste + largura), (norte + altura, leste + largura), (norte + altura, leste));
-        return new GeoPolygon2D(ref anel);
-    }
-
-    private static StatusDispositivoTrabalhando Status(double norte, double leste, double heading, double kmh) =>
-        new(new StatusSensorPosicao(P(norte, leste), new ArcDegree(heading), new KilometrePerHour(kmh)));
-
     public static MapaShapeMaquinaUI Criar()
     {
         var trator = new DispositivoTrabalhando(new IdentidadeDispositivo("Trator 1"), Status(40, 60, 0, 8));
