@@ -1,15 +1,11 @@
 using System.Collections.ObjectModel;
 using System.Numerics;
-using System.Runtime.InteropServices;
 using Avalonia;
-using Avalonia.Controls;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
-using Avalonia.Platform;
 using Solribex.Apresentacao.Graficos.Legendas;
 using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
-using Solribex.Dominio.Mensagens.ModuloSensoriamento.SensorStatus;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
@@ -20,11 +16,11 @@ using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasIntermitente.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasPontual.Dados;
-using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
-using Solribex.Mathematics.Model.Dimensions.Speed;
 using Solribex.Mathematics.Model.Drawing;
 using Solribex.Mathematics.Model.Geographic;
 using Xunit;
+
+using static Solribex.Mapas.Tests.Campo;
 
 namespace Solribex.Mapas.Tests;
 
@@ -38,52 +34,12 @@ public class MapaShapeMaquinaUISkiaTests
 
     private static readonly Vector2 Centro = new(200, 150);
 
-    /// <summary>A position given in metres north and east of a corner at lat -21.0, lon -47.5.</summary>
-    private static Position2D P(double norte, double leste) => new(-21.0 + norte / 110_750, -47.5 + leste / 104_000);
-
-    private static GeoPolygon2D Retangulo(double norte, double leste, double lado)
-    {
-        var anel = new GeoPolyLine2D(P(norte, leste), P(norte, leste + lado), P(norte + lado, leste + lado), P(norte + lado, leste));
-        return new GeoPolygon2D(ref anel);
-    }
-
-    private static StatusDispositivoTrabalhando Status(double norte, double leste, double heading = 0) =>
-        new(new StatusSensorPosicao(P(norte, leste), new ArcDegree(heading), new KilometrePerHour(5)));
-
-    private static DispositivoTrabalhando Carro(string nome, double norte, double leste) => new(new IdentidadeDispositivo(nome), Status(norte, leste));
-
-    private static Window Mostrar(MapaShapeMaquinaUISkia mapa)
-    {
-        var janela = new Window { Content = mapa, Width = 400, Height = 300 };
-        janela.Show();
-        return janela;
-    }
-
-    /// <summary>Renders a frame and returns a reader of its pixels.</summary>
-    private static Func<Vector2, (int, int, int)> Quadro(Window janela)
-    {
-        using var quadro = janela.CaptureRenderedFrame()!;
-        using var fb = quadro.Lock();
-        var bytes = new byte[fb.RowBytes * fb.Size.Height];
-        Marshal.Copy(fb.Address, bytes, 0, bytes.Length);
-        bool bgra = fb.Format == PixelFormat.Bgra8888;
-        int linha = fb.RowBytes;
-        return p =>
-        {
-            int i = (int)MathF.Round(p.Y) * linha + (int)MathF.Round(p.X) * 4;
-            return bgra ? (bytes[i + 2], bytes[i + 1], bytes[i]) : (bytes[i], bytes[i + 1], bytes[i + 2]);
-        };
-    }
-
-    private static void Cor((int R, int G, int B) esperada, (int R, int G, int B) lida) =>
-        Assert.True(Math.Abs(esperada.R - lida.R) + Math.Abs(esperada.G - lida.G) + Math.Abs(esperada.B - lida.B) <= 30, $"expected {esperada}, read {lida}");
-
     private static Vector2 Tela(MapaShapeMaquinaUISkia mapa, Position2D p) => mapa.MapaComponentMaquina.ToScreen(p);
 
     [AvaloniaFact]
     public void Veiculos_AllFollowTheirStatus_RemoveByPositionRenumbers_ResetClears()
     {
-        DispositivoTrabalhando a = Carro("A", 0, 0), b = Carro("B", 50, 50), c = Carro("C", 100, 0);
+        DispositivoTrabalhando a = Campo.Veiculo("A", 0, 0), b = Campo.Veiculo("B", 50, 50), c = Campo.Veiculo("C", 100, 0);
         var veiculos = new ObservableCollection<DispositivoTrabalhando> { a, b };
         var mapa = new MapaShapeMaquinaUISkia { Veiculos = veiculos };
         var janela = Mostrar(mapa);
@@ -113,7 +69,7 @@ public class MapaShapeMaquinaUISkiaTests
     [AvaloniaFact]
     public void SelectedVehicle_IsFollowedInNavigationMode_MovesOnlyWhileUpdateSelectedVehicleStatus_AndAerialViewLeavesIt()
     {
-        DispositivoTrabalhando a = Carro("A", 0, 0), b = Carro("B", 0, 20);
+        DispositivoTrabalhando a = Campo.Veiculo("A", 0, 0), b = Campo.Veiculo("B", 0, 20);
         var mapa = new MapaShapeMaquinaUISkia { Veiculos = [a, b], SelectedVehicle = a };
         var janela = Mostrar(mapa);
         var px = Quadro(janela);
@@ -148,7 +104,7 @@ public class MapaShapeMaquinaUISkiaTests
     [AvaloniaFact]
     public void FloorLines_TraceTheSelectedVehicle_UntilClearAllPrimitivesAndVehicles_AfterWhichTheSameVehiclesComeBack()
     {
-        DispositivoTrabalhando a = Carro("A", 0, 0), b = Carro("B", 0, 100);
+        DispositivoTrabalhando a = Campo.Veiculo("A", 0, 0), b = Campo.Veiculo("B", 0, 100);
         var secoes = new ObservableCollection<ControladorSecao> { new(true) };
         var mapa = new MapaShapeMaquinaUISkia
         {
@@ -180,7 +136,7 @@ public class MapaShapeMaquinaUISkiaTests
     [AvaloniaFact]
     public void Implements_DrawTheirSectionsBehindTheSelectedVehicle_AndMirrorEachSectionsState()
     {
-        var a = Carro("A", 0, 0);
+        var a = Campo.Veiculo("A", 0, 0);
         var secoes = new ObservableCollection<ControladorSecao> { new(true), new(false), new(true) };
         var mapa = new MapaShapeMaquinaUISkia
         {
@@ -209,7 +165,7 @@ public class MapaShapeMaquinaUISkiaTests
         var d1 = new DispositivoTrabalhandoPorAplicacao(Legenda);
         d1.ColecaoTelemetriaPontual.Telemetrias.Add(new TelemetriaPontual(P(0, 0), [20]));
         d1.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(new(P(100, 0), P(100, 100)), [5]));
-        d1.ColecaoTelemetriaContinua.Telemetrias.Add(new TelemetriaContinuaGeometria(Retangulo(20, 40, 60), [20]));
+        d1.ColecaoTelemetriaContinua.Telemetrias.Add(new TelemetriaContinuaGeometria(Quadrado(20, 40, 60), [20]));
         var dispositivos = new ObservableCollection<DispositivoTrabalhandoPorAplicacao> { d1 };
         var mapa = new MapaShapeMaquinaUISkia { DispositivosTrabalhandoPorAplicacao = dispositivos };
         var janela = Mostrar(mapa);
@@ -243,7 +199,7 @@ public class MapaShapeMaquinaUISkiaTests
     public void Bandeiras_EachPositionAddsAFlag_ThatHideShowBanderaAndHideShowAllImagesToggle()
     {
         // Two vehicles in the other corners hold the aerial view still.
-        var mapa = new MapaShapeMaquinaUISkia { Veiculos = [Carro("A", 100, 0), Carro("B", 0, 100)], Bandeiras = P(0, 0) };
+        var mapa = new MapaShapeMaquinaUISkia { Veiculos = [Campo.Veiculo("A", 100, 0), Campo.Veiculo("B", 0, 100)], Bandeiras = P(0, 0) };
         mapa.Bandeiras = P(60, 60);
         mapa.Bandeiras = null;
         var janela = Mostrar(mapa);
@@ -304,8 +260,8 @@ public class MapaShapeMaquinaUISkiaTests
     public void MutableShapeLayers_UseTheChosenColumn_AndKeepTheLayerWhenOneItemIsRemovedOrReplaced()
     {
         var poligonos = new InformacaoShapePoligono(Legenda) { Coluna = ColunaSelecionada.Coluna5 };
-        poligonos.Poligonos.Add(new ShapePoligono(Retangulo(0, 0, 40)) { Coluna1 = 20, Coluna5 = 5 });
-        poligonos.Poligonos.Add(new ShapePoligono(Retangulo(60, 60, 40)) { Coluna5 = 20 });
+        poligonos.Poligonos.Add(new ShapePoligono(Quadrado(0, 0, 40)) { Coluna1 = 20, Coluna5 = 5 });
+        poligonos.Poligonos.Add(new ShapePoligono(Quadrado(60, 60, 40)) { Coluna5 = 20 });
         var pontos = new InformacaoShapePonto(Legenda);
         pontos.Pontos.Add(new ShapePonto(P(100, 0)) { Coluna1 = 20 });
         pontos.Pontos.Add(new ShapePonto(P(0, 100)));
@@ -315,7 +271,7 @@ public class MapaShapeMaquinaUISkiaTests
         Cor(VermelhoMeio, px(Tela(mapa, P(20, 20))));
         Cor(AzulMeio, px(Tela(mapa, P(80, 80))));
 
-        poligonos.Poligonos[1] = new ShapePoligono(Retangulo(60, 0, 40)) { Coluna5 = 20 };
+        poligonos.Poligonos[1] = new ShapePoligono(Quadrado(60, 0, 40)) { Coluna5 = 20 };
         poligonos.Poligonos.RemoveAt(0);
         pontos.Pontos.RemoveAt(1);
         pontos.Pontos.Add(new ShapePonto(P(50, 100)));
@@ -356,7 +312,7 @@ public class MapaShapeMaquinaUISkiaTests
     [AvaloniaFact]
     public void PropertiesFoundByName_ReachTheirHandlers()
     {
-        var a = Carro("A", 0, 0);
+        var a = Campo.Veiculo("A", 0, 0);
         var mapa = new MapaShapeMaquinaUISkia();
         Mostrar(mapa);
         AvaloniaProperty Propriedade(string nome) => AvaloniaPropertyRegistry.Instance.FindRegistered(mapa, nome)!;

@@ -1,12 +1,7 @@
 using System.Collections.ObjectModel;
-using System.Runtime.InteropServices;
 using Avalonia.Controls;
-using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
-using Avalonia.Platform;
 using Solribex.Apresentacao.Graficos.Legendas;
-using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
-using Solribex.Dominio.Mensagens.ModuloSensoriamento.SensorStatus;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhando;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
@@ -25,11 +20,11 @@ using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasIntermitente.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasIntermitenteResumida.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasPontual.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasPontualResumida.Dados;
-using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
-using Solribex.Mathematics.Model.Dimensions.Speed;
 using Solribex.Mathematics.Model.Drawing;
 using Solribex.Mathematics.Model.Geographic;
 using Xunit;
+
+using static Solribex.Mapas.Tests.Campo;
 
 namespace Solribex.Mapas.Tests;
 
@@ -40,37 +35,11 @@ public class MapaShapeMaquinaUITests
     private static readonly LegendWithPaint LegendaVerde = new([10], [new Paint(6, new Color(0, 160, 0, 255))]);
     private static readonly (int, int, int) Vermelho = (255, 0, 0), Azul = (0, 0, 255), Branco = (255, 255, 255);
 
-    private static Position2D P(double norte, double leste) => new(-21 + norte / 110_750, -47.5 + leste / 104_000);
-    private static GeoPolyLine2D L(params (double N, double E)[] v) => new([.. v.Select(x => P(x.N, x.E))]);
-    private static GeoPolygon2D Q(double norte, double leste, double lado = 30)
-    {
-        var anel = L((norte, leste), (norte, leste + lado), (norte + lado, leste + lado), (norte + lado, leste));
-        return new GeoPolygon2D(ref anel);
-    }
-    private static StatusDispositivoTrabalhando St(double norte, double leste, double kmh = 0, double heading = 0) =>
-        new(new StatusSensorPosicao(P(norte, leste), new ArcDegree(heading), new KilometrePerHour(kmh)));
-    private static DispositivoTrabalhando Veiculo(string nome, double norte, double leste) => new(new IdentidadeDispositivo(nome), St(norte, leste));
-
-    private static Window Mostrar(MapaShapeMaquinaUI mapa)
-    {
-        var w = new Window { Content = mapa, Width = 400, Height = 300 };
-        w.Show();
-        return w;
-    }
-
     /// <summary>The colour of a fresh frame at a position's screen point, shifted by (dx, dy) pixels.</summary>
-    private static (int R, int G, int B) Cor(Window w, MapaShapeMaquinaUI mapa, Position2D p, float dx = 0, float dy = 0)
-    {
-        using var frame = w.CaptureRenderedFrame()!;
-        var s = mapa.MapaComponentMaquina.ToScreen(p);
-        using var fb = frame.Lock();
-        var px = new byte[4];
-        Marshal.Copy(fb.Address + (int)(s.Y + dy) * fb.RowBytes + (int)(s.X + dx) * 4, px, 0, 4);
-        return fb.Format == PixelFormat.Rgba8888 ? (px[0], px[1], px[2]) : (px[2], px[1], px[0]);
-    }
+    private static (int R, int G, int B) Cor(Window w, MapaShapeMaquinaUI mapa, Position2D p, float dx = 0, float dy = 0) =>
+        Quadro(w)(mapa.MapaComponentMaquina.ToScreen(p) + new System.Numerics.Vector2(dx, dy));
 
-    private static void Perto((int R, int G, int B) esperado, (int R, int G, int B) cor) =>
-        Assert.True(Math.Abs(cor.R - esperado.R) + Math.Abs(cor.G - esperado.G) + Math.Abs(cor.B - esperado.B) < 60, $"{cor} is not {esperado}");
+    private static void Perto((int R, int G, int B) esperado, (int R, int G, int B) cor) => Campo.Cor(esperado, cor, 59);
 
     [AvaloniaFact]
     public void VeiculosESelecionadoSeguindoStatus()
@@ -85,8 +54,8 @@ public class MapaShapeMaquinaUITests
         Perto((30, 90, 220), Cor(w, mapa, b.Status.StatusSensorPosicao.Posicao));
 
         // Only the selected vehicle follows its Status.
-        a.Status = St(50, 20);
-        b.Status = St(0, 100);
+        a.Status = Status(50, 20);
+        b.Status = Status(0, 100);
         Perto((255, 140, 0), Cor(w, mapa, P(50, 20)));
         Perto((30, 90, 220), Cor(w, mapa, P(100, 100)));
 
@@ -133,8 +102,8 @@ public class MapaShapeMaquinaUITests
         d.ColecaoTelemetriaPontualResumida.Telemetrias.Add(new TelemetriaPontualResumida(P(0, 60), [0]));
         d.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(L((40, 0), (40, 100)), [20]));
         d.ColecaoTelemetriaIntermitenteResumida.Telemetrias.Add(new TelemetriaIntermitenteResumida(L((60, 0), (60, 100)), [20]));
-        d.ColecaoTelemetriaContinua.Telemetrias.Add(new TelemetriaContinuaGeometria(Q(80, 0), [0]));
-        d.ColecaoTelemetriaContinuaResumida.Telemetrias.Add(new TelemetriaContinuaResumidaGeometria(Q(80, 60), [new(20)]));
+        d.ColecaoTelemetriaContinua.Telemetrias.Add(new TelemetriaContinuaGeometria(Quadrado(80, 0), [0]));
+        d.ColecaoTelemetriaContinuaResumida.Telemetrias.Add(new TelemetriaContinuaResumidaGeometria(Quadrado(80, 60), [new(20)]));
         var mapa = new MapaShapeMaquinaUI { DispositivosTrabalhandoPorAplicacao = [d] };
         var w = Mostrar(mapa);
         var k = mapa.MapaComponentMaquina.LayerPrimitiveKdTree;
@@ -214,7 +183,7 @@ public class MapaShapeMaquinaUITests
     {
         InformacaoShapePonto Pontos() => new(Legenda) { Pontos = { new ShapePonto(P(0, 0)) { Coluna2 = 20 } } };
         InformacaoShapeLinha Linhas() => new(Legenda) { Linhas = { new ShapeLinha(L((50, 0), (50, 100))) { Coluna2 = 20 } } };
-        InformacaoShapePoligono Poligonos() => new(Legenda) { Poligonos = { new ShapePoligono(Q(80, 0)) { Coluna2 = 20 } } };
+        InformacaoShapePoligono Poligonos() => new(Legenda) { Poligonos = { new ShapePoligono(Quadrado(80, 0)) { Coluna2 = 20 } } };
         var (ponto, linha, poligono) = (Pontos(), Linhas(), Poligonos());
         var mapa = new MapaShapeMaquinaUI
         {
@@ -253,7 +222,7 @@ public class MapaShapeMaquinaUITests
     {
         var ponto = new InformacaoShapePonto(Legenda) { Pontos = { new ShapePonto(P(0, 0)), new ShapePonto(P(0, 50)), new ShapePonto(P(0, 100)) } };
         var linha = new InformacaoShapeLinha(Legenda) { Linhas = { new ShapeLinha(L((40, 0), (40, 100))), new ShapeLinha(L((60, 0), (60, 100))) } };
-        var poligono = new InformacaoShapePoligono(Legenda) { Poligonos = { new ShapePoligono(Q(80, 0)), new ShapePoligono(Q(80, 60)) } };
+        var poligono = new InformacaoShapePoligono(Legenda) { Poligonos = { new ShapePoligono(Quadrado(80, 0)), new ShapePoligono(Quadrado(80, 60)) } };
         var mapa = new MapaShapeMaquinaUI
         {
             ColecaoDeInformacaoShapePontoMutable = [ponto], ColecaoDeInformacaoShapeLinhaMutable = [linha], ColecaoDeInformacaoShapePoligonoMutable = [poligono],
