@@ -34,7 +34,6 @@ public class JanelaPrincipal : Window
         Height = 700;
         Content = new TabControl
         {
-            // One tab per map control; each control's issue adds its tab.
             ItemsSource = new List<TabItem>
             {
                 new TabItem { Header = "3D", Content = Exemplo3D.Criar() },

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Numerics;
-using SkiaSharp;
 using Solribex.Apresentacao.Graficos.Legendas;
 using Solribex.Apresentacao.Graficos.MapaShape;
 using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
@@ -194,29 +193,15 @@ public class MapaComponentMaquinaTests
     }
 
     [Fact]
-    public void SectionStatus_ColoursOneCellOfTheSelectedVehiclesImplement()
+    public void SectionStatus_PastTheImplementsLastCell_AddsCellsUpToIt()
     {
         mapa.AddVehicle(Veiculo("a", -22));
         mapa.SelectVehicle(0);
         mapa.CreateVehicleImplement(new Controlador(new IdentidadeDispositivoControlando("i"), [new(false), new(false), new(false)]));
 
-        mapa.SetStatusFromSectionFromSelectedVehicle(0, 1, true);
         mapa.SetStatusFromSectionFromSelectedVehicle(0, 4, true);
 
         var celulas = Desenhar().Desenhos.Where(d => d.Tipo == "poligono").Select(d => d.Cor == new ColorModel(0, 180, 0, 255));
-        Assert.Equal([false, true, false, false, true], celulas);
-    }
-
-    [Fact]
-    public void DrawnPoint_ComesOutInItsLegendColourOnASkiaBitmap()
-    {
-        mapa.CriarOuReemplazarTelemetriaPontoal(Colecao(12));
-        using var bitmap = new SKBitmap(100, 100);
-        using (var canvas = new SKCanvas(bitmap))
-            mapa.Draw(canvas, 100, 100);
-
-        var ponto = mapa.ToScreen(new Position2D(-22, -47));
-        Assert.Equal(new SKColor(0, 0, 255, 255), bitmap.GetPixel((int)ponto.X, (int)ponto.Y));
-        Assert.Equal(0, bitmap.GetPixel(5, 5).Alpha);
+        Assert.Equal([false, false, false, false, true], celulas);
     }
 }

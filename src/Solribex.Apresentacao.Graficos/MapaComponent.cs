@@ -15,7 +15,7 @@ namespace Solribex.Apresentacao.Graficos.MapaShape;
 /// view either fits everything shown (aerial view) or follows the selected vehicle, heading up
 /// (NavigationMode). Every change raises <see cref="Invalidated"/>.
 /// </summary>
-public class MapaComponent
+public abstract class MapaComponent
 {
     private const float VehicleSize = 14, SelectedVehicleSize = 18, ImageSize = 16, NavigationScale = 5;
     protected static readonly ColorModel OnColour = new(0, 180, 0, 255), OffColour = new(120, 120, 120, 255);
@@ -99,10 +99,10 @@ public class MapaComponent
     }
 
     /// <summary>Draws the layers under everything else.</summary>
-    protected virtual void DrawLayers(IScreen screen) { }
+    protected abstract void DrawLayers(IScreen screen);
 
     /// <summary>Whether a screen point hits something drawn; the Skia control calls it on a click.</summary>
-    public virtual bool HitTest(double x, double y) => false;
+    public abstract bool HitTest(double x, double y);
 
     /// <summary>Every position shown, for the aerial view.</summary>
     protected virtual IEnumerable<Position2D> VisiblePositions() =>
