@@ -487,8 +487,8 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
             {
                 var ptr = newValue[i];
 
-                // The key carries the index i, so the handler built for this item is tied to its
-                // position in this collection.
+                // The key carries the index i, so the handler built for this item is stored under
+                // its position in this collection.
                 var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged)}{i}";
                 var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged)}{i}";
                 ((INotifyCollectionChanged)ptr.Pontos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged(i, eventCollectionHandlerKey);

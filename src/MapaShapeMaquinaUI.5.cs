@@ -97,9 +97,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         {
                             ((INotifyCollectionChanged)item.Pontos).CollectionChanged += InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                             item.PropertyChanged += InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
-                            // Add passes -1 instead of a position; only Replace passes the slot
-                            // index.
-                            CriarOuReemplazarLayerShapePontosKdTree(item, -1);
+                            // From the added position on, each layer is built again at its item's index, so
+                            // an inserted item's layer stands at its index and the later ones move up.
+                            for (var i = e.NewStartingIndex; i < ColecaoDeInformacaoShapePonto.Count; i++) CriarOuReemplazarLayerShapePontosKdTree(ColecaoDeInformacaoShapePonto[i], i);
                         }
                     }
                     break;
@@ -141,24 +141,25 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                     {
                         // On Replace the slot keeps its index, so the key built from
                         // NewStartingIndex names the handlers stored for that slot. They are
-                        // detached from the incoming item before fresh ones are attached.
+                        // detached from the outgoing item before fresh ones are attached.
                         foreach (InformacaoShapePonto item in e.NewItems)
                         {
+                            var antigo = (InformacaoShapePonto)e.OldItems![e.NewItems.IndexOf(item)];
                             if (eventCollectionHandlerDictionary.TryGetValue(eventCollectionApontamentosName, out var collectionChangedHandler))
                             {
-                                ((INotifyCollectionChanged)item.Pontos).CollectionChanged -= collectionChangedHandler;
+                                ((INotifyCollectionChanged)antigo.Pontos).CollectionChanged -= collectionChangedHandler;
                             }
 
                             if (eventPropertyHandlerDictionary.TryGetValue(eventPropertyApontamentosName, out var propertyChangedHandler))
                             {
-                                item.PropertyChanged -= propertyChangedHandler;
+                                antigo.PropertyChanged -= propertyChangedHandler;
                             }
 
                             ((INotifyCollectionChanged)item.Pontos).CollectionChanged += InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                             item.PropertyChanged += InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
 
-                            // Unlike Add, the slot index is passed, so the layer at that position
-                            // is the one addressed.
+                            // The slot index is passed, so the layer at that position is the one
+                            // addressed.
                             CriarOuReemplazarLayerShapePontosKdTree(item, e.NewStartingIndex);
                         }
                     }
@@ -183,9 +184,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                             {
                                 ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 item.PropertyChanged += InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
-                                // Add passes -1 instead of a position; only Replace passes the
-                                // slot index.
-                                CriarOuReemplazarLayerShapePolyLineKdTree(item, -1);
+                                // From the added position on, each layer is built again at its item's index, so
+                                // an inserted item's layer stands at its index and the later ones move up.
+                                for (var i = e.NewStartingIndex; i < ColecaoDeInformacaoShapeLinha.Count; i++) CriarOuReemplazarLayerShapePolyLineKdTree(ColecaoDeInformacaoShapeLinha[i], i);
                             }
                         }
                         break;
@@ -223,23 +224,24 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         {
                             foreach (InformacaoShapeLinha item in e.NewItems)
                             {
-                                // The stored handlers for this slot are detached from the incoming
+                                // The stored handlers for this slot are detached from the outgoing
                                 // item before fresh ones are attached.
+                                var antigo = (InformacaoShapeLinha)e.OldItems![e.NewItems.IndexOf(item)];
                                 if (eventCollectionHandlerDictionary.TryGetValue(eventCollectionApontamentosName, out var collectionChangedHandler))
                                 {
-                                    ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= collectionChangedHandler;
+                                    ((INotifyCollectionChanged)antigo.Linhas).CollectionChanged -= collectionChangedHandler;
                                 }
 
                                 if (eventPropertyHandlerDictionary.TryGetValue(eventPropertyApontamentosName, out var propertyChangedHandler))
                                 {
-                                    item.PropertyChanged -= propertyChangedHandler;
+                                    antigo.PropertyChanged -= propertyChangedHandler;
                                 }
 
                                 ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 item.PropertyChanged += InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
 
                                 // The slot index is passed so the layer at that position is
-                                // addressed, unlike the -1 used on Add.
+                                // addressed.
                                 CriarOuReemplazarLayerShapePolyLineKdTree(item, e.NewStartingIndex);
                             }
                         }
@@ -265,9 +267,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                             {
                                 ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 item.PropertyChanged += InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
-                                // Add passes -1 instead of a position; only Replace passes the
-                                // slot index.
-                                CriarOuReemplazarLayerShapePolygonosKdTree(item, -1);
+                                // From the added position on, each layer is built again at its item's index, so
+                                // an inserted item's layer stands at its index and the later ones move up.
+                                for (var i = e.NewStartingIndex; i < ColecaoDeInformacaoShapePoligono.Count; i++) CriarOuReemplazarLayerShapePolygonosKdTree(ColecaoDeInformacaoShapePoligono[i], i);
                             }
                         }
                         break;
@@ -307,15 +309,17 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                             {
                                 // On Replace the index is unchanged, so the key from
                                 // NewStartingIndex names the stored handlers for this slot. They
-                                // are detached before fresh ones are attached.
+                                // are detached from the outgoing item before fresh ones are
+                                // attached.
+                                var antigo = (InformacaoShapePoligono)e.OldItems![e.NewItems.IndexOf(item)];
                                 if (eventCollectionHandlerDictionary.TryGetValue(eventCollectionApontamentosName, out var collectionChangedHandler))
                                 {
-                                    ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= collectionChangedHandler;
+                                    ((INotifyCollectionChanged)antigo.Poligonos).CollectionChanged -= collectionChangedHandler;
                                 }
 
                                 if (eventPropertyHandlerDictionary.TryGetValue(eventPropertyApontamentosName, out var propertyChangedHandler))
                                 {
-                                    item.PropertyChanged -= propertyChangedHandler;
+                                    antigo.PropertyChanged -= propertyChangedHandler;
                                 }
 
                                 ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
@@ -347,9 +351,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                             {
                                 ((INotifyCollectionChanged)item.Pontos).CollectionChanged += InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 item.PropertyChanged += InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
-                                // Add passes -1 instead of a position; only Replace passes the
-                                // slot index.
-                                CriarOuReemplazarLayerPontosMutable(item, -1);
+                                // From the added position on, each layer is built again at its item's index, so
+                                // an inserted item's layer stands at its index and the later ones move up.
+                                for (var i = e.NewStartingIndex; i < ColecaoDeInformacaoShapePontoMutable.Count; i++) CriarOuReemplazarLayerPontosMutable(ColecaoDeInformacaoShapePontoMutable[i], i);
                             }
                         }
                         break;
@@ -387,16 +391,17 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         {
                             foreach (InformacaoShapePonto item in e.NewItems)
                             {
-                                // The stored handlers for this slot are detached from the incoming
+                                // The stored handlers for this slot are detached from the outgoing
                                 // item before fresh ones are attached.
+                                var antigo = (InformacaoShapePonto)e.OldItems![e.NewItems.IndexOf(item)];
                                 if (eventCollectionHandlerDictionary.TryGetValue(eventCollectionApontamentosName, out var collectionChangedHandler))
                                 {
-                                    ((INotifyCollectionChanged)item.Pontos).CollectionChanged -= collectionChangedHandler;
+                                    ((INotifyCollectionChanged)antigo.Pontos).CollectionChanged -= collectionChangedHandler;
                                 }
 
                                 if (eventPropertyHandlerDictionary.TryGetValue(eventPropertyApontamentosName, out var propertyChangedHandler))
                                 {
-                                    item.PropertyChanged -= propertyChangedHandler;
+                                    antigo.PropertyChanged -= propertyChangedHandler;
                                 }
 
                                 ((INotifyCollectionChanged)item.Pontos).CollectionChanged += InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
@@ -426,9 +431,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                             {
                                 ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 item.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
-                                // Add passes -1 instead of a position; only Replace passes the
-                                // slot index.
-                                CriarOuReemplazarLayerPolyLineMutable(item, -1);
+                                // From the added position on, each layer is built again at its item's index, so
+                                // an inserted item's layer stands at its index and the later ones move up.
+                                for (var i = e.NewStartingIndex; i < ColecaoDeInformacaoShapeLinhaMutable.Count; i++) CriarOuReemplazarLayerPolyLineMutable(ColecaoDeInformacaoShapeLinhaMutable[i], i);
                             }
                         }
                         break;
@@ -465,16 +470,17 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         {
                             foreach (InformacaoShapeLinha item in e.NewItems)
                             {
-                                // The stored handlers for this slot are detached from the incoming
+                                // The stored handlers for this slot are detached from the outgoing
                                 // item before fresh ones are attached.
+                                var antigo = (InformacaoShapeLinha)e.OldItems![e.NewItems.IndexOf(item)];
                                 if (eventCollectionHandlerDictionary.TryGetValue(eventCollectionApontamentosName, out var collectionChangedHandler))
                                 {
-                                    ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= collectionChangedHandler;
+                                    ((INotifyCollectionChanged)antigo.Linhas).CollectionChanged -= collectionChangedHandler;
                                 }
 
                                 if (eventPropertyHandlerDictionary.TryGetValue(eventPropertyApontamentosName, out var propertyChangedHandler))
                                 {
-                                    item.PropertyChanged -= propertyChangedHandler;
+                                    antigo.PropertyChanged -= propertyChangedHandler;
                                 }
 
                                 ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
@@ -504,9 +510,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                             {
                                 ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 item.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
-                                // Add passes -1 instead of a position; only Replace passes the
-                                // slot index.
-                                CriarOuReemplazarLayerPolygonosMutable(item, -1);
+                                // From the added position on, each layer is built again at its item's index, so
+                                // an inserted item's layer stands at its index and the later ones move up.
+                                for (var i = e.NewStartingIndex; i < ColecaoDeInformacaoShapePoligonoMutable.Count; i++) CriarOuReemplazarLayerPolygonosMutable(ColecaoDeInformacaoShapePoligonoMutable[i], i);
                             }
                         }
                         break;
@@ -543,16 +549,17 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         {
                             foreach (InformacaoShapePoligono item in e.NewItems)
                             {
-                                // The stored handlers for this slot are detached from the incoming
+                                // The stored handlers for this slot are detached from the outgoing
                                 // item before fresh ones are attached.
+                                var antigo = (InformacaoShapePoligono)e.OldItems![e.NewItems.IndexOf(item)];
                                 if (eventCollectionHandlerDictionary.TryGetValue(eventCollectionApontamentosName, out var collectionChangedHandler))
                                 {
-                                    ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= collectionChangedHandler;
+                                    ((INotifyCollectionChanged)antigo.Poligonos).CollectionChanged -= collectionChangedHandler;
                                 }
 
                                 if (eventPropertyHandlerDictionary.TryGetValue(eventPropertyApontamentosName, out var propertyChangedHandler))
                                 {
-                                    item.PropertyChanged -= propertyChangedHandler;
+                                    antigo.PropertyChanged -= propertyChangedHandler;
                                 }
 
                                 ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);

@@ -43,15 +43,15 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
     #region Atualização Shapes Linhas
 
     /// <summary>
-    /// Wraps the handler in a closure that fixes the layer index when it is created. A handler
-    /// built for index 2 keeps updating layer 2 even if layers are later reordered.
+    /// Wraps the handler in a closure that finds the item's current layer index each time it
+    /// fires, so it keeps updating the item's own layer when layers are later reordered.
     /// </summary>
     private PropertyChangedEventHandler InformacaoShapeLinhaMutable_PropertyChanged(int index, string key)
     {
         var pch = new PropertyChangedEventHandler((sender, args) =>
         {
             // The handler casts the sender, so events raised with a null sender are dropped here.
-            if (sender != null) InformacaoShapeLinhaMutablePropertyChanged(sender, args, index);
+            if (sender != null) InformacaoShapeLinhaMutablePropertyChanged(sender, args, ColecaoDeInformacaoShapeLinhaMutable.IndexOf((InformacaoShapeLinha)sender));
         });
         // Adiciona a chave, se for sucesso, retorna o pch
         if (eventPropertyHandlerDictionary!.TryAdd(key, pch))
@@ -91,7 +91,7 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
     {
         var pch = new PropertyChangedEventHandler((sender, args) =>
         {
-            if (sender != null) InformacaoShapePoligonoMutablePropertyChanged(sender, args, index);
+            if (sender != null) InformacaoShapePoligonoMutablePropertyChanged(sender, args, ColecaoDeInformacaoShapePoligonoMutable.IndexOf((InformacaoShapePoligono)sender));
         });
         // Adiciona a chave, se for sucesso, retorna o pch
         if (eventPropertyHandlerDictionary!.TryAdd(key, pch))

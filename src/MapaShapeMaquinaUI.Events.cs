@@ -170,9 +170,10 @@ public partial class MapaShapeMaquinaUI
 	}
 
 	/// <summary>
-	/// Builds a handler that captures the layer index and records it under the key. When the key
-	/// already exists, the stored handler is replaced. The dictionary then holds only the newest
-	/// handler for that key, and the older one is not detached here.
+	/// Builds a handler that finds its item's current layer index each time it fires, and records
+	/// it under the key. When the key already exists, the stored handler is replaced. The
+	/// dictionary then holds only the newest handler for that key, and the older one is not
+	/// detached here.
 	/// </summary>
 	private NotifyCollectionChangedEventHandler InformacaoShapePonto_CollectionChanged(int index, string key)
 	{
@@ -180,7 +181,7 @@ public partial class MapaShapeMaquinaUI
 		{
 			// Events raised without a sender are ignored.
 			if (sender is null) return;
-			InformacaoShapePontoCollectionChanged(sender, args, index);
+			InformacaoShapePontoCollectionChanged(sender, args, ColecaoDeInformacaoShapePonto.ToList().FindIndex(x => x.Pontos == sender));
 		});
 
 		if (eventCollectionHandlerDictionary.TryAdd(key, method))
@@ -208,7 +209,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapeLinhaCollectionChanged(sender, args, index);
+			InformacaoShapeLinhaCollectionChanged(sender, args, ColecaoDeInformacaoShapeLinha.ToList().FindIndex(x => x.Linhas == sender));
 		});
 
 		if (eventCollectionHandlerDictionary.TryAdd(key, method))
@@ -233,7 +234,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapePoligonoCollectionChanged(sender, args, index);
+			InformacaoShapePoligonoCollectionChanged(sender, args, ColecaoDeInformacaoShapePoligono.ToList().FindIndex(x => x.Poligonos == sender));
 		});
 
 		if (eventCollectionHandlerDictionary.TryAdd(key, method))
@@ -258,7 +259,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapePontoMutableCollectionChanged(sender, args, index);
+			InformacaoShapePontoMutableCollectionChanged(sender, args, ColecaoDeInformacaoShapePontoMutable.ToList().FindIndex(x => x.Pontos == sender));
 		});
 
 		if (eventCollectionHandlerDictionary.TryAdd(key, method))
@@ -310,7 +311,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapeLinhaMutableCollectionChanged(sender, args, index);
+			InformacaoShapeLinhaMutableCollectionChanged(sender, args, ColecaoDeInformacaoShapeLinhaMutable.ToList().FindIndex(x => x.Linhas == sender));
 		});
 
 		if (eventCollectionHandlerDictionary.TryAdd(key, method))
@@ -358,7 +359,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapePoligonoMutableCollectionChanged(sender, args, index);
+			InformacaoShapePoligonoMutableCollectionChanged(sender, args, ColecaoDeInformacaoShapePoligonoMutable.ToList().FindIndex(x => x.Poligonos == sender));
 		});
 
 		if (eventCollectionHandlerDictionary.TryAdd(key, method))
@@ -410,7 +411,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new PropertyChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapePontoPropertyChanged(sender, args, index);
+			InformacaoShapePontoPropertyChanged(sender, args, ColecaoDeInformacaoShapePonto.IndexOf((InformacaoShapePonto)sender));
 		});
 
 		if (eventPropertyHandlerDictionary.TryAdd(key, method))
@@ -448,7 +449,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new PropertyChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapeLinhaPropertyChanged(sender, args, index);
+			InformacaoShapeLinhaPropertyChanged(sender, args, ColecaoDeInformacaoShapeLinha.IndexOf((InformacaoShapeLinha)sender));
 		});
 
 		if (eventPropertyHandlerDictionary.TryAdd(key, method))
@@ -483,7 +484,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new PropertyChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapePoligonoPropertyChanged(sender, args, index);
+			InformacaoShapePoligonoPropertyChanged(sender, args, ColecaoDeInformacaoShapePoligono.IndexOf((InformacaoShapePoligono)sender));
 		});
 
 		if (eventPropertyHandlerDictionary.TryAdd(key, method))
@@ -521,7 +522,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new PropertyChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapePontoMutablePropertyChanged(sender, args, index);
+			InformacaoShapePontoMutablePropertyChanged(sender, args, ColecaoDeInformacaoShapePontoMutable.IndexOf((InformacaoShapePonto)sender));
 		});
 
 		if (eventPropertyHandlerDictionary.TryAdd(key, method))

@@ -259,6 +259,34 @@ public class MapaShapeMaquinaUITests
     }
 
     [AvaloniaFact]
+    public void ShapesSubstituidosRemovidosOuInseridosSeguemSuaCamada()
+    {
+        InformacaoShapePonto a = new(Legenda), b = new(Legenda), verde = new(LegendaVerde), editavel = new(Legenda) { Pontos = { new ShapePonto(P(0, 0)) } };
+        var mapa = new MapaShapeMaquinaUI { ColecaoDeInformacaoShapePonto = [a, b], ColecaoDeInformacaoShapePontoMutable = [new(Legenda), editavel] };
+        var k = mapa.MapaComponentMaquina.LayerPrimitiveKdTree;
+        var camadas = k.LayerPontosKdTreeShapePontos;
+
+        // The replaced-out item no longer drives its old slot.
+        mapa.ColecaoDeInformacaoShapePonto[0] = new(Legenda);
+        a.Visivel = false;
+        Assert.True(camadas[0].Visivel);
+
+        // After a RemoveAt or an Insert, each item reaches its own layer.
+        mapa.ColecaoDeInformacaoShapePonto.RemoveAt(0);
+        b.Visivel = false;
+        Assert.False(camadas[0].Visivel);
+        mapa.ColecaoDeInformacaoShapePonto.Insert(0, verde);
+        verde.Visivel = false;
+        b.Visivel = true;
+        Assert.True(camadas[0].Legenda == LegendaVerde && !camadas[0].Visivel && camadas[1].Visivel);
+
+        mapa.ColecaoDeInformacaoShapePontoMutable.RemoveAt(0);
+        editavel.Pontos.Add(new ShapePonto(P(0, 50)));
+        editavel.Pontos.RemoveAt(0);
+        Assert.Equal(new[] { P(0, 50) }, k.LayerPontosMutable[0].Items);
+    }
+
+    [AvaloniaFact]
     public void Manobra()
     {
         var mapa = new MapaShapeMaquinaUI { Veiculos = [Veiculo("a", 0, 0)] };
