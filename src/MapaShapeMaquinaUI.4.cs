@@ -359,8 +359,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         foreach (ColecaoTelemetriaContinua colecao in e.NewItems)
                         {
                             //REMOVE (IMPORTANTE SE FAZ O ADD E REMOVE BASTANTE)
-                            //REGISTRAR EVENTO
+                            colecao.Telemetrias.CollectionChanged -= TelemetriasContinuasSecao_CollectionChanged;
+                            colecao.Telemetrias.CollectionChanged -= TelemetriasContinuas_CollectionChanged;
                             colecao.PropertyChanged -= TelemetriaContinua_PropertyChanged;
+                            //REGISTRAR EVENTO
                             colecao.PropertyChanged += TelemetriaContinua_PropertyChanged;
                             // When LegendaSecao is true, the section handler is attached,
                             // otherwise the plain one. Changing LegendaSecao later does not switch

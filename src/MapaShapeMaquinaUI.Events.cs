@@ -41,6 +41,26 @@ public partial class MapaShapeMaquinaUI
 
 				foreach (var item in novosRemovidos)
 				{
+					// The removed device's collections are detached first, so a later change on one
+					// of them no longer reaches the map.
+					item.ColecaoApontamentoAlarme.Alarmes.CollectionChanged -= ApontamentoAlarme_CollectionChanged;
+					item.ColecaoApontamentoAlarme.PropertyChanged -= ApontamentoAlarme_PropertyChanged;
+					item.ColecaoTelemetriaPontual.Telemetrias.CollectionChanged -= TelemetriasPontoal_CollectionChanged;
+					item.ColecaoTelemetriaPontual.PropertyChanged -= ColecaoTelemetriaPontual_PropertyChanged;
+					item.ColecaoTelemetriaIntermitente.Telemetrias.CollectionChanged -= TelemetriasIntermitente_CollectionChanged;
+					item.ColecaoTelemetriaIntermitente.PropertyChanged -= TelemetriaIntermitente_PropertyChanged;
+					item.ColecaoTelemetriaContinua.Telemetrias.CollectionChanged -= TelemetriasContinuasSecao_CollectionChanged;
+					item.ColecaoTelemetriaContinua.Telemetrias.CollectionChanged -= TelemetriasContinuas_CollectionChanged;
+					item.ColecaoTelemetriaContinua.PropertyChanged -= TelemetriaContinua_PropertyChanged;
+					item.ColecaoApontamentoAlarmeResumido.Alarmes.CollectionChanged -= ApontamentoAlarmeResumido_CollectionChanged;
+					item.ColecaoApontamentoAlarmeResumido.PropertyChanged -= ApontamentoAlarmeResumido_PropertyChanged;
+					item.ColecaoTelemetriaPontualResumida.Telemetrias.CollectionChanged -= TelemetriaPontualResumida_CollectionChanged;
+					item.ColecaoTelemetriaPontualResumida.PropertyChanged -= TelemetriaPontualResumida_PropertyChanged;
+					item.ColecaoTelemetriaIntermitenteResumida.Telemetrias.CollectionChanged -= TelemetriaIntermitenteResumida_CollectionChanged;
+					item.ColecaoTelemetriaIntermitenteResumida.PropertyChanged -= TelemetriaIntermitenteResumida_PropertyChanged;
+					item.ColecaoTelemetriaContinuaResumida.Telemetrias.CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
+					item.ColecaoTelemetriaContinuaResumida.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
+
 					// IndexOf finds the first matching entry and only that one is removed. The
 					// index is an int? that is null when the aggregate is null, and a null or -1
 					// index fails the >= 0 test, so the removal is skipped.
@@ -94,63 +114,9 @@ public partial class MapaShapeMaquinaUI
 				}
 				break;
 			case NotifyCollectionChangedAction.Replace:
-				var novosReplaceados = e.NewItems?.OfType<DispositivoTrabalhandoPorAplicacao>();
-				if (novosReplaceados is null) return;
-
-				foreach (var item in novosReplaceados)
-				{
-					// Each slot is looked up from the new item's own collection, and the slot is
-					// left unchanged when that collection is not found.
-					var index = ColecaoDeColecaoApontamentoAlarme?.IndexOf(item.ColecaoApontamentoAlarme);
-					// A null-conditional access cannot be the target of an assignment, so the
-					// aggregate is also checked for null here before it is indexed.
-					if (index >= 0 && ColecaoDeColecaoApontamentoAlarme is not null)
-					{
-						ColecaoDeColecaoApontamentoAlarme[index.Value] = item.ColecaoApontamentoAlarme;
-					}
-
-					index = ColecaoDeColecaoTelemetriaPontual?.IndexOf(item.ColecaoTelemetriaPontual);
-					if (index >= 0 && ColecaoDeColecaoTelemetriaPontual is not null)
-					{
-						ColecaoDeColecaoTelemetriaPontual[index.Value] = item.ColecaoTelemetriaPontual;
-					}
-
-					index = ColecaoDeColecaoTelemetriaIntermitente?.IndexOf(item.ColecaoTelemetriaIntermitente);
-					if (index >= 0 && ColecaoDeColecaoTelemetriaIntermitente is not null)
-					{
-						ColecaoDeColecaoTelemetriaIntermitente[index.Value] = item.ColecaoTelemetriaIntermitente;
-					}
-
-					index = ColecaoDeColecaoTelemetriaContinua?.IndexOf(item.ColecaoTelemetriaContinua);
-					if (index >= 0 && ColecaoDeColecaoTelemetriaContinua is not null)
-					{
-						ColecaoDeColecaoTelemetriaContinua[index.Value] = item.ColecaoTelemetriaContinua;
-					}
-
-					index = ColecaoDeColecaoApontamentoAlarmeResumido?.IndexOf(item.ColecaoApontamentoAlarmeResumido);
-					if (index >= 0 && ColecaoDeColecaoApontamentoAlarmeResumido is not null)
-					{
-						ColecaoDeColecaoApontamentoAlarmeResumido[index.Value] = item.ColecaoApontamentoAlarmeResumido;
-					}
-
-					index = ColecaoDeColecaoTelemetriaPontualResumida?.IndexOf(item.ColecaoTelemetriaPontualResumida);
-					if (index >= 0 && ColecaoDeColecaoTelemetriaPontualResumida is not null)
-					{
-						ColecaoDeColecaoTelemetriaPontualResumida[index.Value] = item.ColecaoTelemetriaPontualResumida;
-					}
-
-					index = ColecaoDeColecaoTelemetriaIntermitenteResumida?.IndexOf(item.ColecaoTelemetriaIntermitenteResumida);
-					if (index >= 0 && ColecaoDeColecaoTelemetriaIntermitenteResumida is not null)
-					{
-						ColecaoDeColecaoTelemetriaIntermitenteResumida[index.Value] = item.ColecaoTelemetriaIntermitenteResumida;
-					}
-
-					index = ColecaoDeColecaoTelemetriaContinuaResumida?.IndexOf(item.ColecaoTelemetriaContinuaResumida);
-					if (index >= 0 && ColecaoDeColecaoTelemetriaContinuaResumida is not null)
-					{
-						ColecaoDeColecaoTelemetriaContinuaResumida[index.Value] = item.ColecaoTelemetriaContinuaResumida;
-					}
-				}
+				// A replaced device is removed and the incoming one added, as the two cases above do.
+				DispositivoTrabalhandoPorAplicacao_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, e.OldItems, e.OldStartingIndex));
+				DispositivoTrabalhandoPorAplicacao_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, e.NewItems, e.NewStartingIndex));
 				break;
 			case NotifyCollectionChangedAction.Reset:
 				// Reset assigns eight new empty collections instead of clearing the current ones,

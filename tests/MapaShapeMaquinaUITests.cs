@@ -145,6 +145,28 @@ public class MapaShapeMaquinaUITests
     }
 
     [AvaloniaFact]
+    public void DispositivosRemovidosReadicionadosOuSubstituidos()
+    {
+        DispositivoTrabalhandoPorAplicacao d = new(Legenda), e = new(Legenda), f = new(Legenda);
+        var mapa = new MapaShapeMaquinaUI { DispositivosTrabalhandoPorAplicacao = [d, e] };
+        var m = mapa.MapaComponentMaquina;
+
+        // A collection that has left the map changes nothing and throws nothing.
+        mapa.DispositivosTrabalhandoPorAplicacao.Remove(d);
+        d.ColecaoTelemetriaPontual.Visivel = false;
+        Assert.True(m.LayerPrimitiveKdTree.LayerPontosKdTreeTelemetriaPontual[0].Visivel);
+
+        // Added again, its continuous records are drawn once.
+        mapa.DispositivosTrabalhandoPorAplicacao.Add(d);
+        d.ColecaoTelemetriaContinua.Telemetrias.Add(new TelemetriaContinuaGeometria(Quadrado(0, 0), [0]));
+        Assert.Single(m.LayerPrimitiveKdTree.LayerPolygonoKdTreeTelemetriaContinua[1].Items);
+
+        // A replaced device leaves the map and the incoming one is drawn.
+        mapa.DispositivosTrabalhandoPorAplicacao[0] = f;
+        Assert.Equal(new[] { d.ColecaoTelemetriaPontual.Identidade, f.ColecaoTelemetriaPontual.Identidade }, m.IndexTelemetriaPontualDictionary.Keys);
+    }
+
+    [AvaloniaFact]
     public void BandeirasEVisibilidadeDasImagens()
     {
         var colecao = new ColecaoApontamentoAlarmeResumido(Legenda);
