@@ -243,8 +243,8 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
     #region Bandeiras
 
     /// <summary>
-    /// Keeps the alarm flags on the map in step with the alarm-history collection. Only Add and
-    /// Reset change the map.
+    /// Keeps the alarm flags on the map in step with the alarm-history collection. Only Add,
+    /// Replace and Reset change the map.
     /// </summary>
     private void Bandeiras_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -275,8 +275,15 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 }
                 break;
             case NotifyCollectionChangedAction.Remove:
-                break;
             case NotifyCollectionChangedAction.Replace:
+                // The outgoing collections are detached, so alarms added to them later add no
+                // flag; flags already drawn stay. Replace then wires the incoming ones as Add does.
+                foreach (ColecaoApontamentoAlarmeResumido antiga in e.OldItems!)
+                {
+                    ((INotifyCollectionChanged)antiga.Alarmes).CollectionChanged -= BandeirasAlarmes_CollectionChanged;
+                    antiga.PropertyChanged -= Bandeiras_PropertyChanged;
+                }
+                if (e.Action == NotifyCollectionChangedAction.Replace) goto case NotifyCollectionChangedAction.Add;
                 break;
             case NotifyCollectionChangedAction.Reset:
                 // A Reset removes every image drawn by the base map, not only the ones added by

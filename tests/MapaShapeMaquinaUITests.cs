@@ -201,6 +201,25 @@ public class MapaShapeMaquinaUITests
     }
 
     [AvaloniaFact]
+    public void BandeirasRemovidasOuSubstituidasNaoAcrescentamBandeiras()
+    {
+        ApontamentoAlarmeResumido Bandeira() => new(new IdentidadeApontamentoAlarme(FabricaIdentidadeAlarmeVeiculo.Bandeira), P(0, 0), [0]);
+        ColecaoApontamentoAlarmeResumido a = new(Legenda), b = new(Legenda), c = new(Legenda) { Alarmes = { Bandeira() } };
+        var mapa = new MapaShapeMaquinaUI { Bandeiras = [a, b] };
+        var imagens = mapa.MapaComponentMaquina.ImageIndexDictionary;
+
+        mapa.Bandeiras.Remove(a);
+        a.Alarmes.Add(Bandeira());
+        Assert.Empty(imagens);
+
+        // The incoming collection is wired as Add wires it, the outgoing one no longer adds flags.
+        mapa.Bandeiras[0] = c;
+        b.Alarmes.Add(Bandeira());
+        c.Alarmes.Add(Bandeira());
+        Assert.Equal(1, imagens["Bandeira"]);
+    }
+
+    [AvaloniaFact]
     public void ShapesFixosComLegendaColunaEVisibilidade()
     {
         InformacaoShapePonto Pontos() => new(Legenda) { Pontos = { new ShapePonto(P(0, 0)) { Coluna2 = 20 } } };
