@@ -149,6 +149,8 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
 
     private void RemoveSpecificVehicle(IdentidadeDispositivo identidadeDispositivo)
     {
+        // A vehicle the map no longer holds, for example after a clear, leaves the counter as it is.
+        if (!MapaComponentMaquina.VehiclesIndexDictionary.ContainsKey(identidadeDispositivo)) return;
         MapaComponentMaquina.RemoveSpecificVehicle(identidadeDispositivo);
         base.CurrentVehiclesIndex--;
     }

@@ -360,6 +360,7 @@ public class MapaShapeMaquinaUITests
         Assert.Empty(m.LayerPrimitiveKdTree.LayerPontosKdTreeTelemetriaPontual);
         Assert.Empty(m.LayerPrimitiveKdTree.LayerPontosKdTreeShapePontos);
 
+        mapa.Veiculos.Remove(b); // no longer on the map: the indices stay as they are
         mapa.Veiculos.Add(a);
         mapa.Implements.Add(controlador);
         Assert.Equal(0, m.VehiclesIndexDictionary[a.Identidade]);
