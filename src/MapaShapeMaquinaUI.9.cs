@@ -74,9 +74,9 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             AvaloniaProperty.Register<MapaShapeMaquinaUI, ManobraInfo>("ManobraInfo", new ManobraInfo());
 
         /// <summary>
-        /// Same rule as ManobraInfo: this default collection is a single instance shared across all
-        /// controls, so adding items to it without first assigning a new collection shows them on
-        /// every map that relies on the default.
+        /// This registered default is a single instance shared across all controls, but no control
+        /// keeps it: each constructor assigns its own list, so items added without first assigning
+        /// a new collection show on that map only.
         /// </summary>
         public static readonly StyledProperty<ObservableCollection<DispositivoTrabalhandoPorAplicacao>> DispositivosTrabalhandoPorAplicacaoProperty =
             AvaloniaProperty.Register<MapaShapeMaquinaUI, ObservableCollection<DispositivoTrabalhandoPorAplicacao>>("DispositivosTrabalhandoPorAplicacao", new ObservableCollection<DispositivoTrabalhandoPorAplicacao>());

@@ -92,6 +92,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         // constructor above. If the base stores or swaps in another component type, the cast
         // throws InvalidCastException during construction.
         MapaComponentMaquina = (MapaComponentMaquina)MapaComponent;
+        // Each control gets its own device list, subscribed as an assigned one is, so items added
+        // to it show on this map only.
+        DispositivosTrabalhandoPorAplicacao = [];
     }
 
     static MapaShapeMaquinaUI()

@@ -167,6 +167,18 @@ public class MapaShapeMaquinaUITests
     }
 
     [AvaloniaFact]
+    public void ListaDeDispositivosPadraoDeCadaMapa()
+    {
+        var d = new DispositivoTrabalhandoPorAplicacao(Legenda);
+        d.ColecaoTelemetriaPontual.Telemetrias.Add(new TelemetriaPontual(P(0, 0), [0]));
+        var mapa = new MapaShapeMaquinaUI();
+        var w = Mostrar(mapa);
+        mapa.DispositivosTrabalhandoPorAplicacao.Add(d);
+        Perto(Vermelho, Cor(w, mapa, P(0, 0)));
+        Assert.Empty(new MapaShapeMaquinaUI().DispositivosTrabalhandoPorAplicacao);
+    }
+
+    [AvaloniaFact]
     public void BandeirasEVisibilidadeDasImagens()
     {
         var colecao = new ColecaoApontamentoAlarmeResumido(Legenda);
