@@ -43,15 +43,15 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
     #region Atualização Shapes Linhas
 
     /// <summary>
-    /// Wraps the handler in a closure that fixes the layer index when it is created. A handler
-    /// built for index 2 keeps updating layer 2 even if layers are later reordered.
+    /// Wraps the handler in a closure that finds the item's current layer index each time it
+    /// fires, so it keeps updating the item's own layer when layers are later reordered.
     /// </summary>
     private PropertyChangedEventHandler InformacaoShapeLinhaMutable_PropertyChanged(int index, string key)
     {
         var pch = new PropertyChangedEventHandler((sender, args) =>
         {
             // The handler casts the sender, so events raised with a null sender are dropped here.
-            if (sender != null) InformacaoShapeLinhaMutablePropertyChanged(sender, args, index);
+            if (sender != null) InformacaoShapeLinhaMutablePropertyChanged(sender, args, ColecaoDeInformacaoShapeLinhaMutable.IndexOf((InformacaoShapeLinha)sender));
         });
         // Adiciona a chave, se for sucesso, retorna o pch
         if (eventPropertyHandlerDictionary!.TryAdd(key, pch))
@@ -91,7 +91,7 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
     {
         var pch = new PropertyChangedEventHandler((sender, args) =>
         {
-            if (sender != null) InformacaoShapePoligonoMutablePropertyChanged(sender, args, index);
+            if (sender != null) InformacaoShapePoligonoMutablePropertyChanged(sender, args, ColecaoDeInformacaoShapePoligonoMutable.IndexOf((InformacaoShapePoligono)sender));
         });
         // Adiciona a chave, se for sucesso, retorna o pch
         if (eventPropertyHandlerDictionary!.TryAdd(key, pch))
@@ -243,8 +243,8 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
     #region Bandeiras
 
     /// <summary>
-    /// Keeps the alarm flags on the map in step with the alarm-history collection. Only Add and
-    /// Reset change the map.
+    /// Keeps the alarm flags on the map in step with the alarm-history collection. Only Add,
+    /// Replace and Reset change the map.
     /// </summary>
     private void Bandeiras_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -275,8 +275,15 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 }
                 break;
             case NotifyCollectionChangedAction.Remove:
-                break;
             case NotifyCollectionChangedAction.Replace:
+                // The outgoing collections are detached, so alarms added to them later add no
+                // flag; flags already drawn stay. Replace then wires the incoming ones as Add does.
+                foreach (ColecaoApontamentoAlarmeResumido antiga in e.OldItems!)
+                {
+                    ((INotifyCollectionChanged)antiga.Alarmes).CollectionChanged -= BandeirasAlarmes_CollectionChanged;
+                    antiga.PropertyChanged -= Bandeiras_PropertyChanged;
+                }
+                if (e.Action == NotifyCollectionChangedAction.Replace) goto case NotifyCollectionChangedAction.Add;
                 break;
             case NotifyCollectionChangedAction.Reset:
                 // A Reset removes every image drawn by the base map, not only the ones added by

@@ -41,6 +41,26 @@ public partial class MapaShapeMaquinaUI
 
 				foreach (var item in novosRemovidos)
 				{
+					// The removed device's collections are detached first, so a later change on one
+					// of them no longer reaches the map.
+					item.ColecaoApontamentoAlarme.Alarmes.CollectionChanged -= ApontamentoAlarme_CollectionChanged;
+					item.ColecaoApontamentoAlarme.PropertyChanged -= ApontamentoAlarme_PropertyChanged;
+					item.ColecaoTelemetriaPontual.Telemetrias.CollectionChanged -= TelemetriasPontoal_CollectionChanged;
+					item.ColecaoTelemetriaPontual.PropertyChanged -= ColecaoTelemetriaPontual_PropertyChanged;
+					item.ColecaoTelemetriaIntermitente.Telemetrias.CollectionChanged -= TelemetriasIntermitente_CollectionChanged;
+					item.ColecaoTelemetriaIntermitente.PropertyChanged -= TelemetriaIntermitente_PropertyChanged;
+					item.ColecaoTelemetriaContinua.Telemetrias.CollectionChanged -= TelemetriasContinuasSecao_CollectionChanged;
+					item.ColecaoTelemetriaContinua.Telemetrias.CollectionChanged -= TelemetriasContinuas_CollectionChanged;
+					item.ColecaoTelemetriaContinua.PropertyChanged -= TelemetriaContinua_PropertyChanged;
+					item.ColecaoApontamentoAlarmeResumido.Alarmes.CollectionChanged -= ApontamentoAlarmeResumido_CollectionChanged;
+					item.ColecaoApontamentoAlarmeResumido.PropertyChanged -= ApontamentoAlarmeResumido_PropertyChanged;
+					item.ColecaoTelemetriaPontualResumida.Telemetrias.CollectionChanged -= TelemetriaPontualResumida_CollectionChanged;
+					item.ColecaoTelemetriaPontualResumida.PropertyChanged -= TelemetriaPontualResumida_PropertyChanged;
+					item.ColecaoTelemetriaIntermitenteResumida.Telemetrias.CollectionChanged -= TelemetriaIntermitenteResumida_CollectionChanged;
+					item.ColecaoTelemetriaIntermitenteResumida.PropertyChanged -= TelemetriaIntermitenteResumida_PropertyChanged;
+					item.ColecaoTelemetriaContinuaResumida.Telemetrias.CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
+					item.ColecaoTelemetriaContinuaResumida.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
+
 					// IndexOf finds the first matching entry and only that one is removed. The
 					// index is an int? that is null when the aggregate is null, and a null or -1
 					// index fails the >= 0 test, so the removal is skipped.
@@ -94,63 +114,9 @@ public partial class MapaShapeMaquinaUI
 				}
 				break;
 			case NotifyCollectionChangedAction.Replace:
-				var novosReplaceados = e.NewItems?.OfType<DispositivoTrabalhandoPorAplicacao>();
-				if (novosReplaceados is null) return;
-
-				foreach (var item in novosReplaceados)
-				{
-					// Each slot is looked up from the new item's own collection, and the slot is
-					// left unchanged when that collection is not found.
-					var index = ColecaoDeColecaoApontamentoAlarme?.IndexOf(item.ColecaoApontamentoAlarme);
-					// A null-conditional access cannot be the target of an assignment, so the
-					// aggregate is also checked for null here before it is indexed.
-					if (index >= 0 && ColecaoDeColecaoApontamentoAlarme is not null)
-					{
-						ColecaoDeColecaoApontamentoAlarme[index.Value] = item.ColecaoApontamentoAlarme;
-					}
-
-					index = ColecaoDeColecaoTelemetriaPontual?.IndexOf(item.ColecaoTelemetriaPontual);
-					if (index >= 0 && ColecaoDeColecaoTelemetriaPontual is not null)
-					{
-						ColecaoDeColecaoTelemetriaPontual[index.Value] = item.ColecaoTelemetriaPontual;
-					}
-
-					index = ColecaoDeColecaoTelemetriaIntermitente?.IndexOf(item.ColecaoTelemetriaIntermitente);
-					if (index >= 0 && ColecaoDeColecaoTelemetriaIntermitente is not null)
-					{
-						ColecaoDeColecaoTelemetriaIntermitente[index.Value] = item.ColecaoTelemetriaIntermitente;
-					}
-
-					index = ColecaoDeColecaoTelemetriaContinua?.IndexOf(item.ColecaoTelemetriaContinua);
-					if (index >= 0 && ColecaoDeColecaoTelemetriaContinua is not null)
-					{
-						ColecaoDeColecaoTelemetriaContinua[index.Value] = item.ColecaoTelemetriaContinua;
-					}
-
-					index = ColecaoDeColecaoApontamentoAlarmeResumido?.IndexOf(item.ColecaoApontamentoAlarmeResumido);
-					if (index >= 0 && ColecaoDeColecaoApontamentoAlarmeResumido is not null)
-					{
-						ColecaoDeColecaoApontamentoAlarmeResumido[index.Value] = item.ColecaoApontamentoAlarmeResumido;
-					}
-
-					index = ColecaoDeColecaoTelemetriaPontualResumida?.IndexOf(item.ColecaoTelemetriaPontualResumida);
-					if (index >= 0 && ColecaoDeColecaoTelemetriaPontualResumida is not null)
-					{
-						ColecaoDeColecaoTelemetriaPontualResumida[index.Value] = item.ColecaoTelemetriaPontualResumida;
-					}
-
-					index = ColecaoDeColecaoTelemetriaIntermitenteResumida?.IndexOf(item.ColecaoTelemetriaIntermitenteResumida);
-					if (index >= 0 && ColecaoDeColecaoTelemetriaIntermitenteResumida is not null)
-					{
-						ColecaoDeColecaoTelemetriaIntermitenteResumida[index.Value] = item.ColecaoTelemetriaIntermitenteResumida;
-					}
-
-					index = ColecaoDeColecaoTelemetriaContinuaResumida?.IndexOf(item.ColecaoTelemetriaContinuaResumida);
-					if (index >= 0 && ColecaoDeColecaoTelemetriaContinuaResumida is not null)
-					{
-						ColecaoDeColecaoTelemetriaContinuaResumida[index.Value] = item.ColecaoTelemetriaContinuaResumida;
-					}
-				}
+				// A replaced device is removed and the incoming one added, as the two cases above do.
+				DispositivoTrabalhandoPorAplicacao_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, e.OldItems, e.OldStartingIndex));
+				DispositivoTrabalhandoPorAplicacao_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, e.NewItems, e.NewStartingIndex));
 				break;
 			case NotifyCollectionChangedAction.Reset:
 				// Reset assigns eight new empty collections instead of clearing the current ones,
@@ -170,9 +136,10 @@ public partial class MapaShapeMaquinaUI
 	}
 
 	/// <summary>
-	/// Builds a handler that captures the layer index and records it under the key. When the key
-	/// already exists, the stored handler is replaced. The dictionary then holds only the newest
-	/// handler for that key, and the older one is not detached here.
+	/// Builds a handler that finds its item's current layer index each time it fires, and records
+	/// it under the key. When the key already exists, the stored handler is replaced. The
+	/// dictionary then holds only the newest handler for that key, and the older one is not
+	/// detached here.
 	/// </summary>
 	private NotifyCollectionChangedEventHandler InformacaoShapePonto_CollectionChanged(int index, string key)
 	{
@@ -180,7 +147,7 @@ public partial class MapaShapeMaquinaUI
 		{
 			// Events raised without a sender are ignored.
 			if (sender is null) return;
-			InformacaoShapePontoCollectionChanged(sender, args, index);
+			InformacaoShapePontoCollectionChanged(sender, args, ColecaoDeInformacaoShapePonto.ToList().FindIndex(x => x.Pontos == sender));
 		});
 
 		if (eventCollectionHandlerDictionary.TryAdd(key, method))
@@ -208,7 +175,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapeLinhaCollectionChanged(sender, args, index);
+			InformacaoShapeLinhaCollectionChanged(sender, args, ColecaoDeInformacaoShapeLinha.ToList().FindIndex(x => x.Linhas == sender));
 		});
 
 		if (eventCollectionHandlerDictionary.TryAdd(key, method))
@@ -233,7 +200,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapePoligonoCollectionChanged(sender, args, index);
+			InformacaoShapePoligonoCollectionChanged(sender, args, ColecaoDeInformacaoShapePoligono.ToList().FindIndex(x => x.Poligonos == sender));
 		});
 
 		if (eventCollectionHandlerDictionary.TryAdd(key, method))
@@ -258,7 +225,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapePontoMutableCollectionChanged(sender, args, index);
+			InformacaoShapePontoMutableCollectionChanged(sender, args, ColecaoDeInformacaoShapePontoMutable.ToList().FindIndex(x => x.Pontos == sender));
 		});
 
 		if (eventCollectionHandlerDictionary.TryAdd(key, method))
@@ -310,7 +277,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapeLinhaMutableCollectionChanged(sender, args, index);
+			InformacaoShapeLinhaMutableCollectionChanged(sender, args, ColecaoDeInformacaoShapeLinhaMutable.ToList().FindIndex(x => x.Linhas == sender));
 		});
 
 		if (eventCollectionHandlerDictionary.TryAdd(key, method))
@@ -358,7 +325,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new NotifyCollectionChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapePoligonoMutableCollectionChanged(sender, args, index);
+			InformacaoShapePoligonoMutableCollectionChanged(sender, args, ColecaoDeInformacaoShapePoligonoMutable.ToList().FindIndex(x => x.Poligonos == sender));
 		});
 
 		if (eventCollectionHandlerDictionary.TryAdd(key, method))
@@ -410,7 +377,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new PropertyChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapePontoPropertyChanged(sender, args, index);
+			InformacaoShapePontoPropertyChanged(sender, args, ColecaoDeInformacaoShapePonto.IndexOf((InformacaoShapePonto)sender));
 		});
 
 		if (eventPropertyHandlerDictionary.TryAdd(key, method))
@@ -448,7 +415,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new PropertyChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapeLinhaPropertyChanged(sender, args, index);
+			InformacaoShapeLinhaPropertyChanged(sender, args, ColecaoDeInformacaoShapeLinha.IndexOf((InformacaoShapeLinha)sender));
 		});
 
 		if (eventPropertyHandlerDictionary.TryAdd(key, method))
@@ -483,7 +450,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new PropertyChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapePoligonoPropertyChanged(sender, args, index);
+			InformacaoShapePoligonoPropertyChanged(sender, args, ColecaoDeInformacaoShapePoligono.IndexOf((InformacaoShapePoligono)sender));
 		});
 
 		if (eventPropertyHandlerDictionary.TryAdd(key, method))
@@ -521,7 +488,7 @@ public partial class MapaShapeMaquinaUI
 		var method = new PropertyChangedEventHandler((sender, args) =>
 		{
 			if (sender is null) return;
-			InformacaoShapePontoMutablePropertyChanged(sender, args, index);
+			InformacaoShapePontoMutablePropertyChanged(sender, args, ColecaoDeInformacaoShapePontoMutable.IndexOf((InformacaoShapePonto)sender));
 		});
 
 		if (eventPropertyHandlerDictionary.TryAdd(key, method))

@@ -145,6 +145,40 @@ public class MapaShapeMaquinaUITests
     }
 
     [AvaloniaFact]
+    public void DispositivosRemovidosReadicionadosOuSubstituidos()
+    {
+        DispositivoTrabalhandoPorAplicacao d = new(Legenda), e = new(Legenda), f = new(Legenda);
+        var mapa = new MapaShapeMaquinaUI { DispositivosTrabalhandoPorAplicacao = [d, e] };
+        var m = mapa.MapaComponentMaquina;
+
+        // A collection that has left the map changes nothing and throws nothing.
+        mapa.DispositivosTrabalhandoPorAplicacao.Remove(d);
+        d.ColecaoTelemetriaPontual.Visivel = false;
+        Assert.True(m.LayerPrimitiveKdTree.LayerPontosKdTreeTelemetriaPontual[0].Visivel);
+
+        // Added again, its continuous records are drawn once.
+        mapa.DispositivosTrabalhandoPorAplicacao.Add(d);
+        d.ColecaoTelemetriaContinua.Telemetrias.Add(new TelemetriaContinuaGeometria(Quadrado(0, 0), [0]));
+        Assert.Single(m.LayerPrimitiveKdTree.LayerPolygonoKdTreeTelemetriaContinua[1].Items);
+
+        // A replaced device leaves the map and the incoming one is drawn.
+        mapa.DispositivosTrabalhandoPorAplicacao[0] = f;
+        Assert.Equal(new[] { d.ColecaoTelemetriaPontual.Identidade, f.ColecaoTelemetriaPontual.Identidade }, m.IndexTelemetriaPontualDictionary.Keys);
+    }
+
+    [AvaloniaFact]
+    public void ListaDeDispositivosPadraoDeCadaMapa()
+    {
+        var d = new DispositivoTrabalhandoPorAplicacao(Legenda);
+        d.ColecaoTelemetriaPontual.Telemetrias.Add(new TelemetriaPontual(P(0, 0), [0]));
+        var mapa = new MapaShapeMaquinaUI();
+        var w = Mostrar(mapa);
+        mapa.DispositivosTrabalhandoPorAplicacao.Add(d);
+        Perto(Vermelho, Cor(w, mapa, P(0, 0)));
+        Assert.Empty(new MapaShapeMaquinaUI().DispositivosTrabalhandoPorAplicacao);
+    }
+
+    [AvaloniaFact]
     public void BandeirasEVisibilidadeDasImagens()
     {
         var colecao = new ColecaoApontamentoAlarmeResumido(Legenda);
@@ -176,6 +210,25 @@ public class MapaShapeMaquinaUITests
         Assert.Equal(2, imagens["Bandeira"]);
         outra.Visivel = false;
         Perto(Branco, Cor(w, mapa, P(0, 0), fx, fy));
+    }
+
+    [AvaloniaFact]
+    public void BandeirasRemovidasOuSubstituidasNaoAcrescentamBandeiras()
+    {
+        ApontamentoAlarmeResumido Bandeira() => new(new IdentidadeApontamentoAlarme(FabricaIdentidadeAlarmeVeiculo.Bandeira), P(0, 0), [0]);
+        ColecaoApontamentoAlarmeResumido a = new(Legenda), b = new(Legenda), c = new(Legenda) { Alarmes = { Bandeira() } };
+        var mapa = new MapaShapeMaquinaUI { Bandeiras = [a, b] };
+        var imagens = mapa.MapaComponentMaquina.ImageIndexDictionary;
+
+        mapa.Bandeiras.Remove(a);
+        a.Alarmes.Add(Bandeira());
+        Assert.Empty(imagens);
+
+        // The incoming collection is wired as Add wires it, the outgoing one no longer adds flags.
+        mapa.Bandeiras[0] = c;
+        b.Alarmes.Add(Bandeira());
+        c.Alarmes.Add(Bandeira());
+        Assert.Equal(1, imagens["Bandeira"]);
     }
 
     [AvaloniaFact]
@@ -259,6 +312,34 @@ public class MapaShapeMaquinaUITests
     }
 
     [AvaloniaFact]
+    public void ShapesSubstituidosRemovidosOuInseridosSeguemSuaCamada()
+    {
+        InformacaoShapePonto a = new(Legenda), b = new(Legenda), verde = new(LegendaVerde), editavel = new(Legenda) { Pontos = { new ShapePonto(P(0, 0)) } };
+        var mapa = new MapaShapeMaquinaUI { ColecaoDeInformacaoShapePonto = [a, b], ColecaoDeInformacaoShapePontoMutable = [new(Legenda), editavel] };
+        var k = mapa.MapaComponentMaquina.LayerPrimitiveKdTree;
+        var camadas = k.LayerPontosKdTreeShapePontos;
+
+        // The replaced-out item no longer drives its old slot.
+        mapa.ColecaoDeInformacaoShapePonto[0] = new(Legenda);
+        a.Visivel = false;
+        Assert.True(camadas[0].Visivel);
+
+        // After a RemoveAt or an Insert, each item reaches its own layer.
+        mapa.ColecaoDeInformacaoShapePonto.RemoveAt(0);
+        b.Visivel = false;
+        Assert.False(camadas[0].Visivel);
+        mapa.ColecaoDeInformacaoShapePonto.Insert(0, verde);
+        verde.Visivel = false;
+        b.Visivel = true;
+        Assert.True(camadas[0].Legenda == LegendaVerde && !camadas[0].Visivel && camadas[1].Visivel);
+
+        mapa.ColecaoDeInformacaoShapePontoMutable.RemoveAt(0);
+        editavel.Pontos.Add(new ShapePonto(P(0, 50)));
+        editavel.Pontos.RemoveAt(0);
+        Assert.Equal(new[] { P(0, 50) }, k.LayerPontosMutable[0].Items);
+    }
+
+    [AvaloniaFact]
     public void Manobra()
     {
         var mapa = new MapaShapeMaquinaUI { Veiculos = [Veiculo("a", 0, 0)] };
@@ -291,6 +372,7 @@ public class MapaShapeMaquinaUITests
         Assert.Empty(m.LayerPrimitiveKdTree.LayerPontosKdTreeTelemetriaPontual);
         Assert.Empty(m.LayerPrimitiveKdTree.LayerPontosKdTreeShapePontos);
 
+        mapa.Veiculos.Remove(b); // no longer on the map: the indices stay as they are
         mapa.Veiculos.Add(a);
         mapa.Implements.Add(controlador);
         Assert.Equal(0, m.VehiclesIndexDictionary[a.Identidade]);
