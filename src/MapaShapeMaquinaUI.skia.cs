@@ -67,9 +67,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 var keyCollection = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged)}{i}";
                 var keyProperty = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged)}{i}";
 
-                // The factory call creates a handler bound to index i and keeps it under the key.
-                // Keys follow list position, so the item at position i must be the one that owns
-                // handler i when it is later detached.
+                // The factory call creates a handler and keeps it under the key for position i.
                 newItem.Poligonos.CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged(i, keyCollection);
                 newItem.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged(i, keyProperty);
             }
@@ -134,8 +132,8 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 var keyCollection = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged)}{i}";
                 var keyProperty = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged)}{i}";
 
-                // Each handler is bound to position i and stored under the key built above, which
-                // is the key the detach loop looks up later.
+                // Each handler is stored under the key built above, which is the key the detach
+                // loop looks up later.
                 newItem.Pontos.CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged(i, keyCollection);
                 newItem.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged(i, keyProperty);
             }
@@ -199,8 +197,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 var keyCollection = $"{nameof(mapaShapeMaquinaUi.InformacaoShapeLinhaMutable_CollectionChanged)}{i}";
                 var keyProperty = $"{nameof(mapaShapeMaquinaUi.InformacaoShapeLinhaMutable_PropertyChanged)}{i}";
 
-                // The handlers are bound to index i, so keys and handlers follow the item's
-                // position in the list.
+                // The keys follow the item's position in the list.
                 newItem.Linhas.CollectionChanged += mapaShapeMaquinaUi.InformacaoShapeLinhaMutable_CollectionChanged(i, keyCollection);
                 newItem.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapeLinhaMutable_PropertyChanged(i, keyProperty);
             }
@@ -263,8 +260,8 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 var keyCollection = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_CollectionChanged)}{i}";
                 var keyProperty = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_PropertyChanged)}{i}";
 
-                // The handlers are bound to position i and stored under keys that the
-                // old-collection loop uses to detach them later.
+                // The handlers are stored under keys that the old-collection loop uses to detach
+                // them later.
                 newItem.Poligonos.CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_CollectionChanged(i, keyCollection);
                 newItem.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_PropertyChanged(i, keyProperty);
             }

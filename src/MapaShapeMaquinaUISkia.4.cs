@@ -383,9 +383,8 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             {
                 var informacaoShapePonto = oldValue[i];
 
-                // The key holds the item's index in the old collection, so items can be unhooked
-                // only while they sit at the positions they had when they were hooked. For
-                // example, item 2 is looked up under the method name followed by 2.
+                // The key holds the item's index in the old collection. For example, item 2 is
+                // looked up under the method name followed by 2.
                 var eventDictionaryKeyCollection = $"{nameof(InformacaoShapePonto_CollectionChanged)}{i}";
                 var eventDictionaryKeyProperty = $"{nameof(InformacaoShapePonto_PropertyChanged)}{i}";
 
@@ -418,8 +417,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 ((INotifyCollectionChanged)informacaoShapePonto.Pontos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(index,
                     informacaoShapePorMutableEventDictionaryKeyCollection);
 
-                // Each item gets its own handler instance carrying its index. That is why a shared
-                // method reference cannot be used here, unlike the telemetry handlers.
+                // Each item gets its own handler instance, stored under the key for its index.
                 informacaoShapePonto.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(index, informacaoShapePorMutableEventDictionaryKeyProperty);
             }
         }

@@ -301,10 +301,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     {
                         ((INotifyCollectionChanged)Ponto.Pontos).CollectionChanged += InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
                         Ponto.PropertyChanged += InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        // Add passes -1 as the position, unlike Replace, which passes
-                        // NewStartingIndex.
-                        CriarOuReemplazarLayerShapePontosKdTree(Ponto, -1);
                     }
+                    // An Insert moves the later items up one, so the layers from NewStartingIndex
+                    // on are rebuilt in place; the last one is appended.
+                    for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapePonto.Count; i++)
+                        CriarOuReemplazarLayerShapePontosKdTree(ColecaoDeInformacaoShapePonto[i], i);
                 }
                 break;
             case NotifyCollectionChangedAction.Remove:
@@ -339,25 +340,24 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     {
 
                         // For a Replace, NewStartingIndex is the replaced slot, so this key finds
-                        // the delegates stored for that position. Detaching a delegate that is not
-                        // attached does nothing, so the lookup is harmless when the item never had
-                        // it.
+                        // the delegates stored for that position. They are detached from the
+                        // outgoing item, which OldItems holds.
+                        var OldPonto = (InformacaoShapePonto)e.OldItems[0];
                         if (eventCollectionHandlerDictionary.TryGetValue(key, out NotifyCollectionChangedEventHandler? deleg))
                         {
-                            ((INotifyCollectionChanged)SPonto.Pontos).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)OldPonto.Pontos).CollectionChanged -= deleg;
                         }
 
 
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChanged, out PropertyChangedEventHandler? delegatePropert))
                         {
-                            SPonto.PropertyChanged -= delegatePropert;
+                            OldPonto.PropertyChanged -= delegatePropert;
                         }
 
 
                         ((INotifyCollectionChanged)SPonto.Pontos).CollectionChanged += InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
                         SPonto.PropertyChanged += InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
                         // Replace passes the item's position so the layer in that slot is rebuilt.
-                        // Add passes -1 instead.
                         CriarOuReemplazarLayerShapePontosKdTree(SPonto, e.NewStartingIndex);
                     }
                 }
@@ -384,8 +384,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     {
                         ((INotifyCollectionChanged)Ponto.Linhas).CollectionChanged += InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, key);
                         Ponto.PropertyChanged += InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        CriarOuReemplazarLayerShapePolyLineKdTree(Ponto, -1);
                     }
+                    for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapeLinha.Count; i++)
+                        CriarOuReemplazarLayerShapePolyLineKdTree(ColecaoDeInformacaoShapeLinha[i], i);
                 }
                 break;
             case NotifyCollectionChangedAction.Remove:
@@ -415,15 +416,16 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     foreach (InformacaoShapeLinha SPonto in e.NewItems)
                     {
 
+                        var OldPonto = (InformacaoShapeLinha)e.OldItems[0];
                         if (eventCollectionHandlerDictionary.TryGetValue(key, out NotifyCollectionChangedEventHandler? deleg))
                         {
-                            ((INotifyCollectionChanged)SPonto.Linhas).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)OldPonto.Linhas).CollectionChanged -= deleg;
                         }
 
 
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChanged, out PropertyChangedEventHandler? delegatePropert))
                         {
-                            SPonto.PropertyChanged -= delegatePropert;
+                            OldPonto.PropertyChanged -= delegatePropert;
                         }
 
 
@@ -452,8 +454,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     {
                         ((INotifyCollectionChanged)Ponto.Poligonos).CollectionChanged += InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, key);
                         Ponto.PropertyChanged += InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        CriarOuReemplazarLayerShapePolygonosKdTree(Ponto, -1);
                     }
+                    for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapePoligono.Count; i++)
+                        CriarOuReemplazarLayerShapePolygonosKdTree(ColecaoDeInformacaoShapePoligono[i], i);
                 }
                 break;
             case NotifyCollectionChangedAction.Remove:
@@ -483,15 +486,16 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     foreach (InformacaoShapePoligono SPonto in e.NewItems)
                     {
 
+                        var OldPonto = (InformacaoShapePoligono)e.OldItems[0];
                         if (eventCollectionHandlerDictionary.TryGetValue(key, out NotifyCollectionChangedEventHandler? deleg))
                         {
-                            ((INotifyCollectionChanged)SPonto.Poligonos).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)OldPonto.Poligonos).CollectionChanged -= deleg;
                         }
 
 
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChanged, out PropertyChangedEventHandler? delegatePropert))
                         {
-                            SPonto.PropertyChanged -= delegatePropert;
+                            OldPonto.PropertyChanged -= delegatePropert;
                         }
 
 
@@ -526,8 +530,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     {
                         ((INotifyCollectionChanged)Ponto.Pontos).CollectionChanged += InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, key);
                         Ponto.PropertyChanged += InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        CriarOuReemplazarLayerPontosMutable(Ponto, -1);
                     }
+                    for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapePontoMutable.Count; i++)
+                        CriarOuReemplazarLayerPontosMutable(ColecaoDeInformacaoShapePontoMutable[i], i);
                 }
                 break;
             case NotifyCollectionChangedAction.Remove:
@@ -557,15 +562,16 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     foreach (InformacaoShapePonto SPonto in e.NewItems)
                     {
 
+                        var OldPonto = (InformacaoShapePonto)e.OldItems[0];
                         if (eventCollectionHandlerDictionary.TryGetValue(key, out NotifyCollectionChangedEventHandler? deleg))
                         {
-                            ((INotifyCollectionChanged)SPonto.Pontos).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)OldPonto.Pontos).CollectionChanged -= deleg;
                         }
 
 
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChanged, out PropertyChangedEventHandler? delegatePropert))
                         {
-                            SPonto.PropertyChanged -= delegatePropert;
+                            OldPonto.PropertyChanged -= delegatePropert;
                         }
 
 
@@ -600,8 +606,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     {
                         ((INotifyCollectionChanged)Ponto.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, key);
                         Ponto.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        CriarOuReemplazarLayerPolyLineMutable(Ponto, -1);
                     }
+                    for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapeLinhaMutable.Count; i++)
+                        CriarOuReemplazarLayerPolyLineMutable(ColecaoDeInformacaoShapeLinhaMutable[i], i);
                 }
                 break;
             case NotifyCollectionChangedAction.Remove:
@@ -632,15 +639,16 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     foreach (InformacaoShapeLinha SPonto in e.NewItems)
                     {
 
+                        var OldPonto = (InformacaoShapeLinha)e.OldItems[0];
                         if (eventCollectionHandlerDictionary.TryGetValue(key, out NotifyCollectionChangedEventHandler? deleg))
                         {
-                            ((INotifyCollectionChanged)SPonto.Linhas).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)OldPonto.Linhas).CollectionChanged -= deleg;
                         }
 
 
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChanged, out PropertyChangedEventHandler? delegatePropert))
                         {
-                            SPonto.PropertyChanged -= delegatePropert;
+                            OldPonto.PropertyChanged -= delegatePropert;
                         }
 
 

@@ -34,9 +34,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     // entry, so Remove and Replace can later fetch this exact delegate.
                     newItem.Poligonos.CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex, keyInformacaoCollectionChanged);
                     newItem.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex, keyInformacaoPropertyChanged);
-                    // Add passes -1 here, while Replace passes the item's position.
-                    CriarOuReemplazarLayerPolygonosMutable(newItem, -1);
                 }
+                // An Insert moves the later items up one, so their layers are rebuilt from
+                // NewStartingIndex on, while Replace rebuilds only the item's position.
+                for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapePoligonoMutable.Count; i++)
+                    CriarOuReemplazarLayerPolygonosMutable(ColecaoDeInformacaoShapePoligonoMutable[i], i);
                 break;
 
             case NotifyCollectionChangedAction.Remove:
@@ -78,17 +80,17 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 if (e.NewItems is null) break;
                 foreach (InformacaoShapePoligono newItem in e.NewItems)
                 {
-                    // Detaching first keeps a second subscription off the item when it already
-                    // holds the handler stored under this key. Removing a delegate that was never
-                    // attached has no effect.
+                    // The handlers stored under this key come off the outgoing item, which
+                    // OldItems holds, so it no longer drives this position.
+                    var oldItem = (InformacaoShapePoligono)e.OldItems[0];
                     if (eventCollectionHandlerDictionary.TryGetValue(keyInformacaoCollectionChanged, out var handler))
                     {
-                        newItem.Poligonos.CollectionChanged -= handler;
+                        oldItem.Poligonos.CollectionChanged -= handler;
                     }
 
                     if (eventPropertyHandlerDictionary.TryGetValue(keyInformacaoPropertyChanged, out var handlerProperty))
                     {
-                        newItem.PropertyChanged -= handlerProperty;
+                        oldItem.PropertyChanged -= handlerProperty;
                     }
 
                     // These calls overwrite the dictionary entries for this key, so the handlers
@@ -216,9 +218,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
     }
 
     /// <summary>
-    /// Builds the handler for a point collection at a fixed layer position. The index is captured
-    /// when the handler is created, so events are routed by that position and not by the sender's
-    /// current place.
+    /// Builds the handler for a point collection. The handler finds its item's current slot when it
+    /// fires, so it follows the item when items before it are removed or inserted; index is not
+    /// used. As it captures nothing but this control, every handler built here equals the others,
+    /// and the one stored under any of these keys detaches it from whichever item holds it.
     /// </summary>
     private NotifyCollectionChangedEventHandler InformacaoShapePonto_CollectionChanged(int index, string key)
     {
@@ -226,7 +229,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             if (sender != null)
             {
-                InformacaoShapePontoCollectionChanged(sender, args, index);
+                InformacaoShapePontoCollectionChanged(sender, args, ColecaoDeInformacaoShapePonto.ToList().FindIndex(x => x.Pontos == sender));
             }
         });
 
@@ -265,7 +268,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             if (sender != null)
             {
-                InformacaoShapeLinhaCollectionChanged(sender, args, index);
+                InformacaoShapeLinhaCollectionChanged(sender, args, ColecaoDeInformacaoShapeLinha.ToList().FindIndex(x => x.Linhas == sender));
             }
         });
 
@@ -299,7 +302,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             if (sender != null)
             {
-                InformacaoShapePoligonoCollectionChanged(sender, args, index);
+                InformacaoShapePoligonoCollectionChanged(sender, args, ColecaoDeInformacaoShapePoligono.ToList().FindIndex(x => x.Poligonos == sender));
             }
         });
 
@@ -333,7 +336,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             if (sender != null)
             {
-                InformacaoShapePontoMutableCollectionChanged(sender, args, index);
+                InformacaoShapePontoMutableCollectionChanged(sender, args, ColecaoDeInformacaoShapePontoMutable.ToList().FindIndex(x => x.Pontos == sender));
             }
         });
 
@@ -397,7 +400,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             if (sender != null)
             {
-                InformacaoShapeLinhaMutableCollectionChanged(sender, args, index);
+                InformacaoShapeLinhaMutableCollectionChanged(sender, args, ColecaoDeInformacaoShapeLinhaMutable.ToList().FindIndex(x => x.Linhas == sender));
             }
         });
 
@@ -457,7 +460,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             if (sender != null)
             {
-                InformacaoShapePoligonoMutableCollectionChanged(sender, args, index);
+                InformacaoShapePoligonoMutableCollectionChanged(sender, args, ColecaoDeInformacaoShapePoligonoMutable.ToList().FindIndex(x => x.Poligonos == sender));
             }
         });
 
@@ -521,7 +524,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             if (sender != null)
             {
-                InformacaoShapePontoPropertyChanged(sender, args, index);
+                InformacaoShapePontoPropertyChanged(sender, args, ColecaoDeInformacaoShapePonto.IndexOf((InformacaoShapePonto)sender));
             }
         });
 

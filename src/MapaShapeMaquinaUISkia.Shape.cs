@@ -12,8 +12,8 @@ public partial class MapaShapeMaquinaUISkia
 {
     #region Shapes
     /// <summary>
-    /// Builds the change handler for a shape line layer and stores it under key. The layer index is
-    /// captured here and stays fixed for the handler's lifetime.
+    /// Builds the change handler for a shape line layer and stores it under key. As with the
+    /// collection handlers, it finds its item's current slot when it fires; index is not used.
     /// </summary>
     private PropertyChangedEventHandler InformacaoShapeLinha_PropertyChanged(int index, string key)
     {
@@ -21,7 +21,7 @@ public partial class MapaShapeMaquinaUISkia
         {
             if (sender is not null)
             {
-                InformacaoShapeLinhaPropertyChanged(sender, args, index);
+                InformacaoShapeLinhaPropertyChanged(sender, args, ColecaoDeInformacaoShapeLinha.IndexOf((InformacaoShapeLinha)sender));
             }
         });
         // The dictionary always ends up holding this new handler for the key. An earlier handler
@@ -77,7 +77,7 @@ public partial class MapaShapeMaquinaUISkia
         {
             if (sender is not null)
             {
-                InformacaoShapePoligonoPropertyChanged(sender, args, index);
+                InformacaoShapePoligonoPropertyChanged(sender, args, ColecaoDeInformacaoShapePoligono.IndexOf((InformacaoShapePoligono)sender));
             }
         });
         if (eventPropertyHandlerDictionary.TryAdd(key, handler))
@@ -118,7 +118,7 @@ public partial class MapaShapeMaquinaUISkia
         {
             if (sender is not null)
             {
-                InformacaoShapePontoMutablePropertyChanged(sender, args, index);
+                InformacaoShapePontoMutablePropertyChanged(sender, args, ColecaoDeInformacaoShapePontoMutable.IndexOf((InformacaoShapePonto)sender));
             }
         });
         if (eventPropertyHandlerDictionary.TryAdd(key, handler))
@@ -163,7 +163,7 @@ public partial class MapaShapeMaquinaUISkia
         {
             if (sender is not null)
             {
-                InformacaoShapeLinhaMutablePropertyChanged(sender, args, index);
+                InformacaoShapeLinhaMutablePropertyChanged(sender, args, ColecaoDeInformacaoShapeLinhaMutable.IndexOf((InformacaoShapeLinha)sender));
             }
         });
         if (eventPropertyHandlerDictionary.TryAdd(key, handler))
@@ -206,7 +206,7 @@ public partial class MapaShapeMaquinaUISkia
         {
             if (sender is not null)
             {
-                InformacaoShapePoligonoMutablePropertyChanged(sender, args, index);
+                InformacaoShapePoligonoMutablePropertyChanged(sender, args, ColecaoDeInformacaoShapePoligonoMutable.IndexOf((InformacaoShapePoligono)sender));
             }
         });
         if (eventPropertyHandlerDictionary.TryAdd(key, handler))

@@ -285,6 +285,34 @@ public class MapaShapeMaquinaUISkiaTests
     }
 
     [AvaloniaFact]
+    public void MutableShapeLayers_AfterAnOuterReplaceRemoveAtOrInsert_EachItemDrivesOnlyItsOwnLayer()
+    {
+        InformacaoShapePonto Item(double leste)
+        {
+            var item = new InformacaoShapePonto(Legenda);
+            item.Pontos.Add(new ShapePonto(P(0, leste)));
+            return item;
+        }
+        InformacaoShapePonto a = Item(0), b = Item(20), c = Item(40), d = Item(60);
+        var itens = new ObservableCollection<InformacaoShapePonto> { a, b };
+        var mapa = new MapaShapeMaquinaUISkia { ColecaoDeInformacaoShapePontoMutable = itens };
+        Mostrar(mapa);
+
+        itens[0] = c;
+        a.Visivel = false;
+        a.Pontos.RemoveAt(0);
+        itens.RemoveAt(0);
+        b.Pontos.RemoveAt(0);
+        b.Pontos.Add(new ShapePonto(P(50, 20)));
+        itens.Insert(0, d);
+        d.Visivel = false;
+        var camadas = mapa.MapaComponentMaquina.LayerPrimitiveKdTree.LayerPontosMutable;
+        Assert.Equal([false, true], camadas.Select(l => l.Visivel));
+        Assert.Equal([P(0, 60)], camadas[0].Items);
+        Assert.Equal([P(50, 20)], camadas[1].Items);
+    }
+
+    [AvaloniaFact]
     public void ManobraInfo_DrawsTheManoeuvreMarkerInItsPaint()
     {
         var mapa = new MapaShapeMaquinaUISkia { Bandeiras = P(0, 0), ManobraInfo = new ManobraInfo { Size = 28, Position = P(50, 50), Paint = new Paint(4, new Color(0, 160, 0, 255)) } };
