@@ -90,9 +90,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     {
                         foreach (ColecaoTelemetriaContinua ColecaoTelemetria in e.NewItems)
                         {
-                            // Detach-then-attach keeps one PropertyChanged subscription even if
+                            // Detach-then-attach keeps one subscription of each handler even if
                             // the same item is added again.
                             ColecaoTelemetria.PropertyChanged -= TelemetriaContinua_PropertyChanged;
+                            ((INotifyCollectionChanged)ColecaoTelemetria.Telemetrias).CollectionChanged -= TelemetriasContinuasSecao_CollectionChanged;
+                            ((INotifyCollectionChanged)ColecaoTelemetria.Telemetrias).CollectionChanged -= TelemetriasContinuas_CollectionChanged;
                             ColecaoTelemetria.PropertyChanged += TelemetriaContinua_PropertyChanged;
                             // LegendaSecao selects which of the two handlers listens to
                             // Telemetrias. The choice is made once, when the item is added.

@@ -129,6 +129,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
                 break;
             case NotifyCollectionChangedAction.Remove:
+            // A Replace removes the outgoing devices here and then adds the incoming ones as Add
+            // does.
+            case NotifyCollectionChangedAction.Replace:
                 if (e.OldItems is null) return;
 
                 foreach (DispositivoTrabalhandoPorAplicacao newItem in e.OldItems)
@@ -168,39 +171,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
                     if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoTelemetriaContinuaResumida?.RemoveAt((int)removeIndex);
                 }
-                break;
-            case NotifyCollectionChangedAction.Replace:
-                if (e.NewItems is null) return;
-
-                foreach (DispositivoTrabalhandoPorAplicacao newItem in e.NewItems)
-                {
-                    // Only slots that already hold the new item's collection are rewritten. A
-                    // collection not yet in the aggregate is not added here.
-                    int? replaceIndex = ColecaoDeColecaoApontamentoAlarme?.IndexOf(newItem.ColecaoApontamentoAlarme);
-                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoApontamentoAlarme != null) ColecaoDeColecaoApontamentoAlarme[(int)replaceIndex] = newItem.ColecaoApontamentoAlarme;
-
-                    replaceIndex = ColecaoDeColecaoTelemetriaPontual?.IndexOf(newItem.ColecaoTelemetriaPontual);
-                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoTelemetriaPontual != null) ColecaoDeColecaoTelemetriaPontual[(int)replaceIndex] = newItem.ColecaoTelemetriaPontual;
-
-                    replaceIndex = ColecaoDeColecaoTelemetriaIntermitente?.IndexOf(newItem.ColecaoTelemetriaIntermitente);
-                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoTelemetriaIntermitente != null) ColecaoDeColecaoTelemetriaIntermitente[(int)replaceIndex] = newItem.ColecaoTelemetriaIntermitente;
-
-                    replaceIndex = ColecaoDeColecaoTelemetriaContinua?.IndexOf(newItem.ColecaoTelemetriaContinua);
-                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoTelemetriaContinua != null) ColecaoDeColecaoTelemetriaContinua[(int)replaceIndex] = newItem.ColecaoTelemetriaContinua;
-
-                    replaceIndex = ColecaoDeColecaoApontamentoAlarmeResumido?.IndexOf(newItem.ColecaoApontamentoAlarmeResumido);
-                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoApontamentoAlarmeResumido != null) ColecaoDeColecaoApontamentoAlarmeResumido[(int)replaceIndex] = newItem.ColecaoApontamentoAlarmeResumido;
-
-                    replaceIndex = ColecaoDeColecaoTelemetriaPontualResumida?.IndexOf(newItem.ColecaoTelemetriaPontualResumida);
-                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoTelemetriaPontualResumida != null) ColecaoDeColecaoTelemetriaPontualResumida[(int)replaceIndex] = newItem.ColecaoTelemetriaPontualResumida;
-
-                    replaceIndex = ColecaoDeColecaoTelemetriaIntermitenteResumida?.IndexOf(newItem.ColecaoTelemetriaIntermitenteResumida);
-                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoTelemetriaIntermitenteResumida != null) ColecaoDeColecaoTelemetriaIntermitenteResumida[(int)replaceIndex] = newItem.ColecaoTelemetriaIntermitenteResumida;
-
-                    replaceIndex = ColecaoDeColecaoTelemetriaContinuaResumida?.IndexOf(newItem.ColecaoTelemetriaContinuaResumida);
-                    if (replaceIndex is not null && replaceIndex >= 0 && ColecaoDeColecaoTelemetriaContinuaResumida != null) ColecaoDeColecaoTelemetriaContinuaResumida[(int)replaceIndex] = newItem.ColecaoTelemetriaContinuaResumida;
-                }
-
+                if (e.Action == NotifyCollectionChangedAction.Replace) goto case NotifyCollectionChangedAction.Add;
                 break;
             case NotifyCollectionChangedAction.Reset:
                 // Reset assigns new empty instances instead of clearing the old ones. Code holding

@@ -263,9 +263,8 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             if (ColecaoDeColecaoApontamentoAlarme != null && ColecaoDeColecaoApontamentoAlarme.Count == 0) return;
 
             var apontamentoAlarme = (ColecaoApontamentoAlarme)sender;
-            // The indexer throws KeyNotFoundException if this identity was never registered with a
-            // layer index. The layer must be created before its properties change.
-            var index = MapaComponentMaquina.IndexApontamentoAlarmeDictionary[apontamentoAlarme.Identidade];
+            // A collection with no layer index (never added, or taken off the map) is left alone.
+            if (!MapaComponentMaquina.IndexApontamentoAlarmeDictionary.TryGetValue(apontamentoAlarme.Identidade, out var index)) return;
 
             switch (e.PropertyName)
             {
@@ -289,8 +288,8 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             if (ColecaoDeColecaoTelemetriaPontual != null && ColecaoDeColecaoTelemetriaPontual.Count == 0) return;
 
             var telemetriaPontual = (ColecaoTelemetriaPontual)sender;
-            // Same rule: the identity must already have a layer index, or the lookup throws.
-            var index = MapaComponentMaquina.IndexTelemetriaPontualDictionary[telemetriaPontual.Identidade];
+            // Same rule: a collection with no layer index is left alone.
+            if (!MapaComponentMaquina.IndexTelemetriaPontualDictionary.TryGetValue(telemetriaPontual.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
@@ -309,8 +308,8 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             if (ColecaoDeColecaoTelemetriaIntermitente != null && ColecaoDeColecaoTelemetriaIntermitente.Count == 0) return;
 
             var telemetriaIntermitente = (ColecaoTelemetriaIntermitente)sender;
-            // The identity must already be registered, as above.
-            var index = MapaComponentMaquina.IndexTelemetriaIntermitenteDictionary[telemetriaIntermitente.Identidade];
+            // Same rule: a collection with no layer index is left alone.
+            if (!MapaComponentMaquina.IndexTelemetriaIntermitenteDictionary.TryGetValue(telemetriaIntermitente.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
@@ -329,8 +328,8 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             if (ColecaoDeColecaoTelemetriaContinua != null && ColecaoDeColecaoTelemetriaContinua.Count == 0) return;
 
             var telementriaContinua = (ColecaoTelemetriaContinua)sender;
-            // The identity must already be registered, as above.
-            var index = MapaComponentMaquina.IndexTelemetriaContinuaDictionary[telementriaContinua.Identidade];
+            // Same rule: a collection with no layer index is left alone.
+            if (!MapaComponentMaquina.IndexTelemetriaContinuaDictionary.TryGetValue(telementriaContinua.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
@@ -354,8 +353,8 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             if (ColecaoDeColecaoApontamentoAlarmeResumido != null && ColecaoDeColecaoApontamentoAlarmeResumido.Count == 0) return;
 
             var apontamentoAlarmeResumido = (ColecaoApontamentoAlarmeResumido)sender;
-            // The identity must already be registered, as above.
-            var index = MapaComponentMaquina.IndexApontametoAlarmeResumidoDictionary[apontamentoAlarmeResumido.Identidade];
+            // Same rule: a collection with no layer index is left alone.
+            if (!MapaComponentMaquina.IndexApontametoAlarmeResumidoDictionary.TryGetValue(apontamentoAlarmeResumido.Identidade, out var index)) return;
 
             switch (e.PropertyName)
             {
@@ -393,8 +392,8 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             if (ColecaoDeColecaoTelemetriaPontualResumida != null && ColecaoDeColecaoTelemetriaPontualResumida.Count == 0) return;
 
             var telemetriaPontualResumida = (ColecaoTelemetriaPontualResumida)sender;
-            // The identity must already be registered, as above.
-            var index = MapaComponentMaquina.IndexTelemetriaPontualResumidoDictionary[telemetriaPontualResumida.Identidade];
+            // Same rule: a collection with no layer index is left alone.
+            if (!MapaComponentMaquina.IndexTelemetriaPontualResumidoDictionary.TryGetValue(telemetriaPontualResumida.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
@@ -413,8 +412,8 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             if (ColecaoDeColecaoTelemetriaIntermitenteResumida != null && ColecaoDeColecaoTelemetriaIntermitenteResumida.Count == 0) return;
 
             var telemetriaIntermitentelResumida = (ColecaoTelemetriaIntermitenteResumida)sender;
-            // The identity must already be registered, as above.
-            var index = MapaComponentMaquina.IndexTelemetriaIntermitenteResumidoDictionary[telemetriaIntermitentelResumida.Identidade];
+            // Same rule: a collection with no layer index is left alone.
+            if (!MapaComponentMaquina.IndexTelemetriaIntermitenteResumidoDictionary.TryGetValue(telemetriaIntermitentelResumida.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
@@ -433,8 +432,8 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             if (ColecaoDeColecaoTelemetriaContinuaResumida != null && ColecaoDeColecaoTelemetriaContinuaResumida.Count == 0) return;
 
             var telemetriaContinuaResumida = (ColecaoTelemetriaContinuaResumida)sender;
-            // The identity must already be registered, as above.
-            var index = MapaComponentMaquina.IndexTelemetriaContinuaResumidoDictionary[telemetriaContinuaResumida.Identidade];
+            // Same rule: a collection with no layer index is left alone.
+            if (!MapaComponentMaquina.IndexTelemetriaContinuaResumidoDictionary.TryGetValue(telemetriaContinuaResumida.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":

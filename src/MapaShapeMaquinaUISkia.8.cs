@@ -174,10 +174,12 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
                     SelectedVehicle.Status.StatusSensorPosicao.Heading);
             }
 
-            if (SelectedVehicle is null || SelectedVehicle.Identidade != veiculo.Identidade)
+            // A vehicle that is not on the map (never added, removed or cleared) has no index and
+            // is left alone.
+            if ((SelectedVehicle is null || SelectedVehicle.Identidade != veiculo.Identidade)
+                && MapaComponentMaquina.VehiclesIndexDictionary.TryGetValue(veiculo.Identidade, out int index))
             {
-                // The indexer throws if the vehicle was never added to the map.
-                SetVehiclePositionAndHeading(veiculo.Status.StatusSensorPosicao.Posicao, veiculo.Status.StatusSensorPosicao.Heading, MapaComponentMaquina.VehiclesIndexDictionary[veiculo.Identidade]);
+                SetVehiclePositionAndHeading(veiculo.Status.StatusSensorPosicao.Posicao, veiculo.Status.StatusSensorPosicao.Heading, index);
             }
         }
 

@@ -196,6 +196,35 @@ public class MapaShapeMaquinaUISkiaTests
     }
 
     [AvaloniaFact]
+    public void VehiclesAndDevicesOffTheMap_ChangeNothing_AndADeviceAddedAgainOrReplacedIsDrawnOnce()
+    {
+        DispositivoTrabalhando a = Campo.Veiculo("A", 0, 0), b = Campo.Veiculo("B", 100, 100);
+        DispositivoTrabalhandoPorAplicacao d1 = new(Legenda), d2 = new(Legenda), d3 = new(Legenda);
+        d2.ColecaoTelemetriaPontual.Telemetrias.Add(new TelemetriaPontual(P(0, 100), [20]));
+        d3.ColecaoTelemetriaPontual.Telemetrias.Add(new TelemetriaPontual(P(0, 0), [1]));
+        var veiculos = new ObservableCollection<DispositivoTrabalhando> { a, b };
+        var dispositivos = new ObservableCollection<DispositivoTrabalhandoPorAplicacao> { d1, d2 };
+        var mapa = new MapaShapeMaquinaUISkia { Veiculos = veiculos, DispositivosTrabalhandoPorAplicacao = dispositivos };
+        var janela = Mostrar(mapa);
+
+        veiculos.RemoveAt(0);
+        a.Status = Status(50, 50);
+        dispositivos.Remove(d1);
+        d1.ColecaoTelemetriaPontual.Visivel = false;
+        dispositivos.Add(d1);
+        d1.ColecaoTelemetriaContinua.Telemetrias.Add(new TelemetriaContinuaGeometria(Quadrado(20, 40, 60), [20]));
+        dispositivos[0] = d3;
+        var px = Quadro(janela);
+        Cor(AzulMeio, px(Tela(mapa, P(50, 70))));
+        Cor(Vermelho, px(Tela(mapa, P(0, 0))));
+        Cor(Fundo, px(Tela(mapa, P(0, 100))));
+
+        mapa.ClearAllPrimitivesAndVehicles();
+        b.Status = Status(0, 0);
+        d3.ColecaoTelemetriaPontual.Visivel = false;
+    }
+
+    [AvaloniaFact]
     public void Bandeiras_EachPositionAddsAFlag_ThatHideShowBanderaAndHideShowAllImagesToggle()
     {
         // Two vehicles in the other corners hold the aerial view still.
