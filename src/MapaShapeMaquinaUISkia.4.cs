@@ -326,11 +326,6 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         // Clearing comes before the null check, so assigning null removes every drawn implement.
         mapaShapeMaquinaUi.ClearAllImplements();
 
-        // When the new value is null, the method returns here. The section handlers below are then
-        // neither removed from the old controllers nor added.
-        if (mapaShapeMaquinaUi.Implements is null)
-            return;
-
         if (oldValue != null)
             foreach (var controlador in oldValue)
             {
@@ -342,6 +337,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     ((INotifyCollectionChanged)controlador.Secoes).CollectionChanged -= handler;
                 }
             }
+
+        // When the new value is null, the method returns here, once the old controllers' section
+        // handlers are removed.
+        if (mapaShapeMaquinaUi.Implements is null)
+            return;
 
         // Each call to the factory produces a handler bound to one controller identity. Removing
         // it later relies on the same handler instance being stored under that identity.

@@ -160,6 +160,21 @@ public class MapaShapeMaquinaUISkiaTests
     }
 
     [AvaloniaFact]
+    public void Implements_BoundAgainAfterNull_HandleEachSectionChangeOnce()
+    {
+        var secoes = new ObservableCollection<ControladorSecao> { new(true) };
+        var implementos = new ObservableCollection<Controlador> { new(new IdentidadeDispositivoControlando("I"), secoes) };
+        var mapa = new MapaShapeMaquinaUISkia { Implements = implementos };
+        Mostrar(mapa);
+        mapa.Implements = null;
+        mapa.Implements = implementos;
+        int vezes = 0;
+        mapa.MapaComponentMaquina.Invalidated += () => vezes++;
+        secoes[0] = new ControladorSecao(false);
+        Assert.Equal(1, vezes);
+    }
+
+    [AvaloniaFact]
     public void DispositivosTrabalhandoPorAplicacao_DrawEachRecordInItsLegendColour_OneSlotPerDevice()
     {
         var d1 = new DispositivoTrabalhandoPorAplicacao(Legenda);
