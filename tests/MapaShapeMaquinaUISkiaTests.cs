@@ -160,6 +160,21 @@ public class MapaShapeMaquinaUISkiaTests
     }
 
     [AvaloniaFact]
+    public void Implements_BoundAgainAfterNull_HandleEachSectionChangeOnce()
+    {
+        var secoes = new ObservableCollection<ControladorSecao> { new(true) };
+        var implementos = new ObservableCollection<Controlador> { new(new IdentidadeDispositivoControlando("I"), secoes) };
+        var mapa = new MapaShapeMaquinaUISkia { Implements = implementos };
+        Mostrar(mapa);
+        mapa.Implements = null;
+        mapa.Implements = implementos;
+        int vezes = 0;
+        mapa.MapaComponentMaquina.Invalidated += () => vezes++;
+        secoes[0] = new ControladorSecao(false);
+        Assert.Equal(1, vezes);
+    }
+
+    [AvaloniaFact]
     public void DispositivosTrabalhandoPorAplicacao_DrawEachRecordInItsLegendColour_OneSlotPerDevice()
     {
         var d1 = new DispositivoTrabalhandoPorAplicacao(Legenda);
@@ -193,6 +208,35 @@ public class MapaShapeMaquinaUISkiaTests
         Assert.Empty(k.LayerPontosKdTreeTelemetriaPontual[0].Items);
         Assert.Equal(0, mapa.MapaComponentMaquina.IndexTelemetriaContinuaDictionary[d2.ColecaoTelemetriaContinua.Identidade]);
         Cor(Fundo, Quadro(janela)(Tela(mapa, P(100, 50))));
+    }
+
+    [AvaloniaFact]
+    public void VehiclesAndDevicesOffTheMap_ChangeNothing_AndADeviceAddedAgainOrReplacedIsDrawnOnce()
+    {
+        DispositivoTrabalhando a = Campo.Veiculo("A", 0, 0), b = Campo.Veiculo("B", 100, 100);
+        DispositivoTrabalhandoPorAplicacao d1 = new(Legenda), d2 = new(Legenda), d3 = new(Legenda);
+        d2.ColecaoTelemetriaPontual.Telemetrias.Add(new TelemetriaPontual(P(0, 100), [20]));
+        d3.ColecaoTelemetriaPontual.Telemetrias.Add(new TelemetriaPontual(P(0, 0), [1]));
+        var veiculos = new ObservableCollection<DispositivoTrabalhando> { a, b };
+        var dispositivos = new ObservableCollection<DispositivoTrabalhandoPorAplicacao> { d1, d2 };
+        var mapa = new MapaShapeMaquinaUISkia { Veiculos = veiculos, DispositivosTrabalhandoPorAplicacao = dispositivos };
+        var janela = Mostrar(mapa);
+
+        veiculos.RemoveAt(0);
+        a.Status = Status(50, 50);
+        dispositivos.Remove(d1);
+        d1.ColecaoTelemetriaPontual.Visivel = false;
+        dispositivos.Add(d1);
+        d1.ColecaoTelemetriaContinua.Telemetrias.Add(new TelemetriaContinuaGeometria(Quadrado(20, 40, 60), [20]));
+        dispositivos[0] = d3;
+        var px = Quadro(janela);
+        Cor(AzulMeio, px(Tela(mapa, P(50, 70))));
+        Cor(Vermelho, px(Tela(mapa, P(0, 0))));
+        Cor(Fundo, px(Tela(mapa, P(0, 100))));
+
+        mapa.ClearAllPrimitivesAndVehicles();
+        b.Status = Status(0, 0);
+        d3.ColecaoTelemetriaPontual.Visivel = false;
     }
 
     [AvaloniaFact]
@@ -282,6 +326,34 @@ public class MapaShapeMaquinaUISkiaTests
         Cor(AzulMeio, px(Tela(mapa, P(80, 20))));
         Cor(Azul, px(Tela(mapa, P(100, 0))));
         Cor(Vermelho, px(Tela(mapa, P(50, 100))));
+    }
+
+    [AvaloniaFact]
+    public void MutableShapeLayers_AfterAnOuterReplaceRemoveAtOrInsert_EachItemDrivesOnlyItsOwnLayer()
+    {
+        InformacaoShapePonto Item(double leste)
+        {
+            var item = new InformacaoShapePonto(Legenda);
+            item.Pontos.Add(new ShapePonto(P(0, leste)));
+            return item;
+        }
+        InformacaoShapePonto a = Item(0), b = Item(20), c = Item(40), d = Item(60);
+        var itens = new ObservableCollection<InformacaoShapePonto> { a, b };
+        var mapa = new MapaShapeMaquinaUISkia { ColecaoDeInformacaoShapePontoMutable = itens };
+        Mostrar(mapa);
+
+        itens[0] = c;
+        a.Visivel = false;
+        a.Pontos.RemoveAt(0);
+        itens.RemoveAt(0);
+        b.Pontos.RemoveAt(0);
+        b.Pontos.Add(new ShapePonto(P(50, 20)));
+        itens.Insert(0, d);
+        d.Visivel = false;
+        var camadas = mapa.MapaComponentMaquina.LayerPrimitiveKdTree.LayerPontosMutable;
+        Assert.Equal([false, true], camadas.Select(l => l.Visivel));
+        Assert.Equal([P(0, 60)], camadas[0].Items);
+        Assert.Equal([P(50, 20)], camadas[1].Items);
     }
 
     [AvaloniaFact]
