@@ -211,10 +211,10 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             // ?.Count gives null, which is not equal to 0, so handling goes on.
             if (ColecaoDeColecaoApontamentoAlarme?.Count == 0) return;
             var colecaoApontamentoAlarme = (ColecaoApontamentoAlarme)sender!;
-            // The indexer throws KeyNotFoundException when this Identidade has no layer index. The
-            // cast above throws InvalidCastException if the sender is not a
+            // The cast above throws InvalidCastException if the sender is not a
             // ColecaoApontamentoAlarme.
-            var index = MapaComponentMaquina.IndexApontamentoAlarmeDictionary[colecaoApontamentoAlarme.Identidade];
+            // A collection with no layer index (never added, or taken off the map) is left alone.
+            if (!MapaComponentMaquina.IndexApontamentoAlarmeDictionary.TryGetValue(colecaoApontamentoAlarme.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
@@ -234,10 +234,10 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
         private void ColecaoTelemetriaPontual_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // Same guard as the alarm handler: it returns only for an existing, empty outer
-            // collection. The dictionary lookup throws for an Identidade without a layer index.
+            // collection.
             if (ColecaoDeColecaoTelemetriaPontual?.Count == 0) return;
             var colecaoTelemetriaPontual = (ColecaoTelemetriaPontual)sender!;
-            var index = MapaComponentMaquina.IndexTelemetriaPontualDictionary[colecaoTelemetriaPontual.Identidade];
+            if (!MapaComponentMaquina.IndexTelemetriaPontualDictionary.TryGetValue(colecaoTelemetriaPontual.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
@@ -254,11 +254,10 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
 
         private void TelemetriaIntermitente_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // Same guard and lookup rules as the alarm handler. An unknown Identidade throws
-            // before any property is handled.
+            // Same guard and lookup rules as the alarm handler.
             if (ColecaoDeColecaoTelemetriaIntermitente?.Count == 0) return;
             var colecaoTelemetriaIntermitente = (ColecaoTelemetriaIntermitente)sender!;
-            var index = MapaComponentMaquina.IndexTelemetriaIntermitenteDictionary[colecaoTelemetriaIntermitente.Identidade];
+            if (!MapaComponentMaquina.IndexTelemetriaIntermitenteDictionary.TryGetValue(colecaoTelemetriaIntermitente.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
@@ -275,11 +274,10 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
 
         private void TelemetriaContinua_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // Same guard and lookup rules as the alarm handler. An unknown Identidade throws
-            // before any property is handled.
+            // Same guard and lookup rules as the alarm handler.
             if (ColecaoDeColecaoTelemetriaContinua?.Count == 0) return;
             var colecaoTelemetriaContinua = (ColecaoTelemetriaContinua)sender!;
-            var index = MapaComponentMaquina.IndexTelemetriaContinuaDictionary[colecaoTelemetriaContinua.Identidade];
+            if (!MapaComponentMaquina.IndexTelemetriaContinuaDictionary.TryGetValue(colecaoTelemetriaContinua.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
@@ -303,7 +301,7 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             // through IndexApontametoAlarmeResumidoDictionary.
             if (ColecaoDeColecaoApontamentoAlarmeResumido?.Count == 0) return;
             var colecaoAlarmeResumido = (ColecaoApontamentoAlarmeResumido)sender!;
-            var index = MapaComponentMaquina.IndexApontametoAlarmeResumidoDictionary[colecaoAlarmeResumido.Identidade];
+            if (!MapaComponentMaquina.IndexApontametoAlarmeResumidoDictionary.TryGetValue(colecaoAlarmeResumido.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
@@ -336,11 +334,10 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
         }
         private void TelemetriaPontualResumida_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // Same guard and lookup rules as the alarm handler. An unknown Identidade throws
-            // KeyNotFoundException.
+            // Same guard and lookup rules as the alarm handler.
             if (ColecaoDeColecaoTelemetriaPontualResumida?.Count == 0) return;
             var colecaoTelemetriaPontualResumida = (ColecaoTelemetriaPontualResumida)sender!;
-            var index = MapaComponentMaquina.IndexTelemetriaPontualResumidoDictionary[colecaoTelemetriaPontualResumida.Identidade];
+            if (!MapaComponentMaquina.IndexTelemetriaPontualResumidoDictionary.TryGetValue(colecaoTelemetriaPontualResumida.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
@@ -356,11 +353,10 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
         }
         private void TelemetriaIntermitenteResumida_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // Same guard and lookup rules as the alarm handler. An unknown Identidade throws
-            // KeyNotFoundException.
+            // Same guard and lookup rules as the alarm handler.
             if (ColecaoDeColecaoTelemetriaIntermitenteResumida?.Count == 0) return;
             var colecaoTelemetriaIntermitenteResumida = (ColecaoTelemetriaIntermitenteResumida)sender!;
-            var index = MapaComponentMaquina.IndexTelemetriaIntermitenteResumidoDictionary[colecaoTelemetriaIntermitenteResumida.Identidade];
+            if (!MapaComponentMaquina.IndexTelemetriaIntermitenteResumidoDictionary.TryGetValue(colecaoTelemetriaIntermitenteResumida.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
@@ -376,11 +372,10 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
         }
         private void TelemetriaContinuaResumida_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // Same guard and lookup rules as the alarm handler. An unknown Identidade throws
-            // KeyNotFoundException.
+            // Same guard and lookup rules as the alarm handler.
             if (ColecaoDeColecaoTelemetriaContinuaResumida?.Count == 0) return;
             var colecaoTelemetriaContinuaResumida = (ColecaoTelemetriaContinuaResumida)sender!;
-            var index = MapaComponentMaquina.IndexTelemetriaContinuaResumidoDictionary[colecaoTelemetriaContinuaResumida.Identidade];
+            if (!MapaComponentMaquina.IndexTelemetriaContinuaResumidoDictionary.TryGetValue(colecaoTelemetriaContinuaResumida.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":

@@ -371,6 +371,7 @@ public class MapaShapeMaquinaUITests
         Assert.Empty(m.ImplementIndexDictionary);
         Assert.Empty(m.LayerPrimitiveKdTree.LayerPontosKdTreeTelemetriaPontual);
         Assert.Empty(m.LayerPrimitiveKdTree.LayerPontosKdTreeShapePontos);
+        d.ColecaoTelemetriaPontual.Visivel = false; // no longer on the map: changes nothing, throws nothing
 
         mapa.Veiculos.Remove(b); // no longer on the map: the indices stay as they are
         mapa.Veiculos.Add(a);
