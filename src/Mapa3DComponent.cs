@@ -726,22 +726,27 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         scene.SetVisible(flag, true);
     }
 
-    /// <summary>
-    /// Not guarded by componentInitialized. Calling it before OnInit touches scene while it is
-    /// null.
-    /// </summary>
     public void ClearPointA()
     {
+        if (!componentInitialized)
+            return;
+
         scene.SetVisible(markA, false);
     }
 
     public void ClearPointB()
     {
+        if (!componentInitialized)
+            return;
+
         scene.SetVisible(markB, false);
     }
 
     public void ClearFlag()
     {
+        if (!componentInitialized)
+            return;
+
         scene.SetVisible(flag, false);
     }
 
@@ -1091,6 +1096,9 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     /// </summary>
     public void ChangeCursor()
     {
+        if (!componentInitialized)
+            return;
+
         if (currentCursor == 0)
         {
             scene.SetVisible(arrow, false);

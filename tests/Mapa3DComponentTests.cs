@@ -130,6 +130,18 @@ public class Mapa3DComponentTests
     }
 
     [AvaloniaFact]
+    public void LimparAntesDeMostrarNaoFalha()
+    {
+        var map = new Mapa3DComponent { PontoA = M(5, 5), PontoB = M(5, 5), Bandeiras = [new ColecaoApontamentoAlarmeResumido(Legenda)] };
+        map.PontoA = null;
+        map.PontoB = null;
+        map.Bandeiras.Clear();
+        map.ChangeCursor(); // dropped, as the Set* calls are
+        Show(map);
+        Assert.Equal([true, false, false, false, false], Visiveis(map, "arrow", "genericTractor", "markA", "markB", "flag"));
+    }
+
+    [AvaloniaFact]
     public void RodasEEixoSeguemVelocidadeEAngulo()
     {
         var map = new Mapa3DComponent();
