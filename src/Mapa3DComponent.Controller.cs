@@ -149,15 +149,15 @@ public partial class Mapa3DComponent
                 {
                     foreach (InformacaoShapeLinha item in e.NewItems)
                     {
-                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged;
+                        item.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged;
 
-                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged;
+                        item.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged;
 
-                        // Appends regardless of NewStartingIndex. The drawn order matches the
-                        // source only for adds at the end.
-                        AddLine(item);
+                        // The entry goes at NewStartingIndex, so the drawn order matches the source.
+                        lines.Insert(e.NewStartingIndex, []);
+                        SetLine(item, e.NewStartingIndex);
                     }
                 }
                 break;
@@ -173,11 +173,11 @@ public partial class Mapa3DComponent
                 {
                     foreach (InformacaoShapeLinha item in e.NewItems)
                     {
-                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged;
+                        item.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged;
 
-                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged;
+                        item.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged;
 
                         SetLine(item, e.NewStartingIndex);
                     }
@@ -189,16 +189,16 @@ public partial class Mapa3DComponent
     }
 
     /// <summary>
-    /// Wraps a handler that carries the item's position. Each call returns a new delegate instance,
-    /// so removing one obtained from a separate call matches nothing.
+    /// Finds the item's current position when it fires. An item that has left the collection
+    /// (removed, replaced or cleared out) has the handler detached instead.
     /// </summary>
-    private PropertyChangedEventHandler InformacaoShapeLinhaMutable_PropertyChanged(int index)
+    private void InformacaoShapeLinhaMutable_PropertyChanged(object sender, PropertyChangedEventArgs args)
     {
-        return new PropertyChangedEventHandler((sender, args) =>
-        {
-            if (sender is not null)
-                InformacaoShapeLinhaMutablePropertyChanged(sender, args, index);
-        });
+        var index = ColecaoDeInformacaoShapeLinhaMutable?.IndexOf((InformacaoShapeLinha)sender) ?? -1;
+        if (index < 0)
+            ((InformacaoShapeLinha)sender).PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged;
+        else
+            InformacaoShapeLinhaMutablePropertyChanged(sender, args, index);
     }
 
     /// <summary>
@@ -221,18 +221,17 @@ public partial class Mapa3DComponent
         }
     }
 
-    private NotifyCollectionChangedEventHandler InformacaoShapeLinhaMutable_CollectionChanged(int index)
+    private void InformacaoShapeLinhaMutable_CollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
     {
-        return new NotifyCollectionChangedEventHandler((sender, args) =>
-        {
-            if (sender is not null)
-                InformacaoShapeLinhaMutableCollectionChanged(sender, args, index);
-        });
+        var index = ColecaoDeInformacaoShapeLinhaMutable?.ToList().FindIndex(x => x.Linhas == sender) ?? -1;
+        if (index < 0)
+            ((INotifyCollectionChanged)sender).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged;
+        else
+            InformacaoShapeLinhaMutableCollectionChanged(sender, args, index);
     }
 
     /// <summary>
-    /// index is the position of the owning item in the outer collection at the time the handler was
-    /// attached.
+    /// index is the position of the owning item in the outer collection when the event fires.
     /// </summary>
     private void InformacaoShapeLinhaMutableCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
     {
@@ -246,13 +245,13 @@ public partial class Mapa3DComponent
         {
             case NotifyCollectionChangedAction.Add:
                 // Only the newly added polylines are passed on. ChangeLine appends them to the
-                // entry, keeping the paints of the first entries.
-                var items = new Collection<GeoPolyLine2D>();
+                // entry, each painted for its own value.
+                var items = new Collection<ShapeLinha>();
                 if (e.NewItems is not null)
                 {
                     foreach (ShapeLinha item in e.NewItems)
                     {
-                        items.Add(item.Linha);
+                        items.Add(item);
                     }
                 }
                 ChangeLine(items, index);
@@ -262,7 +261,7 @@ public partial class Mapa3DComponent
                 lines[index].RemoveAt(e.OldStartingIndex);
                 break;
             case NotifyCollectionChangedAction.Reset:
-                RemoveLine(index);
+                lines[index].Clear();
                 break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems is not null)
@@ -297,15 +296,17 @@ public partial class Mapa3DComponent
                 {
                     foreach (InformacaoShapePoligono item in e.NewItems)
                     {
-                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged;
+                        item.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged;
 
-                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged;
+                        item.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged;
 
-                        // Appends both the geometry and the legend, at the end of polygons and
-                        // colors.
-                        AddPolygon(item);
+                        // Inserts both the geometry and the legend at NewStartingIndex of polygons
+                        // and colors.
+                        polygons.Insert(e.NewStartingIndex, []);
+                        colors.Insert(e.NewStartingIndex, item.Legenda);
+                        SetPolygon(item, e.NewStartingIndex);
                     }
                 }
                 break;
@@ -320,11 +321,11 @@ public partial class Mapa3DComponent
                 {
                     foreach (InformacaoShapePoligono item in e.NewItems)
                     {
-                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged;
+                        item.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged;
 
-                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged;
+                        item.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged;
 
                         // Also replaces the stored legend, so later ChangePolygon calls use the
                         // new one.
@@ -337,13 +338,13 @@ public partial class Mapa3DComponent
         }
     }
 
-    private NotifyCollectionChangedEventHandler InformacaoShapePoligonoMutable_CollectionChanged(int index)
+    private void InformacaoShapePoligonoMutable_CollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
     {
-        return new NotifyCollectionChangedEventHandler((sender, args) =>
-        {
-            if (sender is not null)
-                InformacaoShapePoligonoMutableCollectionChanged(sender, args, index);
-        });
+        var index = ColecaoDeInformacaoShapePoligonoMutable?.ToList().FindIndex(x => x.Poligonos == sender) ?? -1;
+        if (index < 0)
+            ((INotifyCollectionChanged)sender).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged;
+        else
+            InformacaoShapePoligonoMutableCollectionChanged(sender, args, index);
     }
 
     private void InformacaoShapePoligonoMutableCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
@@ -357,16 +358,16 @@ public partial class Mapa3DComponent
         switch (e.Action)
         {
             case NotifyCollectionChangedAction.Add:
-                var items = new Collection<GeoPolygon2D>();
+                var items = new Collection<ShapePoligono>();
                 if (e.NewItems is not null)
                 {
                     foreach (ShapePoligono item in e.NewItems)
                     {
-                        items.Add(item.Poligono);
+                        items.Add(item);
                     }
                 }
-                // The added polygons are appended to the entry, painted with the legend colour
-                // for value 0.
+                // The added polygons are appended to the entry, each painted with the legend
+                // colour for its own value.
                 ChangePolygon(items, index);
                 break;
             case NotifyCollectionChangedAction.Remove:
@@ -374,7 +375,7 @@ public partial class Mapa3DComponent
                 polygons[index].RemoveAt(e.OldStartingIndex);
                 break;
             case NotifyCollectionChangedAction.Reset:
-                RemovePolygon(index);
+                polygons[index].Clear();
                 break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems is not null)
@@ -394,13 +395,13 @@ public partial class Mapa3DComponent
         }
     }
 
-    private PropertyChangedEventHandler InformacaoShapePoligonoMutable_PropertyChanged(int index)
+    private void InformacaoShapePoligonoMutable_PropertyChanged(object sender, PropertyChangedEventArgs args)
     {
-        return new PropertyChangedEventHandler((sender, args) =>
-        {
-            if (sender is not null)
-                InformacaoShapePoligonoMutable_PropertyChanged(sender, args, index);
-        });
+        var index = ColecaoDeInformacaoShapePoligonoMutable?.IndexOf((InformacaoShapePoligono)sender) ?? -1;
+        if (index < 0)
+            ((InformacaoShapePoligono)sender).PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged;
+        else
+            InformacaoShapePoligonoMutable_PropertyChanged(sender, args, index);
     }
 
     /// <summary>

@@ -140,9 +140,8 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     }
 
     /// <summary>
-    /// Wires each item's inner handlers with the item's current position as their index. Those
-    /// handlers are built fresh on every call, so the -= lines cannot detach handlers that an
-    /// earlier call attached.
+    /// Moves each item's inner handlers from the old value to the new one. The handlers find their
+    /// item's position when they fire; removing before adding keeps an item from getting two.
     /// </summary>
     private static void ColecaoDeInformacaoShapeLinhaMutablePropertyChanged(Mapa3DComponent map3D, AvaloniaPropertyChangedEventArgs e)
     {
@@ -162,8 +161,8 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             for (int i = 0; i < oldItems.Count; i++)
             {
                 var linha = oldItems[i];
-                ((INotifyCollectionChanged)linha.Linhas).CollectionChanged -= map3D.InformacaoShapeLinhaMutable_CollectionChanged(i);
-                linha.PropertyChanged -= map3D.InformacaoShapeLinhaMutable_PropertyChanged(i);
+                ((INotifyCollectionChanged)linha.Linhas).CollectionChanged -= map3D.InformacaoShapeLinhaMutable_CollectionChanged;
+                linha.PropertyChanged -= map3D.InformacaoShapeLinhaMutable_PropertyChanged;
             }
         }
         if (newItems is not null)
@@ -171,8 +170,10 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             for (int i = 0; i < newItems.Count; i++)
             {
                 var linha = newItems[i];
-                ((INotifyCollectionChanged)linha.Linhas).CollectionChanged += map3D.InformacaoShapeLinhaMutable_CollectionChanged(i);
-                linha.PropertyChanged += map3D.InformacaoShapeLinhaMutable_PropertyChanged(i);
+                ((INotifyCollectionChanged)linha.Linhas).CollectionChanged -= map3D.InformacaoShapeLinhaMutable_CollectionChanged;
+                linha.PropertyChanged -= map3D.InformacaoShapeLinhaMutable_PropertyChanged;
+                ((INotifyCollectionChanged)linha.Linhas).CollectionChanged += map3D.InformacaoShapeLinhaMutable_CollectionChanged;
+                linha.PropertyChanged += map3D.InformacaoShapeLinhaMutable_PropertyChanged;
             }
         }
         // Both branches clear, so a reassignment always rebuilds lines from scratch in collection
@@ -212,8 +213,8 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             for (int i = 0; i < oldItems.Count; i++)
             {
                 var poligono = oldItems[i];
-                ((INotifyCollectionChanged)poligono.Poligonos).CollectionChanged -= map3D.InformacaoShapePoligonoMutable_CollectionChanged(i);
-                poligono.PropertyChanged -= map3D.InformacaoShapePoligonoMutable_PropertyChanged(i);
+                ((INotifyCollectionChanged)poligono.Poligonos).CollectionChanged -= map3D.InformacaoShapePoligonoMutable_CollectionChanged;
+                poligono.PropertyChanged -= map3D.InformacaoShapePoligonoMutable_PropertyChanged;
             }
         }
         if (newItems is not null)
@@ -221,8 +222,10 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             for (int i = 0; i < newItems.Count; i++)
             {
                 var poligono = newItems[i];
-                ((INotifyCollectionChanged)poligono.Poligonos).CollectionChanged += map3D.InformacaoShapePoligonoMutable_CollectionChanged(i);
-                poligono.PropertyChanged += map3D.InformacaoShapePoligonoMutable_PropertyChanged(i);
+                ((INotifyCollectionChanged)poligono.Poligonos).CollectionChanged -= map3D.InformacaoShapePoligonoMutable_CollectionChanged;
+                poligono.PropertyChanged -= map3D.InformacaoShapePoligonoMutable_PropertyChanged;
+                ((INotifyCollectionChanged)poligono.Poligonos).CollectionChanged += map3D.InformacaoShapePoligonoMutable_CollectionChanged;
+                poligono.PropertyChanged += map3D.InformacaoShapePoligonoMutable_PropertyChanged;
             }
         }
         if (map3D.ColecaoDeInformacaoShapePoligonoMutable is null)
@@ -787,8 +790,7 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             geometries.Add(GeoPolyLineToPolyline3D(geoPolyline[i], paint));
         }
 
-        // Always appends. The line set stays aligned with the source only if items are added at
-        // the end.
+        // Always appends; an item added to the collection gets its entry at its index instead.
         lines.Add(geometries);
     }
 
@@ -824,23 +826,28 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     }
 
     /// <summary>
-    /// Appends the polylines to lines[index], the i-th reusing the thickness and colour of the
-    /// entry's polyline at position i. lines[index] must not be empty, or the index runs out of range.
+    /// Appends the polylines to lines[index], each painted as SetLine paints it: with the legend of
+    /// the item at index, for the polyline's own value in the item's column.
     /// </summary>
-    public void ChangeLine(Collection<GeoPolyLine2D> polylines, int index)
+    public void ChangeLine(Collection<ShapeLinha> polylines, int index)
     {
+        var informacaoShapeLinha = ColecaoDeInformacaoShapeLinhaMutable[index];
+        var indexCut = informacaoShapeLinha.Coluna switch
+        {
+            ColunaSelecionada.Coluna2 => 1,
+            ColunaSelecionada.Coluna3 => 2,
+            ColunaSelecionada.Coluna4 => 3,
+            ColunaSelecionada.Coluna5 => 4,
+            _ => 0
+        };
+
         var geoPolyline = polylines.ToArray();
         var geometries = lines[index];
         for (int i = 0; i < geoPolyline.Length; i++)
         {
-            // Converts 0..1 float channels back to 0..255. For example, 1.0 gives 255 and 0.5
-            // gives 127.
-            var paint = new Paint(lines[index][i].Thickness, new Color((int)(255.999 * lines[index][i].Color.X),
-                                                                     (int)(255.999 * lines[index][i].Color.Y),
-                                                                     (int)(255.999 * lines[index][i].Color.Z),
-                                                                     (int)(255.999 * lines[index][i].Color.W)));
+            var paint = informacaoShapeLinha.Legenda.GetPaint(new Sensors(new float[] { geoPolyline[i].Coluna1, geoPolyline[i].Coluna2, geoPolyline[i].Coluna3, geoPolyline[i].Coluna4, geoPolyline[i].Coluna5 }).SensorsValue[indexCut]);
 
-            geometries.Add(GeoPolyLineToPolyline3D(geoPolyline[i], paint));
+            geometries.Add(GeoPolyLineToPolyline3D(geoPolyline[i].Linha, paint));
         }
 
         lines[index] = geometries;
@@ -848,6 +855,8 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
     public void ChangeLine(int index, GeoPolyLine2D polyline, int lineIdex)
     {
+        // Converts 0..1 float channels back to 0..255. For example, 1.0 gives 255 and 0.5
+        // gives 127.
         var paint = new Paint(lines[index][lineIdex].Thickness, new Color((int)(255.999 * lines[index][lineIdex].Color.X),
                                                                      (int)(255.999 * lines[index][lineIdex].Color.Y),
                                                                      (int)(255.999 * lines[index][lineIdex].Color.Z),
@@ -858,8 +867,7 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
     public void RemoveLine(int index)
     {
-        // Shifts every later entry down by one. Handlers that captured a higher index now refer to
-        // the next entry.
+        // Shifts every later entry down by one, as the collection's removal shifts its items.
         lines.RemoveAt(index);
     }
 
@@ -937,17 +945,26 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
     /// <summary>
     /// The parameter shadows the field, so the field is reached through this.polygons. The
-    /// polygons are appended to this.polygons[index], each painted with the legend's colour for
-    /// value 0, not its own sensor value.
+    /// polygons are appended to this.polygons[index], each painted with the stored legend's colour
+    /// for its own value in the column of the item at index, as SetPolygon paints them.
     /// </summary>
-    public void ChangePolygon(Collection<GeoPolygon2D> polygons, int index)
+    public void ChangePolygon(Collection<ShapePoligono> polygons, int index)
     {
+        var indexCut = ColecaoDeInformacaoShapePoligonoMutable[index].Coluna switch
+        {
+            ColunaSelecionada.Coluna2 => 1,
+            ColunaSelecionada.Coluna3 => 2,
+            ColunaSelecionada.Coluna4 => 3,
+            ColunaSelecionada.Coluna5 => 4,
+            _ => 0
+        };
+
         var geoPolygon = polygons.ToArray();
         var geometries = this.polygons[index];
         for (int i = 0; i < geoPolygon.Length; i++)
         {
-            var paint = colors[index].GetPaint(0);
-            geometries.Add(GeoPolygonToPolygon3D(geoPolygon[i], paint));
+            var paint = colors[index].GetPaint(new Sensors(new float[] { geoPolygon[i].Coluna1, geoPolygon[i].Coluna2, geoPolygon[i].Coluna3, geoPolygon[i].Coluna4, geoPolygon[i].Coluna5 }).SensorsValue[indexCut]);
+            geometries.Add(GeoPolygonToPolygon3D(geoPolygon[i].Poligono, paint));
         }
 
         this.polygons[index] = geometries;

@@ -241,13 +241,13 @@ public class Mapa3DComponentTests
         Assert.Equal([new(0, 0), new(-6, -3), new(-6, -6)], linha.Points.Select(Arredonda));
         Assert.Equal((new Vector4(10, 20, 30, 255) / 255, 2f), (linha.Color, linha.Thickness));
 
-        // Inside an item: Add appends with the first shape's paint, Replace keeps the replaced
+        // Inside an item: Add appends painted for its own value, Replace keeps the replaced
         // shape's paint, Remove drops only that shape.
         item.Linhas.Add(new ShapeLinha(new GeoPolyLine2D(M(0, 0), M(0, 10))) { Coluna1 = 15 });
         Assert.Equal(2, lines[0].Count);
         item.Linhas[1] = new ShapeLinha(new GeoPolyLine2D(M(0, 0), M(10, 0)));
         Assert.Equal([new(0, 0), new(0, -3)], lines[0][1].Points.Select(Arredonda));
-        Assert.Equal(linha.Color, lines[0][1].Color);
+        Assert.Equal(new Vector4(200, 100, 50, 255) / 255, lines[0][1].Color);
         item.Linhas.RemoveAt(0);
         Assert.Equal([new(0, 0), new(0, -3)], Assert.Single(lines[0]).Points.Select(Arredonda));
 
@@ -270,6 +270,43 @@ public class Mapa3DComponentTests
     }
 
     [AvaloniaFact]
+    public void EdicoesInternasAposMudancasExternas()
+    {
+        var map = new Mapa3DComponent();
+        Show(map);
+        ShapeLinha L(float valor) => new(new GeoPolyLine2D(M(0, 0), M(10, 20))) { Coluna1 = valor };
+        InformacaoShapeLinha a = new(Legenda), b = new(Legenda), c = new(Legenda);
+        var colecao = new ObservableCollection<InformacaoShapeLinha> { a, b };
+        map.ColecaoDeInformacaoShapeLinhaMutable = colecao;
+        var lines = Campo<List<List<Polyline3D>>>(map, "lines");
+        a.Linhas.Add(L(15)); // into an item bound with no lines, painted for its own value
+        Assert.Equal((new Vector4(200, 100, 50, 255) / 255, 4f), (lines[0][0].Color, lines[0][0].Thickness));
+        a.Linhas.Clear(); // empties only a's entry
+        b.Linhas.Add(L(5));
+        Assert.Equal([0, 1], lines.Select(l => l.Count));
+
+        // The handlers follow their item's index, and leave with it; an insert goes at its index.
+        colecao.RemoveAt(0);
+        b.Linhas.Add(L(5));
+        a.Linhas.Add(L(5));
+        colecao.Insert(0, c);
+        c.Linhas.Add(L(5));
+        colecao[0] = a;
+        c.Linhas.Add(L(5));
+        Assert.Equal([1, 2], lines.Select(l => l.Count));
+        map.ColecaoDeInformacaoShapeLinhaMutable = [b];
+        b.Linhas.Add(L(5));
+        Assert.Equal([3], lines.Select(l => l.Count));
+
+        var p = new InformacaoShapePoligono(Legenda);
+        map.ColecaoDeInformacaoShapePoligonoMutable = [p, new(Legenda)];
+        p.Poligonos.Clear();
+        map.ColecaoDeInformacaoShapePoligonoMutable.Insert(0, new(Legenda));
+        p.Poligonos.Add(new ShapePoligono(Anel(M(0, 0), M(10, 0), M(10, 20))));
+        Assert.Equal([0, 1, 0], Campo<List<List<Polygon3D>>>(map, "polygons").Select(l => l.Count));
+    }
+
+    [AvaloniaFact]
     public void PoligonosSeguemAsColecoes()
     {
         var map = new Mapa3DComponent();
@@ -288,8 +325,9 @@ public class Mapa3DComponentTests
 
         item.Poligonos.Add(new ShapePoligono(Anel(M(0, 0), M(10, 0), M(10, 20))) { Coluna1 = 15 });
         Assert.Equal(2, polygons[0].Count);
-        Assert.Equal(cor, polygons[0][1].Color); // painted for value 0
-        item.Poligonos[1] = new ShapePoligono(Anel(M(0, 0), M(0, 10), M(10, 10))) { Coluna1 = 15 };
+        cor = new Vector4(200 / 255f, 100 / 255f, 50 / 255f, .5f); // painted for its own value
+        Assert.Equal(cor, polygons[0][1].Color);
+        item.Poligonos[1] = new ShapePoligono(Anel(M(0, 0), M(0, 10), M(10, 10))) { Coluna1 = 5 };
         Assert.Equal(cor, polygons[0][1].Color);
         item.Poligonos.RemoveAt(0);
         Assert.Equal([a, new(-3, 0, 0), new(-3, 0, -3)], Assert.Single(polygons[0]).Vertices.Select(Arredonda));
