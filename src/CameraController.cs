@@ -40,6 +40,17 @@ internal sealed class CameraController : Behaviour
             {
                 state.CurrentState = CameraState.Animation;
                 changeView = false;
+
+                switch (this.cameraView)
+                {
+                    case CameraView.Perspective:
+                        this.cameraView = CameraView.Ortographic;
+                        break;
+
+                    default:
+                        this.cameraView = CameraView.Perspective;
+                        break;
+                }
             }
         }),
         new Solribex.Presentation.View.SolribexEngine.Util.OnExit<CameraState>((state) =>
@@ -94,25 +105,11 @@ internal sealed class CameraController : Behaviour
 
     public void ChangeView()
     {
-        // A switch requested mid-blend is dropped, so cameraView cannot flip while the Animation
-        // state is reading it.
-        if (stateMachine.InState(CameraState.Animation))
-            return;
-
-        // Only raises a flag; the state machine's ReadKey update consumes it on the next frame and
-        // enters Animation.
-        changeView = true;
-        
-        switch (this.cameraView)
-        {
-            case CameraView.Perspective:
-                this.cameraView = CameraView.Ortographic;
-                break;
-            
-            default:
-                this.cameraView = CameraView.Perspective;
-                break;
-        }
+        // Only toggles a flag; the state machine's ReadKey update consumes it on the next frame,
+        // flips cameraView and enters Animation. A switch requested mid-blend waits for the blend
+        // to end, so cameraView cannot flip while the Animation state is reading it, and a second
+        // request before then cancels the first.
+        changeView = !changeView;
     }
 
     public void ZoomIn()

@@ -47,11 +47,11 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     public static readonly StyledProperty<ObservableCollection<ColecaoApontamentoAlarmeResumido>> BandeirasProperty =
         AvaloniaProperty.Register<Mapa3DComponent, ObservableCollection<ColecaoApontamentoAlarmeResumido>>(nameof(Bandeiras));
     /// <summary>
-    /// Only a change of value reaches the camera; ChangeView is called with no argument, so any
-    /// change toggles the view whatever the new value is.
+    /// true is the perspective view the camera starts in, false (or null) the top view. A change
+    /// between the two toggles the camera; a value set before OnInit is applied there.
     /// </summary>
     public static readonly StyledProperty<bool?> PerspectiveModeProperty =
-        AvaloniaProperty.Register<Mapa3DComponent, bool?>(nameof(PerspectiveMode), false);
+        AvaloniaProperty.Register<Mapa3DComponent, bool?>(nameof(PerspectiveMode), true);
     public static readonly StyledProperty<ObservableCollection<InformacaoShapeLinha>> ColecaoDeInformacaoShapeLinhaMutableProperty =
         AvaloniaProperty.Register<Mapa3DComponent, ObservableCollection<InformacaoShapeLinha>>(nameof(ColecaoDeInformacaoShapeLinhaMutable));
     public static readonly StyledProperty<ObservableCollection<InformacaoShapePoligono>> ColecaoDeInformacaoShapePoligonoMutableProperty =
@@ -136,7 +136,8 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
     private static void PerspectiveModePropertyChanged(Mapa3DComponent map3d, AvaloniaPropertyChangedEventArgs e)
     {
-        map3d.ChangeView();
+        if ((e.GetOldValue<bool?>() == true) != (e.GetNewValue<bool?>() == true))
+            map3d.ChangeView();
     }
 
     /// <summary>
@@ -537,6 +538,9 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         // entity created.
         componentInitialized = true;
         emitter = new Emitter(50);
+
+        if (PerspectiveMode != true)
+            ChangeView();
 
         // Subscribers may now call the Set* methods. Calls made earlier were dropped, not queued.
         Map3DInitialized(this, System.EventArgs.Empty);

@@ -211,7 +211,7 @@ public class Mapa3DComponentTests
         // At 0.25 s a frame: frame 1 enters the animation, frame 2 blends at t = 0, then t += 0.5.
         var gravador = new Gravador(camera);
         CurrentScene.CreateEntity("Gravador").Add(new ScriptComponet { behaviour = gravador });
-        map.PerspectiveMode = true;
+        map.PerspectiveMode = false;
         Frames();
         map.ZoomIn(); // ignored while animating (frames 1 to 3)
         Frames(3);
@@ -222,9 +222,24 @@ public class Mapa3DComponentTests
 
         map.ZoomOut();
         Near(new Vector3(0, 22, .11f), Local(camera).Position);
-        map.PerspectiveMode = false;
+        map.PerspectiveMode = true;
         Frames(4);
         Near(inicio, Local(camera).Position);
+    }
+
+    [AvaloniaFact]
+    public void VistaSegueOUltimoValor()
+    {
+        var map = new Mapa3DComponent { PerspectiveMode = false };
+        Show(map);
+        var camera = E(map, "camera");
+        Frames(4);
+        Near(new Vector3(0, 20, .1f), Local(camera).Position);
+        map.PerspectiveMode = true;
+        Frames(2);
+        map.PerspectiveMode = false; // while blending
+        Frames(8);
+        Near(new Vector3(0, 20, .1f), Local(camera).Position);
     }
 
     [AvaloniaFact]
