@@ -1,4 +1,3 @@
-using System.Collections.ObjectModel;
 using Avalonia.Threading;
 using Solribex.Apresentacao.Graficos.Legendas;
 using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
@@ -38,23 +37,17 @@ public static class Exemplo3D
         telemetria.Telemetrias.Add(new TelemetriaContinuaResumidaGeometria(Anel((0, 0), (4, -4), (84, 76), (80, 80)), [new MediaSensorSecao(8)]));
         var bandeira = new ColecaoApontamentoAlarmeResumido(legenda);
         bandeira.Alarmes.Add(new ApontamentoAlarmeResumido(new IdentidadeApontamentoAlarme(FabricaIdentidadeAlarmeVeiculo.Bandeira), P(40, 80), []));
-        var bandeiras = new ObservableCollection<ColecaoApontamentoAlarmeResumido>();
         var veiculo = new DispositivoTrabalhando(new IdentidadeDispositivo("Trator"), Status(0));
 
         var mapa = new Mapa3DComponent
         {
             SelectedVehicle = veiculo,
-            Bandeiras = bandeiras,
+            PontoA = P(10, 10),
+            PontoB = P(110, 110),
+            Bandeiras = [bandeira],
             ColecaoDeInformacaoShapeLinhaMutable = [linha],
             ColecaoDeInformacaoShapePoligonoMutable = [poligono],
             ColecaoDeColecaoTelemetriaContinuaResumida = [telemetria],
-        };
-        // Marks and flags are placed only once the scene exists.
-        mapa.Map3DInitialized += (_, _) =>
-        {
-            mapa.PontoA = P(10, 10);
-            mapa.PontoB = P(110, 110);
-            bandeiras.Add(bandeira);
         };
 
         // A new reading every 200 ms: 10 km/h north-east, back to the corner after 150 m.

@@ -97,6 +97,12 @@ public partial class Mapa3DComponent
             ClearFlag();
             return;
         }
+        // An item that has left Bandeiras (removed, replaced or cleared out) is detached instead.
+        if (!Bandeiras.Any(x => x.Alarmes == sender))
+        {
+            ((INotifyCollectionChanged)sender).CollectionChanged -= BandeirasAlarmes_CollectionChanged;
+            return;
+        }
 
         switch (e.Action)
         {
@@ -123,6 +129,11 @@ public partial class Mapa3DComponent
     private void Bandeiras_PropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         var colecaoApontamentoAlarmeResumido = (ColecaoApontamentoAlarmeResumido)sender;
+        if (Bandeiras?.Contains(colecaoApontamentoAlarmeResumido) != true)
+        {
+            colecaoApontamentoAlarmeResumido.PropertyChanged -= Bandeiras_PropertyChanged;
+            return;
+        }
         switch (e.PropertyName)
         {
             // Any collection's Visivel drives the single flag, so the last one to change decides.

@@ -75,8 +75,7 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     }
 
     /// <summary>
-    /// A null value hides mark A. A value is placed only once OnInit has run; before that
-    /// SetPointAPosition returns without effect.
+    /// A null value hides mark A. A value set before OnInit is placed when OnInit runs.
     /// </summary>
     private static void PontoAPropertyChanged(Mapa3DComponent map3d, AvaloniaPropertyChangedEventArgs e)
     {
@@ -101,9 +100,9 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     }
 
     /// <summary>
-    /// Moves both the outer collection subscription and the per-item Alarmes subscriptions from the
-    /// old value to the new one. Flags already present in the new collection are not placed here;
-    /// they are placed only when later Add events arrive.
+    /// Moves both the outer collection subscription and the per-item subscriptions from the old
+    /// value to the new one. Items already present in the new collection go through the Add path,
+    /// so their flags are placed; a null value hides the flag.
     /// </summary>
     private static void BandeirasPropertyChanged(Mapa3DComponent map3d, AvaloniaPropertyChangedEventArgs e)
     {
@@ -123,14 +122,16 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             foreach (var item in oldItems)
             {
                 ((INotifyCollectionChanged)item.Alarmes).CollectionChanged -= map3d.BandeirasAlarmes_CollectionChanged;
+                item.PropertyChanged -= map3d.Bandeiras_PropertyChanged;
             }
         }
         if (newItems is not null)
         {
-            foreach (var item in newItems)
-            {
-                ((INotifyCollectionChanged)item.Alarmes).CollectionChanged += map3d.BandeirasAlarmes_CollectionChanged;
-            }
+            map3d.Bandeiras_CollectionChanged(newItems, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newItems));
+        }
+        else
+        {
+            map3d.ClearFlag();
         }
     }
 
@@ -539,6 +540,13 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         componentInitialized = true;
         emitter = new Emitter(50);
 
+        // Values bound before OnInit take effect now.
+        if (PontoA.HasValue)
+            SetPointAPosition(PontoA.Value);
+        if (PontoB.HasValue)
+            SetPointBPosition(PontoB.Value);
+        if (Bandeiras is not null)
+            Bandeiras_CollectionChanged(Bandeiras, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, Bandeiras));
         if (PerspectiveMode != true)
             ChangeView();
 

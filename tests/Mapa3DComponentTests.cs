@@ -199,6 +199,28 @@ public class Mapa3DComponentTests
     }
 
     [AvaloniaFact]
+    public void ValoresLigadosAntesDeMostrar()
+    {
+        var colecao = new ColecaoApontamentoAlarmeResumido(Legenda);
+        colecao.Alarmes.Add(Alarme(FabricaIdentidadeAlarmeVeiculo.Bandeira, M(5, 5)));
+        var map = new Mapa3DComponent { PontoA = M(0, 0), PontoB = M(10, 20), Bandeiras = [colecao] };
+        Show(map);
+        Near(new Vector3(-6, 0, -3), Local(E(map, "markB")).Position);
+        Near(new Vector3(-1.5f, 0, -1.5f), Local(E(map, "flag")).Position);
+        Assert.Equal([true, true, true], Visiveis(map, "markA", "markB", "flag"));
+        colecao.Visivel = false;
+        Assert.Equal([false], Visiveis(map, "flag"));
+        colecao.Visivel = true;
+
+        // An item that leaves no longer moves the flag; no collection hides it.
+        map.Bandeiras.RemoveAt(0);
+        colecao.Alarmes.Add(Alarme(FabricaIdentidadeAlarmeVeiculo.Bandeira, M(10, 20)));
+        Near(new Vector3(-1.5f, 0, -1.5f), Local(E(map, "flag")).Position);
+        map.Bandeiras = null;
+        Assert.Equal([false], Visiveis(map, "flag"));
+    }
+
+    [AvaloniaFact]
     public void CameraTrocaVistaEZoom()
     {
         _ = new Mapa3DComponent(); // a second control must not register the class handlers again
