@@ -21,8 +21,6 @@ public partial class Mapa3DComponent
     #region Controller Veículo Selecionado PropertyChanged
     private void VeiculoSelecionadoPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
-        // The handler can still fire after the property was cleared, because this vehicle is never
-        // unsubscribed.
         if (SelectedVehicle == null)
             return;
 

@@ -62,11 +62,14 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         AvaloniaProperty.Register<Mapa3DComponent, ReadOnlyObservableCollection<ControladorSecao>>(nameof(Secoes));
 
     /// <summary>
-    /// Runs on every reassignment. The -= before += keeps a vehicle that is assigned again from
-    /// getting two handlers. The previous vehicle is never unsubscribed here.
+    /// Runs on every reassignment. The previous vehicle is unsubscribed, and the -= before += keeps
+    /// a vehicle that is assigned again from getting two handlers.
     /// </summary>
     private static void SelectedVehiclePropertyChanged(Mapa3DComponent map3d, AvaloniaPropertyChangedEventArgs e)
     {
+        if (e.OldValue is DispositivoTrabalhando oldVehicle)
+            oldVehicle.PropertyChanged -= map3d.VeiculoSelecionadoPropertyChanged;
+
         if (map3d.SelectedVehicle is null)
             return;
 
@@ -650,9 +653,11 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             var vector1 = labels[1] - labels[0];
             var vector2 = labels[3] - labels[2];
 
-            // Acos yields an angle in 0..π with no sign, so the direction of the turn is lost. The
-            // negation applies the same sign to every turn.
-            var angle = -AngleBetweenVectors(vector1, vector2);
+            // Acos yields an angle in 0..π with no sign; the sign of the 2D cross product of the
+            // two segments gives the direction of the turn.
+            var angle = AngleBetweenVectors(vector1, vector2);
+            if (vector1.X * vector2.Y - vector1.Y * vector2.X < 0)
+                angle = -angle;
 
             // NaN appears when either segment has zero length, because 0/0 occurs when the vehicle
             // has not moved between samples.
@@ -1218,9 +1223,9 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     {
         float dotProduct = Vector2.Dot(vector1, vector2);
         float magnitudes = vector1.Length() * vector2.Length();
-        // Returns NaN when either vector has zero length. It can also return NaN when rounding
-        // pushes the ratio past ±1.
-        return (float)Math.Acos(dotProduct / magnitudes);
+        // Returns NaN when either vector has zero length. The ratio is clamped, as rounding can
+        // push it past ±1.
+        return (float)Math.Acos(Math.Clamp(dotProduct / magnitudes, -1, 1));
     }
 
     #endregion

@@ -130,6 +130,29 @@ public class Mapa3DComponentTests
     }
 
     [AvaloniaFact]
+    public void SoOVeiculoSelecionadoMoveEVira()
+    {
+        var map = new Mapa3DComponent();
+        Show(map);
+        map.SetVehiclePosition(M(0, 0));
+        var a = new DispositivoTrabalhando(new IdentidadeDispositivo("A"), Status(M(0, 0), 0, 0));
+        var b = new DispositivoTrabalhando(new IdentidadeDispositivo("B"), Status(M(0, 10), 0, 0));
+        map.SelectedVehicle = a;
+        map.SelectedVehicle = b;
+        a.Status = Status(M(50, 50), 0, 0);
+        Near(Vector3.Zero, Local(E(map, "arrow")).Position);
+
+        // A bend to the right turns the axle the other way from a bend to the left; then straight on.
+        var trator = E(map, "genericTractor").Get<ScriptComponet>().behaviour;
+        foreach (var (x, y) in new[] { (0, 10), (0, 20), (6, 28) })
+            b.Status = Status(M(x, y), 0, 0);
+        Assert.Equal(MathF.Acos(.8f), Campo<float>(trator, "axisAngle"), 4);
+        foreach (var (x, y) in new[] { (10, 32), (14, 36), (18, 40) })
+            b.Status = Status(M(x, y), 0, 0); // the last two moves round to a cosine past 1
+        Assert.Equal(0, Campo<float>(trator, "axisAngle"), 3);
+    }
+
+    [AvaloniaFact]
     public void LimparAntesDeMostrarNaoFalha()
     {
         var map = new Mapa3DComponent { PontoA = M(5, 5), PontoB = M(5, 5), Bandeiras = [new ColecaoApontamentoAlarmeResumido(Legenda)] };
