@@ -452,8 +452,7 @@ public partial class Mapa3DComponent
                         ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged += TelemetriaContinuaResumida_CollectionChanged;
                         item.PropertyChanged += TelemetriaContinuaResumida_PropertyChanged;
 
-                        // New collections append their areas. Areas are never removed
-                        // individually, only by a null rebind.
+                        // New collections append their areas.
                         AddPolygonImutable(item);
                     }
                 }
@@ -477,16 +476,24 @@ public partial class Mapa3DComponent
                     }
                 }
 
-                // The difference is computed but nothing is done with it, so removed telemetry
-                // collections stay drawn.
+                // The removed collections are detached. The areas are one list, so those of the
+                // collections that remain are drawn again.
                 var difference = oldItems.Except(newItems);
                 foreach (ColecaoTelemetriaContinuaResumida item in difference)
                 {
-
+                    ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
+                    item.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
+                }
+                ClearPolygonsImutables();
+                foreach (var item in ColecaoDeColecaoTelemetriaContinuaResumida)
+                {
+                    AddPolygonImutable(item);
                 }
                 break;
-            case NotifyCollectionChangedAction.Replace:
             case NotifyCollectionChangedAction.Reset:
+                ClearPolygonsImutables();
+                break;
+            case NotifyCollectionChangedAction.Replace:
             case NotifyCollectionChangedAction.Move:
             default:
                 break;

@@ -247,8 +247,8 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     }
 
     /// <summary>
-    /// Unlike lines and polygons, nothing is cleared when the new value is non-null. Reassigning
-    /// appends the new telemetry areas to those already drawn.
+    /// As for lines and polygons, both branches clear, so reassigning draws only the new value's
+    /// telemetry areas.
     /// </summary>
     private static void ColecaoDeColecaoTelemetriaContinuaResumidaPropertyChanged(Mapa3DComponent map3d, AvaloniaPropertyChangedEventArgs e)
     {
@@ -279,13 +279,13 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
                 item.PropertyChanged += map3d.TelemetriaContinuaResumida_PropertyChanged;
             }
         }
-        // Only a null value removes the immutable polygons.
         if (map3d.ColecaoDeColecaoTelemetriaContinuaResumida is null)
         {
             map3d.ClearPolygonsImutables();
             return;
         }
 
+        map3d.ClearPolygonsImutables();
         foreach (var item in map3d.ColecaoDeColecaoTelemetriaContinuaResumida)
         {
             map3d.AddPolygonImutable(item);

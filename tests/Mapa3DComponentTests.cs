@@ -401,7 +401,7 @@ public class Mapa3DComponentTests
     }
 
     [AvaloniaFact]
-    public void AreasDeTelemetriaSoSeAcumulam()
+    public void AreasDeTelemetriaSeguemAsColecoes()
     {
         var map = new Mapa3DComponent();
         Show(map);
@@ -414,11 +414,19 @@ public class Mapa3DComponentTests
         telemetria.Telemetrias.Add(Area(M(0, 0), M(0, 10), M(10, 10)));
         colecao.Add(Telemetria(M(0, 0), M(10, 0), M(10, 10)));
         Assert.Equal(3, areas.Count);
-        telemetria.Telemetrias.RemoveAt(0);
-        colecao.RemoveAt(1);
+        telemetria.Telemetrias.RemoveAt(0); // inner removals leave the area drawn
         Assert.Equal(3, areas.Count);
-        map.ColecaoDeColecaoTelemetriaContinuaResumida = new(colecao); // appends again
-        Assert.Equal(4, areas.Count);
+
+        // The outer collection: the areas drawn are those of the collections that remain.
+        colecao.RemoveAt(0);
+        telemetria.Telemetrias.Add(Area(M(0, 0), M(0, 10), M(10, 10)));
+        Assert.Single(areas);
+        map.ColecaoDeColecaoTelemetriaContinuaResumida = new(colecao);
+        Assert.Single(areas);
+        map.ColecaoDeColecaoTelemetriaContinuaResumida.Clear();
+        Assert.Empty(areas);
+        map.ColecaoDeColecaoTelemetriaContinuaResumida = colecao;
+        Assert.Single(areas);
         map.ColecaoDeColecaoTelemetriaContinuaResumida = null;
         Assert.Empty(areas);
     }
