@@ -21,8 +21,6 @@ public partial class Mapa3DComponent
     #region Controller Veículo Selecionado PropertyChanged
     private void VeiculoSelecionadoPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
-        // The handler can still fire after the property was cleared, because this vehicle is never
-        // unsubscribed.
         if (SelectedVehicle == null)
             return;
 
@@ -97,6 +95,12 @@ public partial class Mapa3DComponent
             ClearFlag();
             return;
         }
+        // An item that has left Bandeiras (removed, replaced or cleared out) is detached instead.
+        if (!Bandeiras.Any(x => x.Alarmes == sender))
+        {
+            ((INotifyCollectionChanged)sender).CollectionChanged -= BandeirasAlarmes_CollectionChanged;
+            return;
+        }
 
         switch (e.Action)
         {
@@ -123,6 +127,11 @@ public partial class Mapa3DComponent
     private void Bandeiras_PropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         var colecaoApontamentoAlarmeResumido = (ColecaoApontamentoAlarmeResumido)sender;
+        if (Bandeiras?.Contains(colecaoApontamentoAlarmeResumido) != true)
+        {
+            colecaoApontamentoAlarmeResumido.PropertyChanged -= Bandeiras_PropertyChanged;
+            return;
+        }
         switch (e.PropertyName)
         {
             // Any collection's Visivel drives the single flag, so the last one to change decides.
@@ -149,15 +158,15 @@ public partial class Mapa3DComponent
                 {
                     foreach (InformacaoShapeLinha item in e.NewItems)
                     {
-                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged;
+                        item.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged;
 
-                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged;
+                        item.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged;
 
-                        // Appends regardless of NewStartingIndex. The drawn order matches the
-                        // source only for adds at the end.
-                        AddLine(item);
+                        // The entry goes at NewStartingIndex, so the drawn order matches the source.
+                        lines.Insert(e.NewStartingIndex, []);
+                        SetLine(item, e.NewStartingIndex);
                     }
                 }
                 break;
@@ -173,11 +182,11 @@ public partial class Mapa3DComponent
                 {
                     foreach (InformacaoShapeLinha item in e.NewItems)
                     {
-                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged;
+                        item.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged;
 
-                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged;
+                        item.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged;
 
                         SetLine(item, e.NewStartingIndex);
                     }
@@ -189,16 +198,16 @@ public partial class Mapa3DComponent
     }
 
     /// <summary>
-    /// Wraps a handler that carries the item's position. Each call returns a new delegate instance,
-    /// so removing one obtained from a separate call matches nothing.
+    /// Finds the item's current position when it fires. An item that has left the collection
+    /// (removed, replaced or cleared out) has the handler detached instead.
     /// </summary>
-    private PropertyChangedEventHandler InformacaoShapeLinhaMutable_PropertyChanged(int index)
+    private void InformacaoShapeLinhaMutable_PropertyChanged(object sender, PropertyChangedEventArgs args)
     {
-        return new PropertyChangedEventHandler((sender, args) =>
-        {
-            if (sender is not null)
-                InformacaoShapeLinhaMutablePropertyChanged(sender, args, index);
-        });
+        var index = ColecaoDeInformacaoShapeLinhaMutable?.IndexOf((InformacaoShapeLinha)sender) ?? -1;
+        if (index < 0)
+            ((InformacaoShapeLinha)sender).PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged;
+        else
+            InformacaoShapeLinhaMutablePropertyChanged(sender, args, index);
     }
 
     /// <summary>
@@ -221,18 +230,17 @@ public partial class Mapa3DComponent
         }
     }
 
-    private NotifyCollectionChangedEventHandler InformacaoShapeLinhaMutable_CollectionChanged(int index)
+    private void InformacaoShapeLinhaMutable_CollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
     {
-        return new NotifyCollectionChangedEventHandler((sender, args) =>
-        {
-            if (sender is not null)
-                InformacaoShapeLinhaMutableCollectionChanged(sender, args, index);
-        });
+        var index = ColecaoDeInformacaoShapeLinhaMutable?.ToList().FindIndex(x => x.Linhas == sender) ?? -1;
+        if (index < 0)
+            ((INotifyCollectionChanged)sender).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged;
+        else
+            InformacaoShapeLinhaMutableCollectionChanged(sender, args, index);
     }
 
     /// <summary>
-    /// index is the position of the owning item in the outer collection at the time the handler was
-    /// attached.
+    /// index is the position of the owning item in the outer collection when the event fires.
     /// </summary>
     private void InformacaoShapeLinhaMutableCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
     {
@@ -246,13 +254,13 @@ public partial class Mapa3DComponent
         {
             case NotifyCollectionChangedAction.Add:
                 // Only the newly added polylines are passed on. ChangeLine appends them to the
-                // entry, keeping the paints of the first entries.
-                var items = new Collection<GeoPolyLine2D>();
+                // entry, each painted for its own value.
+                var items = new Collection<ShapeLinha>();
                 if (e.NewItems is not null)
                 {
                     foreach (ShapeLinha item in e.NewItems)
                     {
-                        items.Add(item.Linha);
+                        items.Add(item);
                     }
                 }
                 ChangeLine(items, index);
@@ -262,7 +270,7 @@ public partial class Mapa3DComponent
                 lines[index].RemoveAt(e.OldStartingIndex);
                 break;
             case NotifyCollectionChangedAction.Reset:
-                RemoveLine(index);
+                lines[index].Clear();
                 break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems is not null)
@@ -297,15 +305,17 @@ public partial class Mapa3DComponent
                 {
                     foreach (InformacaoShapePoligono item in e.NewItems)
                     {
-                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged;
+                        item.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged;
 
-                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged;
+                        item.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged;
 
-                        // Appends both the geometry and the legend, at the end of polygons and
-                        // colors.
-                        AddPolygon(item);
+                        // Inserts both the geometry and the legend at NewStartingIndex of polygons
+                        // and colors.
+                        polygons.Insert(e.NewStartingIndex, []);
+                        colors.Insert(e.NewStartingIndex, item.Legenda);
+                        SetPolygon(item, e.NewStartingIndex);
                     }
                 }
                 break;
@@ -320,11 +330,11 @@ public partial class Mapa3DComponent
                 {
                     foreach (InformacaoShapePoligono item in e.NewItems)
                     {
-                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged;
+                        item.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged;
 
-                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex);
-                        item.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex);
+                        ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged;
+                        item.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged;
 
                         // Also replaces the stored legend, so later ChangePolygon calls use the
                         // new one.
@@ -337,13 +347,13 @@ public partial class Mapa3DComponent
         }
     }
 
-    private NotifyCollectionChangedEventHandler InformacaoShapePoligonoMutable_CollectionChanged(int index)
+    private void InformacaoShapePoligonoMutable_CollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
     {
-        return new NotifyCollectionChangedEventHandler((sender, args) =>
-        {
-            if (sender is not null)
-                InformacaoShapePoligonoMutableCollectionChanged(sender, args, index);
-        });
+        var index = ColecaoDeInformacaoShapePoligonoMutable?.ToList().FindIndex(x => x.Poligonos == sender) ?? -1;
+        if (index < 0)
+            ((INotifyCollectionChanged)sender).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged;
+        else
+            InformacaoShapePoligonoMutableCollectionChanged(sender, args, index);
     }
 
     private void InformacaoShapePoligonoMutableCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
@@ -357,16 +367,16 @@ public partial class Mapa3DComponent
         switch (e.Action)
         {
             case NotifyCollectionChangedAction.Add:
-                var items = new Collection<GeoPolygon2D>();
+                var items = new Collection<ShapePoligono>();
                 if (e.NewItems is not null)
                 {
                     foreach (ShapePoligono item in e.NewItems)
                     {
-                        items.Add(item.Poligono);
+                        items.Add(item);
                     }
                 }
-                // The added polygons are appended to the entry, painted with the legend colour
-                // for value 0.
+                // The added polygons are appended to the entry, each painted with the legend
+                // colour for its own value.
                 ChangePolygon(items, index);
                 break;
             case NotifyCollectionChangedAction.Remove:
@@ -374,7 +384,7 @@ public partial class Mapa3DComponent
                 polygons[index].RemoveAt(e.OldStartingIndex);
                 break;
             case NotifyCollectionChangedAction.Reset:
-                RemovePolygon(index);
+                polygons[index].Clear();
                 break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems is not null)
@@ -394,13 +404,13 @@ public partial class Mapa3DComponent
         }
     }
 
-    private PropertyChangedEventHandler InformacaoShapePoligonoMutable_PropertyChanged(int index)
+    private void InformacaoShapePoligonoMutable_PropertyChanged(object sender, PropertyChangedEventArgs args)
     {
-        return new PropertyChangedEventHandler((sender, args) =>
-        {
-            if (sender is not null)
-                InformacaoShapePoligonoMutable_PropertyChanged(sender, args, index);
-        });
+        var index = ColecaoDeInformacaoShapePoligonoMutable?.IndexOf((InformacaoShapePoligono)sender) ?? -1;
+        if (index < 0)
+            ((InformacaoShapePoligono)sender).PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged;
+        else
+            InformacaoShapePoligonoMutable_PropertyChanged(sender, args, index);
     }
 
     /// <summary>
@@ -442,8 +452,7 @@ public partial class Mapa3DComponent
                         ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged += TelemetriaContinuaResumida_CollectionChanged;
                         item.PropertyChanged += TelemetriaContinuaResumida_PropertyChanged;
 
-                        // New collections append their areas. Areas are never removed
-                        // individually, only by a null rebind.
+                        // New collections append their areas.
                         AddPolygonImutable(item);
                     }
                 }
@@ -467,16 +476,24 @@ public partial class Mapa3DComponent
                     }
                 }
 
-                // The difference is computed but nothing is done with it, so removed telemetry
-                // collections stay drawn.
+                // The removed collections are detached. The areas are one list, so those of the
+                // collections that remain are drawn again.
                 var difference = oldItems.Except(newItems);
                 foreach (ColecaoTelemetriaContinuaResumida item in difference)
                 {
-
+                    ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
+                    item.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
+                }
+                ClearPolygonsImutables();
+                foreach (var item in ColecaoDeColecaoTelemetriaContinuaResumida)
+                {
+                    AddPolygonImutable(item);
                 }
                 break;
-            case NotifyCollectionChangedAction.Replace:
             case NotifyCollectionChangedAction.Reset:
+                ClearPolygonsImutables();
+                break;
+            case NotifyCollectionChangedAction.Replace:
             case NotifyCollectionChangedAction.Move:
             default:
                 break;

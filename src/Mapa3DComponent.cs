@@ -47,11 +47,11 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     public static readonly StyledProperty<ObservableCollection<ColecaoApontamentoAlarmeResumido>> BandeirasProperty =
         AvaloniaProperty.Register<Mapa3DComponent, ObservableCollection<ColecaoApontamentoAlarmeResumido>>(nameof(Bandeiras));
     /// <summary>
-    /// Only a change of value reaches the camera; ChangeView is called with no argument, so any
-    /// change toggles the view whatever the new value is.
+    /// true is the perspective view the camera starts in, false (or null) the top view. A change
+    /// between the two toggles the camera; a value set before OnInit is applied there.
     /// </summary>
     public static readonly StyledProperty<bool?> PerspectiveModeProperty =
-        AvaloniaProperty.Register<Mapa3DComponent, bool?>(nameof(PerspectiveMode), false);
+        AvaloniaProperty.Register<Mapa3DComponent, bool?>(nameof(PerspectiveMode), true);
     public static readonly StyledProperty<ObservableCollection<InformacaoShapeLinha>> ColecaoDeInformacaoShapeLinhaMutableProperty =
         AvaloniaProperty.Register<Mapa3DComponent, ObservableCollection<InformacaoShapeLinha>>(nameof(ColecaoDeInformacaoShapeLinhaMutable));
     public static readonly StyledProperty<ObservableCollection<InformacaoShapePoligono>> ColecaoDeInformacaoShapePoligonoMutableProperty =
@@ -62,11 +62,14 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         AvaloniaProperty.Register<Mapa3DComponent, ReadOnlyObservableCollection<ControladorSecao>>(nameof(Secoes));
 
     /// <summary>
-    /// Runs on every reassignment. The -= before += keeps a vehicle that is assigned again from
-    /// getting two handlers. The previous vehicle is never unsubscribed here.
+    /// Runs on every reassignment. The previous vehicle is unsubscribed, and the -= before += keeps
+    /// a vehicle that is assigned again from getting two handlers.
     /// </summary>
     private static void SelectedVehiclePropertyChanged(Mapa3DComponent map3d, AvaloniaPropertyChangedEventArgs e)
     {
+        if (e.OldValue is DispositivoTrabalhando oldVehicle)
+            oldVehicle.PropertyChanged -= map3d.VeiculoSelecionadoPropertyChanged;
+
         if (map3d.SelectedVehicle is null)
             return;
 
@@ -75,8 +78,7 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     }
 
     /// <summary>
-    /// A null value hides mark A. A value is placed only once OnInit has run; before that
-    /// SetPointAPosition returns without effect.
+    /// A null value hides mark A. A value set before OnInit is placed when OnInit runs.
     /// </summary>
     private static void PontoAPropertyChanged(Mapa3DComponent map3d, AvaloniaPropertyChangedEventArgs e)
     {
@@ -101,9 +103,9 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     }
 
     /// <summary>
-    /// Moves both the outer collection subscription and the per-item Alarmes subscriptions from the
-    /// old value to the new one. Flags already present in the new collection are not placed here;
-    /// they are placed only when later Add events arrive.
+    /// Moves both the outer collection subscription and the per-item subscriptions from the old
+    /// value to the new one. Items already present in the new collection go through the Add path,
+    /// so their flags are placed; a null value hides the flag.
     /// </summary>
     private static void BandeirasPropertyChanged(Mapa3DComponent map3d, AvaloniaPropertyChangedEventArgs e)
     {
@@ -123,26 +125,28 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             foreach (var item in oldItems)
             {
                 ((INotifyCollectionChanged)item.Alarmes).CollectionChanged -= map3d.BandeirasAlarmes_CollectionChanged;
+                item.PropertyChanged -= map3d.Bandeiras_PropertyChanged;
             }
         }
         if (newItems is not null)
         {
-            foreach (var item in newItems)
-            {
-                ((INotifyCollectionChanged)item.Alarmes).CollectionChanged += map3d.BandeirasAlarmes_CollectionChanged;
-            }
+            map3d.Bandeiras_CollectionChanged(newItems, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newItems));
+        }
+        else
+        {
+            map3d.ClearFlag();
         }
     }
 
     private static void PerspectiveModePropertyChanged(Mapa3DComponent map3d, AvaloniaPropertyChangedEventArgs e)
     {
-        map3d.ChangeView();
+        if ((e.GetOldValue<bool?>() == true) != (e.GetNewValue<bool?>() == true))
+            map3d.ChangeView();
     }
 
     /// <summary>
-    /// Wires each item's inner handlers with the item's current position as their index. Those
-    /// handlers are built fresh on every call, so the -= lines cannot detach handlers that an
-    /// earlier call attached.
+    /// Moves each item's inner handlers from the old value to the new one. The handlers find their
+    /// item's position when they fire; removing before adding keeps an item from getting two.
     /// </summary>
     private static void ColecaoDeInformacaoShapeLinhaMutablePropertyChanged(Mapa3DComponent map3D, AvaloniaPropertyChangedEventArgs e)
     {
@@ -162,8 +166,8 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             for (int i = 0; i < oldItems.Count; i++)
             {
                 var linha = oldItems[i];
-                ((INotifyCollectionChanged)linha.Linhas).CollectionChanged -= map3D.InformacaoShapeLinhaMutable_CollectionChanged(i);
-                linha.PropertyChanged -= map3D.InformacaoShapeLinhaMutable_PropertyChanged(i);
+                ((INotifyCollectionChanged)linha.Linhas).CollectionChanged -= map3D.InformacaoShapeLinhaMutable_CollectionChanged;
+                linha.PropertyChanged -= map3D.InformacaoShapeLinhaMutable_PropertyChanged;
             }
         }
         if (newItems is not null)
@@ -171,8 +175,10 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             for (int i = 0; i < newItems.Count; i++)
             {
                 var linha = newItems[i];
-                ((INotifyCollectionChanged)linha.Linhas).CollectionChanged += map3D.InformacaoShapeLinhaMutable_CollectionChanged(i);
-                linha.PropertyChanged += map3D.InformacaoShapeLinhaMutable_PropertyChanged(i);
+                ((INotifyCollectionChanged)linha.Linhas).CollectionChanged -= map3D.InformacaoShapeLinhaMutable_CollectionChanged;
+                linha.PropertyChanged -= map3D.InformacaoShapeLinhaMutable_PropertyChanged;
+                ((INotifyCollectionChanged)linha.Linhas).CollectionChanged += map3D.InformacaoShapeLinhaMutable_CollectionChanged;
+                linha.PropertyChanged += map3D.InformacaoShapeLinhaMutable_PropertyChanged;
             }
         }
         // Both branches clear, so a reassignment always rebuilds lines from scratch in collection
@@ -212,8 +218,8 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             for (int i = 0; i < oldItems.Count; i++)
             {
                 var poligono = oldItems[i];
-                ((INotifyCollectionChanged)poligono.Poligonos).CollectionChanged -= map3D.InformacaoShapePoligonoMutable_CollectionChanged(i);
-                poligono.PropertyChanged -= map3D.InformacaoShapePoligonoMutable_PropertyChanged(i);
+                ((INotifyCollectionChanged)poligono.Poligonos).CollectionChanged -= map3D.InformacaoShapePoligonoMutable_CollectionChanged;
+                poligono.PropertyChanged -= map3D.InformacaoShapePoligonoMutable_PropertyChanged;
             }
         }
         if (newItems is not null)
@@ -221,8 +227,10 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             for (int i = 0; i < newItems.Count; i++)
             {
                 var poligono = newItems[i];
-                ((INotifyCollectionChanged)poligono.Poligonos).CollectionChanged += map3D.InformacaoShapePoligonoMutable_CollectionChanged(i);
-                poligono.PropertyChanged += map3D.InformacaoShapePoligonoMutable_PropertyChanged(i);
+                ((INotifyCollectionChanged)poligono.Poligonos).CollectionChanged -= map3D.InformacaoShapePoligonoMutable_CollectionChanged;
+                poligono.PropertyChanged -= map3D.InformacaoShapePoligonoMutable_PropertyChanged;
+                ((INotifyCollectionChanged)poligono.Poligonos).CollectionChanged += map3D.InformacaoShapePoligonoMutable_CollectionChanged;
+                poligono.PropertyChanged += map3D.InformacaoShapePoligonoMutable_PropertyChanged;
             }
         }
         if (map3D.ColecaoDeInformacaoShapePoligonoMutable is null)
@@ -239,8 +247,8 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     }
 
     /// <summary>
-    /// Unlike lines and polygons, nothing is cleared when the new value is non-null. Reassigning
-    /// appends the new telemetry areas to those already drawn.
+    /// As for lines and polygons, both branches clear, so reassigning draws only the new value's
+    /// telemetry areas.
     /// </summary>
     private static void ColecaoDeColecaoTelemetriaContinuaResumidaPropertyChanged(Mapa3DComponent map3d, AvaloniaPropertyChangedEventArgs e)
     {
@@ -271,13 +279,13 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
                 item.PropertyChanged += map3d.TelemetriaContinuaResumida_PropertyChanged;
             }
         }
-        // Only a null value removes the immutable polygons.
         if (map3d.ColecaoDeColecaoTelemetriaContinuaResumida is null)
         {
             map3d.ClearPolygonsImutables();
             return;
         }
 
+        map3d.ClearPolygonsImutables();
         foreach (var item in map3d.ColecaoDeColecaoTelemetriaContinuaResumida)
         {
             map3d.AddPolygonImutable(item);
@@ -535,6 +543,16 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         componentInitialized = true;
         emitter = new Emitter(50);
 
+        // Values bound before OnInit take effect now.
+        if (PontoA.HasValue)
+            SetPointAPosition(PontoA.Value);
+        if (PontoB.HasValue)
+            SetPointBPosition(PontoB.Value);
+        if (Bandeiras is not null)
+            Bandeiras_CollectionChanged(Bandeiras, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, Bandeiras));
+        if (PerspectiveMode != true)
+            ChangeView();
+
         // Subscribers may now call the Set* methods. Calls made earlier were dropped, not queued.
         Map3DInitialized(this, System.EventArgs.Empty);
     }
@@ -635,9 +653,11 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             var vector1 = labels[1] - labels[0];
             var vector2 = labels[3] - labels[2];
 
-            // Acos yields an angle in 0..π with no sign, so the direction of the turn is lost. The
-            // negation applies the same sign to every turn.
-            var angle = -AngleBetweenVectors(vector1, vector2);
+            // Acos yields an angle in 0..π with no sign; the sign of the 2D cross product of the
+            // two segments gives the direction of the turn.
+            var angle = AngleBetweenVectors(vector1, vector2);
+            if (vector1.X * vector2.Y - vector1.Y * vector2.X < 0)
+                angle = -angle;
 
             // NaN appears when either segment has zero length, because 0/0 occurs when the vehicle
             // has not moved between samples.
@@ -726,22 +746,27 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         scene.SetVisible(flag, true);
     }
 
-    /// <summary>
-    /// Not guarded by componentInitialized. Calling it before OnInit touches scene while it is
-    /// null.
-    /// </summary>
     public void ClearPointA()
     {
+        if (!componentInitialized)
+            return;
+
         scene.SetVisible(markA, false);
     }
 
     public void ClearPointB()
     {
+        if (!componentInitialized)
+            return;
+
         scene.SetVisible(markB, false);
     }
 
     public void ClearFlag()
     {
+        if (!componentInitialized)
+            return;
+
         scene.SetVisible(flag, false);
     }
 
@@ -782,8 +807,7 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             geometries.Add(GeoPolyLineToPolyline3D(geoPolyline[i], paint));
         }
 
-        // Always appends. The line set stays aligned with the source only if items are added at
-        // the end.
+        // Always appends; an item added to the collection gets its entry at its index instead.
         lines.Add(geometries);
     }
 
@@ -819,23 +843,28 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     }
 
     /// <summary>
-    /// Appends the polylines to lines[index], the i-th reusing the thickness and colour of the
-    /// entry's polyline at position i. lines[index] must not be empty, or the index runs out of range.
+    /// Appends the polylines to lines[index], each painted as SetLine paints it: with the legend of
+    /// the item at index, for the polyline's own value in the item's column.
     /// </summary>
-    public void ChangeLine(Collection<GeoPolyLine2D> polylines, int index)
+    public void ChangeLine(Collection<ShapeLinha> polylines, int index)
     {
+        var informacaoShapeLinha = ColecaoDeInformacaoShapeLinhaMutable[index];
+        var indexCut = informacaoShapeLinha.Coluna switch
+        {
+            ColunaSelecionada.Coluna2 => 1,
+            ColunaSelecionada.Coluna3 => 2,
+            ColunaSelecionada.Coluna4 => 3,
+            ColunaSelecionada.Coluna5 => 4,
+            _ => 0
+        };
+
         var geoPolyline = polylines.ToArray();
         var geometries = lines[index];
         for (int i = 0; i < geoPolyline.Length; i++)
         {
-            // Converts 0..1 float channels back to 0..255. For example, 1.0 gives 255 and 0.5
-            // gives 127.
-            var paint = new Paint(lines[index][i].Thickness, new Color((int)(255.999 * lines[index][i].Color.X),
-                                                                     (int)(255.999 * lines[index][i].Color.Y),
-                                                                     (int)(255.999 * lines[index][i].Color.Z),
-                                                                     (int)(255.999 * lines[index][i].Color.W)));
+            var paint = informacaoShapeLinha.Legenda.GetPaint(new Sensors(new float[] { geoPolyline[i].Coluna1, geoPolyline[i].Coluna2, geoPolyline[i].Coluna3, geoPolyline[i].Coluna4, geoPolyline[i].Coluna5 }).SensorsValue[indexCut]);
 
-            geometries.Add(GeoPolyLineToPolyline3D(geoPolyline[i], paint));
+            geometries.Add(GeoPolyLineToPolyline3D(geoPolyline[i].Linha, paint));
         }
 
         lines[index] = geometries;
@@ -843,6 +872,8 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
     public void ChangeLine(int index, GeoPolyLine2D polyline, int lineIdex)
     {
+        // Converts 0..1 float channels back to 0..255. For example, 1.0 gives 255 and 0.5
+        // gives 127.
         var paint = new Paint(lines[index][lineIdex].Thickness, new Color((int)(255.999 * lines[index][lineIdex].Color.X),
                                                                      (int)(255.999 * lines[index][lineIdex].Color.Y),
                                                                      (int)(255.999 * lines[index][lineIdex].Color.Z),
@@ -853,8 +884,7 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
     public void RemoveLine(int index)
     {
-        // Shifts every later entry down by one. Handlers that captured a higher index now refer to
-        // the next entry.
+        // Shifts every later entry down by one, as the collection's removal shifts its items.
         lines.RemoveAt(index);
     }
 
@@ -932,17 +962,26 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
     /// <summary>
     /// The parameter shadows the field, so the field is reached through this.polygons. The
-    /// polygons are appended to this.polygons[index], each painted with the legend's colour for
-    /// value 0, not its own sensor value.
+    /// polygons are appended to this.polygons[index], each painted with the stored legend's colour
+    /// for its own value in the column of the item at index, as SetPolygon paints them.
     /// </summary>
-    public void ChangePolygon(Collection<GeoPolygon2D> polygons, int index)
+    public void ChangePolygon(Collection<ShapePoligono> polygons, int index)
     {
+        var indexCut = ColecaoDeInformacaoShapePoligonoMutable[index].Coluna switch
+        {
+            ColunaSelecionada.Coluna2 => 1,
+            ColunaSelecionada.Coluna3 => 2,
+            ColunaSelecionada.Coluna4 => 3,
+            ColunaSelecionada.Coluna5 => 4,
+            _ => 0
+        };
+
         var geoPolygon = polygons.ToArray();
         var geometries = this.polygons[index];
         for (int i = 0; i < geoPolygon.Length; i++)
         {
-            var paint = colors[index].GetPaint(0);
-            geometries.Add(GeoPolygonToPolygon3D(geoPolygon[i], paint));
+            var paint = colors[index].GetPaint(new Sensors(new float[] { geoPolygon[i].Coluna1, geoPolygon[i].Coluna2, geoPolygon[i].Coluna3, geoPolygon[i].Coluna4, geoPolygon[i].Coluna5 }).SensorsValue[indexCut]);
+            geometries.Add(GeoPolygonToPolygon3D(geoPolygon[i].Poligono, paint));
         }
 
         this.polygons[index] = geometries;
@@ -1091,6 +1130,9 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     /// </summary>
     public void ChangeCursor()
     {
+        if (!componentInitialized)
+            return;
+
         if (currentCursor == 0)
         {
             scene.SetVisible(arrow, false);
@@ -1181,9 +1223,9 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     {
         float dotProduct = Vector2.Dot(vector1, vector2);
         float magnitudes = vector1.Length() * vector2.Length();
-        // Returns NaN when either vector has zero length. It can also return NaN when rounding
-        // pushes the ratio past ±1.
-        return (float)Math.Acos(dotProduct / magnitudes);
+        // Returns NaN when either vector has zero length. The ratio is clamped, as rounding can
+        // push it past ±1.
+        return (float)Math.Acos(Math.Clamp(dotProduct / magnitudes, -1, 1));
     }
 
     #endregion

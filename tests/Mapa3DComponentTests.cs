@@ -130,6 +130,41 @@ public class Mapa3DComponentTests
     }
 
     [AvaloniaFact]
+    public void SoOVeiculoSelecionadoMoveEVira()
+    {
+        var map = new Mapa3DComponent();
+        Show(map);
+        map.SetVehiclePosition(M(0, 0));
+        var a = new DispositivoTrabalhando(new IdentidadeDispositivo("A"), Status(M(0, 0), 0, 0));
+        var b = new DispositivoTrabalhando(new IdentidadeDispositivo("B"), Status(M(0, 10), 0, 0));
+        map.SelectedVehicle = a;
+        map.SelectedVehicle = b;
+        a.Status = Status(M(50, 50), 0, 0);
+        Near(Vector3.Zero, Local(E(map, "arrow")).Position);
+
+        // A bend to the right turns the axle the other way from a bend to the left; then straight on.
+        var trator = E(map, "genericTractor").Get<ScriptComponet>().behaviour;
+        foreach (var (x, y) in new[] { (0, 10), (0, 20), (6, 28) })
+            b.Status = Status(M(x, y), 0, 0);
+        Assert.Equal(MathF.Acos(.8f), Campo<float>(trator, "axisAngle"), 4);
+        foreach (var (x, y) in new[] { (10, 32), (14, 36), (18, 40) })
+            b.Status = Status(M(x, y), 0, 0); // the last two moves round to a cosine past 1
+        Assert.Equal(0, Campo<float>(trator, "axisAngle"), 3);
+    }
+
+    [AvaloniaFact]
+    public void LimparAntesDeMostrarNaoFalha()
+    {
+        var map = new Mapa3DComponent { PontoA = M(5, 5), PontoB = M(5, 5), Bandeiras = [new ColecaoApontamentoAlarmeResumido(Legenda)] };
+        map.PontoA = null;
+        map.PontoB = null;
+        map.Bandeiras.Clear();
+        map.ChangeCursor(); // dropped, as the Set* calls are
+        Show(map);
+        Assert.Equal([true, false, false, false, false], Visiveis(map, "arrow", "genericTractor", "markA", "markB", "flag"));
+    }
+
+    [AvaloniaFact]
     public void RodasEEixoSeguemVelocidadeEAngulo()
     {
         var map = new Mapa3DComponent();
@@ -187,6 +222,28 @@ public class Mapa3DComponentTests
     }
 
     [AvaloniaFact]
+    public void ValoresLigadosAntesDeMostrar()
+    {
+        var colecao = new ColecaoApontamentoAlarmeResumido(Legenda);
+        colecao.Alarmes.Add(Alarme(FabricaIdentidadeAlarmeVeiculo.Bandeira, M(5, 5)));
+        var map = new Mapa3DComponent { PontoA = M(0, 0), PontoB = M(10, 20), Bandeiras = [colecao] };
+        Show(map);
+        Near(new Vector3(-6, 0, -3), Local(E(map, "markB")).Position);
+        Near(new Vector3(-1.5f, 0, -1.5f), Local(E(map, "flag")).Position);
+        Assert.Equal([true, true, true], Visiveis(map, "markA", "markB", "flag"));
+        colecao.Visivel = false;
+        Assert.Equal([false], Visiveis(map, "flag"));
+        colecao.Visivel = true;
+
+        // An item that leaves no longer moves the flag; no collection hides it.
+        map.Bandeiras.RemoveAt(0);
+        colecao.Alarmes.Add(Alarme(FabricaIdentidadeAlarmeVeiculo.Bandeira, M(10, 20)));
+        Near(new Vector3(-1.5f, 0, -1.5f), Local(E(map, "flag")).Position);
+        map.Bandeiras = null;
+        Assert.Equal([false], Visiveis(map, "flag"));
+    }
+
+    [AvaloniaFact]
     public void CameraTrocaVistaEZoom()
     {
         _ = new Mapa3DComponent(); // a second control must not register the class handlers again
@@ -199,7 +256,7 @@ public class Mapa3DComponentTests
         // At 0.25 s a frame: frame 1 enters the animation, frame 2 blends at t = 0, then t += 0.5.
         var gravador = new Gravador(camera);
         CurrentScene.CreateEntity("Gravador").Add(new ScriptComponet { behaviour = gravador });
-        map.PerspectiveMode = true;
+        map.PerspectiveMode = false;
         Frames();
         map.ZoomIn(); // ignored while animating (frames 1 to 3)
         Frames(3);
@@ -210,9 +267,24 @@ public class Mapa3DComponentTests
 
         map.ZoomOut();
         Near(new Vector3(0, 22, .11f), Local(camera).Position);
-        map.PerspectiveMode = false;
+        map.PerspectiveMode = true;
         Frames(4);
         Near(inicio, Local(camera).Position);
+    }
+
+    [AvaloniaFact]
+    public void VistaSegueOUltimoValor()
+    {
+        var map = new Mapa3DComponent { PerspectiveMode = false };
+        Show(map);
+        var camera = E(map, "camera");
+        Frames(4);
+        Near(new Vector3(0, 20, .1f), Local(camera).Position);
+        map.PerspectiveMode = true;
+        Frames(2);
+        map.PerspectiveMode = false; // while blending
+        Frames(8);
+        Near(new Vector3(0, 20, .1f), Local(camera).Position);
     }
 
     [AvaloniaFact]
@@ -229,13 +301,13 @@ public class Mapa3DComponentTests
         Assert.Equal([new(0, 0), new(-6, -3), new(-6, -6)], linha.Points.Select(Arredonda));
         Assert.Equal((new Vector4(10, 20, 30, 255) / 255, 2f), (linha.Color, linha.Thickness));
 
-        // Inside an item: Add appends with the first shape's paint, Replace keeps the replaced
+        // Inside an item: Add appends painted for its own value, Replace keeps the replaced
         // shape's paint, Remove drops only that shape.
         item.Linhas.Add(new ShapeLinha(new GeoPolyLine2D(M(0, 0), M(0, 10))) { Coluna1 = 15 });
         Assert.Equal(2, lines[0].Count);
         item.Linhas[1] = new ShapeLinha(new GeoPolyLine2D(M(0, 0), M(10, 0)));
         Assert.Equal([new(0, 0), new(0, -3)], lines[0][1].Points.Select(Arredonda));
-        Assert.Equal(linha.Color, lines[0][1].Color);
+        Assert.Equal(new Vector4(200, 100, 50, 255) / 255, lines[0][1].Color);
         item.Linhas.RemoveAt(0);
         Assert.Equal([new(0, 0), new(0, -3)], Assert.Single(lines[0]).Points.Select(Arredonda));
 
@@ -258,6 +330,43 @@ public class Mapa3DComponentTests
     }
 
     [AvaloniaFact]
+    public void EdicoesInternasAposMudancasExternas()
+    {
+        var map = new Mapa3DComponent();
+        Show(map);
+        ShapeLinha L(float valor) => new(new GeoPolyLine2D(M(0, 0), M(10, 20))) { Coluna1 = valor };
+        InformacaoShapeLinha a = new(Legenda), b = new(Legenda), c = new(Legenda);
+        var colecao = new ObservableCollection<InformacaoShapeLinha> { a, b };
+        map.ColecaoDeInformacaoShapeLinhaMutable = colecao;
+        var lines = Campo<List<List<Polyline3D>>>(map, "lines");
+        a.Linhas.Add(L(15)); // into an item bound with no lines, painted for its own value
+        Assert.Equal((new Vector4(200, 100, 50, 255) / 255, 4f), (lines[0][0].Color, lines[0][0].Thickness));
+        a.Linhas.Clear(); // empties only a's entry
+        b.Linhas.Add(L(5));
+        Assert.Equal([0, 1], lines.Select(l => l.Count));
+
+        // The handlers follow their item's index, and leave with it; an insert goes at its index.
+        colecao.RemoveAt(0);
+        b.Linhas.Add(L(5));
+        a.Linhas.Add(L(5));
+        colecao.Insert(0, c);
+        c.Linhas.Add(L(5));
+        colecao[0] = a;
+        c.Linhas.Add(L(5));
+        Assert.Equal([1, 2], lines.Select(l => l.Count));
+        map.ColecaoDeInformacaoShapeLinhaMutable = [b];
+        b.Linhas.Add(L(5));
+        Assert.Equal([3], lines.Select(l => l.Count));
+
+        var p = new InformacaoShapePoligono(Legenda);
+        map.ColecaoDeInformacaoShapePoligonoMutable = [p, new(Legenda)];
+        p.Poligonos.Clear();
+        map.ColecaoDeInformacaoShapePoligonoMutable.Insert(0, new(Legenda));
+        p.Poligonos.Add(new ShapePoligono(Anel(M(0, 0), M(10, 0), M(10, 20))));
+        Assert.Equal([0, 1, 0], Campo<List<List<Polygon3D>>>(map, "polygons").Select(l => l.Count));
+    }
+
+    [AvaloniaFact]
     public void PoligonosSeguemAsColecoes()
     {
         var map = new Mapa3DComponent();
@@ -276,8 +385,9 @@ public class Mapa3DComponentTests
 
         item.Poligonos.Add(new ShapePoligono(Anel(M(0, 0), M(10, 0), M(10, 20))) { Coluna1 = 15 });
         Assert.Equal(2, polygons[0].Count);
-        Assert.Equal(cor, polygons[0][1].Color); // painted for value 0
-        item.Poligonos[1] = new ShapePoligono(Anel(M(0, 0), M(0, 10), M(10, 10))) { Coluna1 = 15 };
+        cor = new Vector4(200 / 255f, 100 / 255f, 50 / 255f, .5f); // painted for its own value
+        Assert.Equal(cor, polygons[0][1].Color);
+        item.Poligonos[1] = new ShapePoligono(Anel(M(0, 0), M(0, 10), M(10, 10))) { Coluna1 = 5 };
         Assert.Equal(cor, polygons[0][1].Color);
         item.Poligonos.RemoveAt(0);
         Assert.Equal([a, new(-3, 0, 0), new(-3, 0, -3)], Assert.Single(polygons[0]).Vertices.Select(Arredonda));
@@ -291,7 +401,7 @@ public class Mapa3DComponentTests
     }
 
     [AvaloniaFact]
-    public void AreasDeTelemetriaSoSeAcumulam()
+    public void AreasDeTelemetriaSeguemAsColecoes()
     {
         var map = new Mapa3DComponent();
         Show(map);
@@ -304,11 +414,19 @@ public class Mapa3DComponentTests
         telemetria.Telemetrias.Add(Area(M(0, 0), M(0, 10), M(10, 10)));
         colecao.Add(Telemetria(M(0, 0), M(10, 0), M(10, 10)));
         Assert.Equal(3, areas.Count);
-        telemetria.Telemetrias.RemoveAt(0);
-        colecao.RemoveAt(1);
+        telemetria.Telemetrias.RemoveAt(0); // inner removals leave the area drawn
         Assert.Equal(3, areas.Count);
-        map.ColecaoDeColecaoTelemetriaContinuaResumida = new(colecao); // appends again
-        Assert.Equal(4, areas.Count);
+
+        // The outer collection: the areas drawn are those of the collections that remain.
+        colecao.RemoveAt(0);
+        telemetria.Telemetrias.Add(Area(M(0, 0), M(0, 10), M(10, 10)));
+        Assert.Single(areas);
+        map.ColecaoDeColecaoTelemetriaContinuaResumida = new(colecao);
+        Assert.Single(areas);
+        map.ColecaoDeColecaoTelemetriaContinuaResumida.Clear();
+        Assert.Empty(areas);
+        map.ColecaoDeColecaoTelemetriaContinuaResumida = colecao;
+        Assert.Single(areas);
         map.ColecaoDeColecaoTelemetriaContinuaResumida = null;
         Assert.Empty(areas);
     }
