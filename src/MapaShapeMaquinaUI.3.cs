@@ -273,7 +273,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 var ptr = newValue[i];
                 var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged)}{i}";
                 var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged)}{i}";
+                // An item back on the map may still hold an equal handler from before; it comes off first.
+                ((INotifyCollectionChanged)ptr.Pontos).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(i, eventCollectionHandlerKey);
                 ((INotifyCollectionChanged)ptr.Pontos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(i, eventCollectionHandlerKey);
+                ptr.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(i, eventPropertyHandlerKey);
                 ptr.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(i, eventPropertyHandlerKey);
             }
 
@@ -346,7 +349,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
 
                 var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged)}{i}";
                 var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged)}{i}";
+                // An item back on the map may still hold an equal handler from before; it comes off first.
+                ((INotifyCollectionChanged)ptr.Linhas).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged(i, eventCollectionHandlerKey);
                 ((INotifyCollectionChanged)ptr.Linhas).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged(i, eventCollectionHandlerKey);
+                ptr.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged(i, eventPropertyHandlerKey);
                 ptr.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged(i, eventPropertyHandlerKey);
             }
 
@@ -416,7 +422,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
 
                 var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged)}{i}";
                 var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged)}{i}";
+                // An item back on the map may still hold an equal handler from before; it comes off first.
+                ((INotifyCollectionChanged)ptr.Poligonos).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged(i, eventCollectionHandlerKey);
                 ((INotifyCollectionChanged)ptr.Poligonos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged(i, eventCollectionHandlerKey);
+                ptr.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged(i, eventPropertyHandlerKey);
                 ptr.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged(i, eventPropertyHandlerKey);
             }
 
@@ -491,7 +500,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 // its position in this collection.
                 var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged)}{i}";
                 var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged)}{i}";
+                // An item back on the map may still hold an equal handler from before; it comes off first.
+                ((INotifyCollectionChanged)ptr.Pontos).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged(i, eventCollectionHandlerKey);
                 ((INotifyCollectionChanged)ptr.Pontos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged(i, eventCollectionHandlerKey);
+                ptr.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged(i, eventPropertyHandlerKey);
                 ptr.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged(i, eventPropertyHandlerKey);
             }
 

@@ -55,7 +55,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 // swap of the whole collection can locate them by index.
                 var collectionHandlerName = $"{nameof(InformacaoShapeLinhaMutable_CollectionChanged)}{i}";
                 var propertyHandlerName = $"{nameof(InformacaoShapeLinhaMutable_PropertyChanged)}{i}";
+                // An item back on the map may still hold an equal handler from before; it comes off first.
+                ((INotifyCollectionChanged)informacaoShapeLinha.Linhas).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapeLinhaMutable_CollectionChanged(i, collectionHandlerName);
                 ((INotifyCollectionChanged)informacaoShapeLinha.Linhas).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapeLinhaMutable_CollectionChanged(i, collectionHandlerName);
+                informacaoShapeLinha.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapeLinhaMutable_PropertyChanged(i, propertyHandlerName);
                 informacaoShapeLinha.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapeLinhaMutable_PropertyChanged(i, propertyHandlerName);
             }
 
@@ -99,7 +102,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 var informacaoShapePoligono = novaColecao[i];
                 var collectionHandlerName = $"{nameof(InformacaoShapePoligonoMutable_CollectionChanged)}{i}";
                 var propertyHandlerName = $"{nameof(InformacaoShapePoligonoMutable_PropertyChanged)}{i}";
+                // An item back on the map may still hold an equal handler from before; it comes off first.
+                ((INotifyCollectionChanged)informacaoShapePoligono.Poligonos).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_CollectionChanged(i, collectionHandlerName);
                 ((INotifyCollectionChanged)informacaoShapePoligono.Poligonos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_CollectionChanged(i, collectionHandlerName);
+                informacaoShapePoligono.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_PropertyChanged(i, propertyHandlerName);
                 informacaoShapePoligono.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_PropertyChanged(i, propertyHandlerName);
             }
 

@@ -95,7 +95,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         // register under the same key.
                         foreach (InformacaoShapePonto item in e.NewItems)
                         {
+                            // An item back on the map may still hold an equal handler from before; it comes off first.
+                            ((INotifyCollectionChanged)item.Pontos).CollectionChanged -= InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                             ((INotifyCollectionChanged)item.Pontos).CollectionChanged += InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
+                            item.PropertyChanged -= InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                             item.PropertyChanged += InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                             // From the added position on, each layer is built again at its item's index, so
                             // an inserted item's layer stands at its index and the later ones move up.
@@ -133,7 +136,8 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     // Reset carries no old items, so only the layers are cleared here; the handler
-                    // dictionaries are not touched.
+                    // dictionaries are not touched. An item that comes back has its old handlers
+                    // taken off as it is wired again.
                     MapaComponentMaquina.ClearAllLayerPontosKdTreeShapePontos();
                     break;
                 case NotifyCollectionChangedAction.Replace:
@@ -155,7 +159,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                                 antigo.PropertyChanged -= propertyChangedHandler;
                             }
 
+                            ((INotifyCollectionChanged)item.Pontos).CollectionChanged -= InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                             ((INotifyCollectionChanged)item.Pontos).CollectionChanged += InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
+                            item.PropertyChanged -= InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                             item.PropertyChanged += InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
 
                             // The slot index is passed, so the layer at that position is the one
@@ -182,7 +188,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         {
                             foreach (InformacaoShapeLinha item in e.NewItems)
                             {
+                                // An item back on the map may still hold an equal handler from before; it comes off first.
+                                ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
+                                item.PropertyChanged -= InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 item.PropertyChanged += InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 // From the added position on, each layer is built again at its item's index, so
                                 // an inserted item's layer stands at its index and the later ones move up.
@@ -237,7 +246,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                                     antigo.PropertyChanged -= propertyChangedHandler;
                                 }
 
+                                ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
+                                item.PropertyChanged -= InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 item.PropertyChanged += InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
 
                                 // The slot index is passed so the layer at that position is
@@ -265,7 +276,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         {
                             foreach (InformacaoShapePoligono item in e.NewItems)
                             {
+                                // An item back on the map may still hold an equal handler from before; it comes off first.
+                                ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
+                                item.PropertyChanged -= InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 item.PropertyChanged += InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 // From the added position on, each layer is built again at its item's index, so
                                 // an inserted item's layer stands at its index and the later ones move up.
@@ -322,7 +336,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                                     antigo.PropertyChanged -= propertyChangedHandler;
                                 }
 
+                                ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
+                                item.PropertyChanged -= InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 item.PropertyChanged += InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 CriarOuReemplazarLayerShapePolygonosKdTree(item, e.NewStartingIndex);
                             }
@@ -349,7 +365,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         {
                             foreach (InformacaoShapePonto item in e.NewItems)
                             {
+                                // An item back on the map may still hold an equal handler from before; it comes off first.
+                                ((INotifyCollectionChanged)item.Pontos).CollectionChanged -= InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 ((INotifyCollectionChanged)item.Pontos).CollectionChanged += InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
+                                item.PropertyChanged -= InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 item.PropertyChanged += InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 // From the added position on, each layer is built again at its item's index, so
                                 // an inserted item's layer stands at its index and the later ones move up.
@@ -404,7 +423,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                                     antigo.PropertyChanged -= propertyChangedHandler;
                                 }
 
+                                ((INotifyCollectionChanged)item.Pontos).CollectionChanged -= InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 ((INotifyCollectionChanged)item.Pontos).CollectionChanged += InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
+                                item.PropertyChanged -= InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 item.PropertyChanged += InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 CriarOuReemplazarLayerPontosMutable(item, e.NewStartingIndex);
                             }
@@ -429,7 +450,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         {
                             foreach (InformacaoShapeLinha item in e.NewItems)
                             {
+                                // An item back on the map may still hold an equal handler from before; it comes off first.
+                                ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
+                                item.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 item.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 // From the added position on, each layer is built again at its item's index, so
                                 // an inserted item's layer stands at its index and the later ones move up.
@@ -483,7 +507,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                                     antigo.PropertyChanged -= propertyChangedHandler;
                                 }
 
+                                ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 ((INotifyCollectionChanged)item.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
+                                item.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 item.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 CriarOuReemplazarLayerPolyLineMutable(item, e.NewStartingIndex);
                             }
@@ -508,7 +534,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         {
                             foreach (InformacaoShapePoligono item in e.NewItems)
                             {
+                                // An item back on the map may still hold an equal handler from before; it comes off first.
+                                ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
+                                item.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 item.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 // From the added position on, each layer is built again at its item's index, so
                                 // an inserted item's layer stands at its index and the later ones move up.
@@ -562,7 +591,9 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                                     antigo.PropertyChanged -= propertyChangedHandler;
                                 }
 
+                                ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
                                 ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex, eventCollectionApontamentosName);
+                                item.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 item.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex, eventPropertyApontamentosName);
                                 CriarOuReemplazarLayerPolygonosMutable(item, e.NewStartingIndex);
                             }

@@ -139,7 +139,8 @@ public partial class MapaShapeMaquinaUI
 	/// Builds a handler that finds its item's current layer index each time it fires, and records
 	/// it under the key. When the key already exists, the stored handler is replaced. The
 	/// dictionary then holds only the newest handler for that key, and the older one is not
-	/// detached here.
+	/// detached here. As it captures nothing but this control, every handler built here equals
+	/// the others, so a -= of any of them takes off the one an item holds.
 	/// </summary>
 	private NotifyCollectionChangedEventHandler InformacaoShapePonto_CollectionChanged(int index, string key)
 	{
@@ -245,8 +246,9 @@ public partial class MapaShapeMaquinaUI
 				var novos = e.NewItems?.Cast<ShapePonto>().Select(x => x.Ponto).ToArray();
 				MapaComponentMaquina.AddToLayerPontosMutable(index, novos);
 				break;
-			case NotifyCollectionChangedAction.Remove:
-				// A removal rebuilds the layer at this index from the points that remain.
+			case NotifyCollectionChangedAction.Remove when index >= 0:
+				// A removal rebuilds the layer at this index from the points that remain. An item
+				// no longer on the map has index -1 and no layer, so its removals change nothing.
 				CriarOuReemplazarLayerPontosMutable(ColecaoDeInformacaoShapePontoMutable[index], index);
 				break;
 			case NotifyCollectionChangedAction.Reset:
@@ -296,7 +298,7 @@ public partial class MapaShapeMaquinaUI
 				var novos = e.NewItems?.Cast<ShapeLinha>().Select(x => x.Linha).ToArray();
 				MapaComponentMaquina.AddToLayerPolylineMutable(index, novos);
 				break;
-			case NotifyCollectionChangedAction.Remove:
+			case NotifyCollectionChangedAction.Remove when index >= 0:
 				// A removal rebuilds the line layer at this index from the lines that remain.
 				CriarOuReemplazarLayerPolyLineMutable(ColecaoDeInformacaoShapeLinhaMutable[index], index);
 				break;
@@ -344,7 +346,7 @@ public partial class MapaShapeMaquinaUI
 				var novos = e.NewItems?.Cast<ShapePoligono>().Select(x => x.Poligono).ToArray();
 				MapaComponentMaquina.AddToLayerPolygonosMutable(index, novos);
 				break;
-			case NotifyCollectionChangedAction.Remove:
+			case NotifyCollectionChangedAction.Remove when index >= 0:
 				// A removal rebuilds the polygon layer at this index from the polygons that remain.
 				CriarOuReemplazarLayerPolygonosMutable(ColecaoDeInformacaoShapePoligonoMutable[index], index);
 				break;

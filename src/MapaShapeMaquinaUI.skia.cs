@@ -68,7 +68,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 var keyProperty = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged)}{i}";
 
                 // The factory call creates a handler and keeps it under the key for position i.
+                // An item back on the map may still hold an equal handler from before; it comes off first.
+                newItem.Poligonos.CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged(i, keyCollection);
                 newItem.Poligonos.CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged(i, keyCollection);
+                newItem.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged(i, keyProperty);
                 newItem.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged(i, keyProperty);
             }
 
@@ -134,7 +137,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
                 // Each handler is stored under the key built above, which is the key the detach
                 // loop looks up later.
+                // An item back on the map may still hold an equal handler from before; it comes off first.
+                newItem.Pontos.CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged(i, keyCollection);
                 newItem.Pontos.CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged(i, keyCollection);
+                newItem.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged(i, keyProperty);
                 newItem.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged(i, keyProperty);
             }
 
@@ -198,7 +204,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 var keyProperty = $"{nameof(mapaShapeMaquinaUi.InformacaoShapeLinhaMutable_PropertyChanged)}{i}";
 
                 // The keys follow the item's position in the list.
+                // An item back on the map may still hold an equal handler from before; it comes off first.
+                newItem.Linhas.CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapeLinhaMutable_CollectionChanged(i, keyCollection);
                 newItem.Linhas.CollectionChanged += mapaShapeMaquinaUi.InformacaoShapeLinhaMutable_CollectionChanged(i, keyCollection);
+                newItem.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapeLinhaMutable_PropertyChanged(i, keyProperty);
                 newItem.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapeLinhaMutable_PropertyChanged(i, keyProperty);
             }
 
@@ -262,7 +271,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
                 // The handlers are stored under keys that the old-collection loop uses to detach
                 // them later.
+                // An item back on the map may still hold an equal handler from before; it comes off first.
+                newItem.Poligonos.CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_CollectionChanged(i, keyCollection);
                 newItem.Poligonos.CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_CollectionChanged(i, keyCollection);
+                newItem.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_PropertyChanged(i, keyProperty);
                 newItem.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePoligonoMutable_PropertyChanged(i, keyProperty);
             }
 

@@ -414,10 +414,14 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 var informacaoShapePorMutableEventDictionaryKeyCollection = $"{nameof(InformacaoShapePonto_CollectionChanged)}{index}";
                 var informacaoShapePorMutableEventDictionaryKeyProperty = $"{nameof(InformacaoShapePonto_PropertyChanged)}{index}";
 
+                // An item back on the map may still hold an equal handler from before; it comes off first.
+                ((INotifyCollectionChanged)informacaoShapePonto.Pontos).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(index,
+                    informacaoShapePorMutableEventDictionaryKeyCollection);
                 ((INotifyCollectionChanged)informacaoShapePonto.Pontos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(index,
                     informacaoShapePorMutableEventDictionaryKeyCollection);
 
                 // Each item gets its own handler instance, stored under the key for its index.
+                informacaoShapePonto.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(index, informacaoShapePorMutableEventDictionaryKeyProperty);
                 informacaoShapePonto.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(index, informacaoShapePorMutableEventDictionaryKeyProperty);
             }
         }
@@ -491,9 +495,13 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 var informacaoShapePorMutableEventDictionaryKeyCollection = $"{nameof(InformacaoShapeLinha_CollectionChanged)}{index}";
                 var informacaoShapePorMutableEventDictionaryKeyProperty = $"{nameof(InformacaoShapeLinha_PropertyChanged)}{index}";
 
+                // An item back on the map may still hold an equal handler from before; it comes off first.
+                ((INotifyCollectionChanged)informacaoShapeLinha.Linhas).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged(index,
+                    informacaoShapePorMutableEventDictionaryKeyCollection);
                 ((INotifyCollectionChanged)informacaoShapeLinha.Linhas).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged(index,
                     informacaoShapePorMutableEventDictionaryKeyCollection);
 
+                informacaoShapeLinha.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged(index, informacaoShapePorMutableEventDictionaryKeyProperty);
                 informacaoShapeLinha.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged(index, informacaoShapePorMutableEventDictionaryKeyProperty);
             }
         }

@@ -301,7 +301,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 {
                     foreach (InformacaoShapePonto Ponto in e.NewItems)
                     {
+                        // An item back on the map may still hold an equal handler from before; it comes off first.
+                        ((INotifyCollectionChanged)Ponto.Pontos).CollectionChanged -= InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
                         ((INotifyCollectionChanged)Ponto.Pontos).CollectionChanged += InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
+                        Ponto.PropertyChanged -= InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
                         Ponto.PropertyChanged += InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
                     }
                     // An Insert moves the later items up one, so the layers from NewStartingIndex
@@ -357,7 +360,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                         }
 
 
+                        ((INotifyCollectionChanged)SPonto.Pontos).CollectionChanged -= InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
                         ((INotifyCollectionChanged)SPonto.Pontos).CollectionChanged += InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
+                        SPonto.PropertyChanged -= InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
                         SPonto.PropertyChanged += InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
                         // Replace passes the item's position so the layer in that slot is rebuilt.
                         CriarOuReemplazarLayerShapePontosKdTree(SPonto, e.NewStartingIndex);
@@ -384,7 +389,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 {
                     foreach (InformacaoShapeLinha Ponto in e.NewItems)
                     {
+                        // An item back on the map may still hold an equal handler from before; it comes off first.
+                        ((INotifyCollectionChanged)Ponto.Linhas).CollectionChanged -= InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, key);
                         ((INotifyCollectionChanged)Ponto.Linhas).CollectionChanged += InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, key);
+                        Ponto.PropertyChanged -= InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, keyChanged);
                         Ponto.PropertyChanged += InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, keyChanged);
                     }
                     for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapeLinha.Count; i++)
@@ -431,7 +439,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                         }
 
 
+                        ((INotifyCollectionChanged)SPonto.Linhas).CollectionChanged -= InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, key);
                         ((INotifyCollectionChanged)SPonto.Linhas).CollectionChanged += InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, key);
+                        SPonto.PropertyChanged -= InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, keyChanged);
                         SPonto.PropertyChanged += InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, keyChanged);
                         CriarOuReemplazarLayerShapePolyLineKdTree(SPonto, e.NewStartingIndex);
                     }
@@ -454,7 +464,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 {
                     foreach (InformacaoShapePoligono Ponto in e.NewItems)
                     {
+                        // An item back on the map may still hold an equal handler from before; it comes off first.
+                        ((INotifyCollectionChanged)Ponto.Poligonos).CollectionChanged -= InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, key);
                         ((INotifyCollectionChanged)Ponto.Poligonos).CollectionChanged += InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, key);
+                        Ponto.PropertyChanged -= InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, keyChanged);
                         Ponto.PropertyChanged += InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, keyChanged);
                     }
                     for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapePoligono.Count; i++)
@@ -501,7 +514,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                         }
 
 
+                        ((INotifyCollectionChanged)SPonto.Poligonos).CollectionChanged -= InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, key);
                         ((INotifyCollectionChanged)SPonto.Poligonos).CollectionChanged += InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, key);
+                        SPonto.PropertyChanged -= InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, keyChanged);
                         SPonto.PropertyChanged += InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, keyChanged);
                         CriarOuReemplazarLayerShapePolygonosKdTree(SPonto, e.NewStartingIndex);
                     }
@@ -530,7 +545,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     // point list; only the handlers, keys and layers differ.
                     foreach (InformacaoShapePonto Ponto in e.NewItems)
                     {
+                        // An item back on the map may still hold an equal handler from before; it comes off first.
+                        ((INotifyCollectionChanged)Ponto.Pontos).CollectionChanged -= InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, key);
                         ((INotifyCollectionChanged)Ponto.Pontos).CollectionChanged += InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, key);
+                        Ponto.PropertyChanged -= InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
                         Ponto.PropertyChanged += InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
                     }
                     for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapePontoMutable.Count; i++)
@@ -577,7 +595,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                         }
 
 
+                        ((INotifyCollectionChanged)SPonto.Pontos).CollectionChanged -= InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, key);
                         ((INotifyCollectionChanged)SPonto.Pontos).CollectionChanged += InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, key);
+                        SPonto.PropertyChanged -= InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
                         SPonto.PropertyChanged += InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
                         CriarOuReemplazarLayerPontosMutable(SPonto, e.NewStartingIndex);
                     }
@@ -606,7 +626,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     // line list; only the handlers, keys and layers differ.
                     foreach (InformacaoShapeLinha Ponto in e.NewItems)
                     {
+                        // An item back on the map may still hold an equal handler from before; it comes off first.
+                        ((INotifyCollectionChanged)Ponto.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, key);
                         ((INotifyCollectionChanged)Ponto.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, key);
+                        Ponto.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
                         Ponto.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
                     }
                     for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapeLinhaMutable.Count; i++)
@@ -654,7 +677,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                         }
 
 
+                        ((INotifyCollectionChanged)SPonto.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, key);
                         ((INotifyCollectionChanged)SPonto.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, key);
+                        SPonto.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
                         SPonto.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
                         CriarOuReemplazarLayerPolyLineMutable(SPonto, e.NewStartingIndex);
                     }

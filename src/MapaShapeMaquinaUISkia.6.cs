@@ -32,7 +32,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 {
                     // The factory registers the handler under the key, replacing any earlier
                     // entry, so Remove and Replace can later fetch this exact delegate.
+                    // An item back on the map may still hold an equal handler from before; it comes off first.
+                    newItem.Poligonos.CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex, keyInformacaoCollectionChanged);
                     newItem.Poligonos.CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex, keyInformacaoCollectionChanged);
+                    newItem.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex, keyInformacaoPropertyChanged);
                     newItem.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex, keyInformacaoPropertyChanged);
                 }
                 // An Insert moves the later items up one, so their layers are rebuilt from
@@ -72,7 +75,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
             case NotifyCollectionChangedAction.Reset:
                 // Reset carries no OldItems, so only the layers are cleared here and no per-item
-                // handler is detached.
+                // handler is detached; an item that comes back has it taken off as it is wired again.
                 MapaComponentMaquina.ClearAllLayersPolygonoPrimitivesMutable();
                 break;
 
@@ -95,7 +98,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
                     // These calls overwrite the dictionary entries for this key, so the handlers
                     // found later are the ones attached here.
+                    newItem.Poligonos.CollectionChanged -= InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex, keyInformacaoCollectionChanged);
                     newItem.Poligonos.CollectionChanged += InformacaoShapePoligonoMutable_CollectionChanged(e.NewStartingIndex, keyInformacaoCollectionChanged);
+                    newItem.PropertyChanged -= InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex, keyInformacaoPropertyChanged);
                     newItem.PropertyChanged += InformacaoShapePoligonoMutable_PropertyChanged(e.NewStartingIndex, keyInformacaoPropertyChanged);
                     CriarOuReemplazarLayerPolygonosMutable(newItem, e.NewStartingIndex);
                 }
@@ -324,7 +329,8 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
     /// <summary>
     /// The mutable point layer follows every change kind. Remove rebuilds the layer in place from
-    /// its shape, and Reset empties it.
+    /// its shape, and Reset empties it. An item no longer on the map has index -1 and no layer,
+    /// so its removals change nothing.
     /// </summary>
     private void InformacaoShapePontoMutableCollectionChanged(object sender, NotifyCollectionChangedEventArgs e, int index)
     {
@@ -335,7 +341,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 MapaComponentMaquina.AddToLayerPontosMutable(index, colecao);
                 break;
 
-            case NotifyCollectionChangedAction.Remove:
+            case NotifyCollectionChangedAction.Remove when index >= 0:
                 CriarOuReemplazarLayerPontosMutable(ColecaoDeInformacaoShapePontoMutable[index], index);
                 break;
 
@@ -397,7 +403,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 MapaComponentMaquina.AddToLayerPolylineMutable(index, colecao);
                 break;
 
-            case NotifyCollectionChangedAction.Remove:
+            case NotifyCollectionChangedAction.Remove when index >= 0:
                 CriarOuReemplazarLayerPolyLineMutable(ColecaoDeInformacaoShapeLinhaMutable[index], index);
                 break;
 
@@ -457,7 +463,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 MapaComponentMaquina.AddToLayerPolygonosMutable(index, colecao);
                 break;
 
-            case NotifyCollectionChangedAction.Remove:
+            case NotifyCollectionChangedAction.Remove when index >= 0:
                 CriarOuReemplazarLayerPolygonosMutable(ColecaoDeInformacaoShapePoligonoMutable[index], index);
                 break;
 

@@ -357,6 +357,47 @@ public class MapaShapeMaquinaUISkiaTests
     }
 
     [AvaloniaFact]
+    public void MutableShapeItems_OffTheMap_ChangeNothing_AndOnesThatComeBackAreFollowedOnce()
+    {
+        InformacaoShapePonto Item() => new(Legenda) { Pontos = { new ShapePonto(P(0, 0)), new ShapePonto(P(0, 50)) } };
+        ObservableCollection<InformacaoShapePonto> Map(out MapaShapeMaquinaUISkia mapa, params InformacaoShapePonto[] items)
+        {
+            Mostrar(mapa = new MapaShapeMaquinaUISkia { ColecaoDeInformacaoShapePontoMutable = [.. items] });
+            return mapa.ColecaoDeInformacaoShapePontoMutable;
+        }
+        // One inner Add puts one more point in the item's layer.
+        void FollowedOnce(MapaShapeMaquinaUISkia mapa, InformacaoShapePonto item)
+        {
+            item.Pontos.Add(new ShapePonto(P(50, 50)));
+            Assert.Equal(3, mapa.MapaComponentMaquina.LayerPrimitiveKdTree.LayerPontosMutable[mapa.ColecaoDeInformacaoShapePontoMutable.IndexOf(item)].Items.Count);
+        }
+        InformacaoShapePonto a = Item(), b = Item();
+
+        // An item no longer on the map: an inner RemoveAt changes nothing.
+        Map(out _, a, b).Clear();
+        a.Pontos.RemoveAt(0);
+        var items = Map(out var mapa, a = Item(), b = Item());
+        items.Insert(0, Item());
+        items.RemoveAt(2);
+        b.Pontos.RemoveAt(0);
+        Assert.All(mapa.MapaComponentMaquina.LayerPrimitiveKdTree.LayerPontosMutable, layer => Assert.Equal(2, layer.Items.Count));
+
+        // An item back on the map is followed once.
+        items = Map(out mapa, a = Item());
+        items.Clear();
+        items.Add(a);
+        FollowedOnce(mapa, a);
+        Map(out mapa, a = Item()).Insert(0, Item());
+        mapa.ColecaoDeInformacaoShapePontoMutable = [a];
+        FollowedOnce(mapa, a);
+        items = Map(out mapa, a = Item());
+        items.Insert(0, Item());
+        items.Remove(a);
+        items.Add(a);
+        FollowedOnce(mapa, a);
+    }
+
+    [AvaloniaFact]
     public void ManobraInfo_DrawsTheManoeuvreMarkerInItsPaint()
     {
         var mapa = new MapaShapeMaquinaUISkia { Bandeiras = P(0, 0), ManobraInfo = new ManobraInfo { Size = 28, Position = P(50, 50), Paint = new Paint(4, new Color(0, 160, 0, 255)) } };

@@ -340,6 +340,47 @@ public class MapaShapeMaquinaUITests
     }
 
     [AvaloniaFact]
+    public void ShapesEditaveisQueSaemEVoltamSaoSeguidosUmaVez()
+    {
+        InformacaoShapePonto Item() => new(Legenda) { Pontos = { new ShapePonto(P(0, 0)), new ShapePonto(P(0, 50)) } };
+        ObservableCollection<InformacaoShapePonto> Mapa(out MapaShapeMaquinaUI mapa, params InformacaoShapePonto[] itens)
+        {
+            Mostrar(mapa = new MapaShapeMaquinaUI { ColecaoDeInformacaoShapePontoMutable = [.. itens] });
+            return mapa.ColecaoDeInformacaoShapePontoMutable;
+        }
+        // One inner Add puts one more point in the item's layer.
+        void SeguidoUmaVez(MapaShapeMaquinaUI mapa, InformacaoShapePonto item)
+        {
+            item.Pontos.Add(new ShapePonto(P(50, 50)));
+            Assert.Equal(3, mapa.MapaComponentMaquina.LayerPrimitiveKdTree.LayerPontosMutable[mapa.ColecaoDeInformacaoShapePontoMutable.IndexOf(item)].Items.Count);
+        }
+        InformacaoShapePonto a = Item(), b = Item();
+
+        // An item no longer on the map: an inner RemoveAt changes nothing.
+        Mapa(out _, a, b).Clear();
+        a.Pontos.RemoveAt(0);
+        var itens = Mapa(out var mapa, a = Item(), b = Item());
+        itens.Insert(0, Item());
+        itens.RemoveAt(2);
+        b.Pontos.RemoveAt(0);
+        Assert.All(mapa.MapaComponentMaquina.LayerPrimitiveKdTree.LayerPontosMutable, camada => Assert.Equal(2, camada.Items.Count));
+
+        // An item back on the map is followed once.
+        itens = Mapa(out mapa, a = Item());
+        itens.Clear();
+        itens.Add(a);
+        SeguidoUmaVez(mapa, a);
+        Mapa(out mapa, a = Item()).Insert(0, Item());
+        mapa.ColecaoDeInformacaoShapePontoMutable = [a];
+        SeguidoUmaVez(mapa, a);
+        itens = Mapa(out mapa, a = Item());
+        itens.Insert(0, Item());
+        itens.Remove(a);
+        itens.Add(a);
+        SeguidoUmaVez(mapa, a);
+    }
+
+    [AvaloniaFact]
     public void Manobra()
     {
         var mapa = new MapaShapeMaquinaUI { Veiculos = [Veiculo("a", 0, 0)] };
