@@ -177,6 +177,12 @@ public partial class Mapa3DComponent
             case NotifyCollectionChangedAction.Reset:
                 ClearLines();
                 break;
+            case NotifyCollectionChangedAction.Move:
+                // The entry moves with its item, so lines[i] stays aligned with item i.
+                var moved = lines[e.OldStartingIndex];
+                lines.RemoveAt(e.OldStartingIndex);
+                lines.Insert(e.NewStartingIndex, moved);
+                break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems is not null)
                 {
@@ -324,6 +330,13 @@ public partial class Mapa3DComponent
                 break;
             case NotifyCollectionChangedAction.Reset:
                 ClearPolygons();
+                break;
+            case NotifyCollectionChangedAction.Move:
+                var moved = polygons[e.OldStartingIndex];
+                var legend = colors[e.OldStartingIndex];
+                RemovePolygon(e.OldStartingIndex);
+                polygons.Insert(e.NewStartingIndex, moved);
+                colors.Insert(e.NewStartingIndex, legend);
                 break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems is not null)

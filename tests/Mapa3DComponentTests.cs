@@ -357,6 +357,10 @@ public class Mapa3DComponentTests
         map.ColecaoDeInformacaoShapeLinhaMutable = [b];
         b.Linhas.Add(L(5));
         Assert.Equal([3], lines.Select(l => l.Count));
+        map.ColecaoDeInformacaoShapeLinhaMutable.Insert(0, c); // c holds 2 lines
+        map.ColecaoDeInformacaoShapeLinhaMutable.Move(0, 1); // the entries move with their items
+        c.Linhas.RemoveAt(1);
+        Assert.Equal([3, 1], lines.Select(l => l.Count));
 
         var p = new InformacaoShapePoligono(Legenda);
         map.ColecaoDeInformacaoShapePoligonoMutable = [p, new(Legenda)];
@@ -364,6 +368,9 @@ public class Mapa3DComponentTests
         map.ColecaoDeInformacaoShapePoligonoMutable.Insert(0, new(Legenda));
         p.Poligonos.Add(new ShapePoligono(Anel(M(0, 0), M(10, 0), M(10, 20))));
         Assert.Equal([0, 1, 0], Campo<List<List<Polygon3D>>>(map, "polygons").Select(l => l.Count));
+        map.ColecaoDeInformacaoShapePoligonoMutable.Move(1, 2);
+        p.Poligonos.Add(new ShapePoligono(Anel(M(0, 0), M(10, 0), M(10, 20))));
+        Assert.Equal([0, 0, 2], Campo<List<List<Polygon3D>>>(map, "polygons").Select(l => l.Count));
     }
 
     [AvaloniaFact]
