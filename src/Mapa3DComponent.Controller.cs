@@ -471,11 +471,18 @@ public partial class Mapa3DComponent
                 }
                 break;
             case NotifyCollectionChangedAction.Remove:
+            case NotifyCollectionChangedAction.Replace:
                 var newItems = new Collection<ColecaoTelemetriaContinuaResumida>();
                 if (e.NewItems is not null)
                 {
                     foreach (ColecaoTelemetriaContinuaResumida item in e.NewItems)
                     {
+                        ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
+                        item.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
+
+                        ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged += TelemetriaContinuaResumida_CollectionChanged;
+                        item.PropertyChanged += TelemetriaContinuaResumida_PropertyChanged;
+
                         newItems.Add(item);
                     }
                 }
@@ -489,8 +496,8 @@ public partial class Mapa3DComponent
                     }
                 }
 
-                // The removed collections are detached. The areas are one list, so those of the
-                // collections that remain are drawn again.
+                // The removed collections are detached and the incoming ones of a Replace attached.
+                // The areas are one list, so those of the collections that remain are drawn again.
                 var difference = oldItems.Except(newItems);
                 foreach (ColecaoTelemetriaContinuaResumida item in difference)
                 {
@@ -506,7 +513,6 @@ public partial class Mapa3DComponent
             case NotifyCollectionChangedAction.Reset:
                 ClearPolygonsImutables();
                 break;
-            case NotifyCollectionChangedAction.Replace:
             case NotifyCollectionChangedAction.Move:
             default:
                 break;
@@ -518,6 +524,13 @@ public partial class Mapa3DComponent
         if (ColecaoDeColecaoTelemetriaContinuaResumida is null)
         {
             ClearPolygonsImutables();
+            return;
+        }
+        // A collection that has left the bound one (removed, replaced or cleared out) is detached
+        // instead.
+        if (!ColecaoDeColecaoTelemetriaContinuaResumida.Any(x => x.Telemetrias == sender))
+        {
+            ((INotifyCollectionChanged)sender).CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
             return;
         }
 

@@ -434,6 +434,10 @@ public class Mapa3DComponentTests
         Assert.Empty(areas);
         map.ColecaoDeColecaoTelemetriaContinuaResumida = colecao;
         Assert.Single(areas);
+        colecao[0] = telemetria; // a Replace draws and follows the incoming collection
+        Assert.Equal(2, areas.Count);
+        telemetria.Telemetrias.Add(Area(M(0, 0), M(10, 0), M(10, 10)));
+        Assert.Equal(3, areas.Count);
         map.ColecaoDeColecaoTelemetriaContinuaResumida = null;
         Assert.Empty(areas);
     }
