@@ -53,7 +53,9 @@ public partial class Mapa3DComponent
     {
         switch (e.Action)
         {
+            // Replace wires the incoming items as Add does.
             case NotifyCollectionChangedAction.Add:
+            case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems is not null)
                 {
                     // Removing before adding keeps a repeated Add of the same item from attaching
@@ -78,7 +80,7 @@ public partial class Mapa3DComponent
                     }
                 }
                 break;
-            // Remove and Replace leave the flag where it is; only Reset hides it.
+            // Remove leaves the flag where it is; only Reset hides it.
             case NotifyCollectionChangedAction.Reset:
                 ClearFlag();
                 break;

@@ -217,6 +217,10 @@ public class Mapa3DComponentTests
         Assert.Equal([false], Visiveis(map, "flag"));
         colecao.Visivel = true;
         Assert.Equal([true], Visiveis(map, "flag"));
+        var outra = new ColecaoApontamentoAlarmeResumido(Legenda);
+        bandeiras[0] = outra; // an item that comes in by Replace is followed as an added one
+        outra.Alarmes.Add(Alarme(FabricaIdentidadeAlarmeVeiculo.Bandeira, M(5, 5)));
+        Near(new Vector3(-1.5f, 0, -1.5f), Local(E(map, "flag")).Position);
         bandeiras.Clear();
         Assert.Equal([false], Visiveis(map, "flag"));
     }
