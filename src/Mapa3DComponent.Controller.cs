@@ -53,7 +53,9 @@ public partial class Mapa3DComponent
     {
         switch (e.Action)
         {
+            // Replace wires the incoming items as Add does.
             case NotifyCollectionChangedAction.Add:
+            case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems is not null)
                 {
                     // Removing before adding keeps a repeated Add of the same item from attaching
@@ -78,7 +80,7 @@ public partial class Mapa3DComponent
                     }
                 }
                 break;
-            // Remove and Replace leave the flag where it is; only Reset hides it.
+            // Remove leaves the flag where it is; only Reset hides it.
             case NotifyCollectionChangedAction.Reset:
                 ClearFlag();
                 break;
@@ -176,6 +178,12 @@ public partial class Mapa3DComponent
                 break;
             case NotifyCollectionChangedAction.Reset:
                 ClearLines();
+                break;
+            case NotifyCollectionChangedAction.Move:
+                // The entry moves with its item, so lines[i] stays aligned with item i.
+                var moved = lines[e.OldStartingIndex];
+                lines.RemoveAt(e.OldStartingIndex);
+                lines.Insert(e.NewStartingIndex, moved);
                 break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems is not null)
@@ -325,6 +333,13 @@ public partial class Mapa3DComponent
             case NotifyCollectionChangedAction.Reset:
                 ClearPolygons();
                 break;
+            case NotifyCollectionChangedAction.Move:
+                var moved = polygons[e.OldStartingIndex];
+                var legend = colors[e.OldStartingIndex];
+                RemovePolygon(e.OldStartingIndex);
+                polygons.Insert(e.NewStartingIndex, moved);
+                colors.Insert(e.NewStartingIndex, legend);
+                break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems is not null)
                 {
@@ -458,11 +473,18 @@ public partial class Mapa3DComponent
                 }
                 break;
             case NotifyCollectionChangedAction.Remove:
+            case NotifyCollectionChangedAction.Replace:
                 var newItems = new Collection<ColecaoTelemetriaContinuaResumida>();
                 if (e.NewItems is not null)
                 {
                     foreach (ColecaoTelemetriaContinuaResumida item in e.NewItems)
                     {
+                        ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
+                        item.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
+
+                        ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged += TelemetriaContinuaResumida_CollectionChanged;
+                        item.PropertyChanged += TelemetriaContinuaResumida_PropertyChanged;
+
                         newItems.Add(item);
                     }
                 }
@@ -476,8 +498,8 @@ public partial class Mapa3DComponent
                     }
                 }
 
-                // The removed collections are detached. The areas are one list, so those of the
-                // collections that remain are drawn again.
+                // The removed collections are detached and the incoming ones of a Replace attached.
+                // The areas are one list, so those of the collections that remain are drawn again.
                 var difference = oldItems.Except(newItems);
                 foreach (ColecaoTelemetriaContinuaResumida item in difference)
                 {
@@ -493,7 +515,6 @@ public partial class Mapa3DComponent
             case NotifyCollectionChangedAction.Reset:
                 ClearPolygonsImutables();
                 break;
-            case NotifyCollectionChangedAction.Replace:
             case NotifyCollectionChangedAction.Move:
             default:
                 break;
@@ -505,6 +526,13 @@ public partial class Mapa3DComponent
         if (ColecaoDeColecaoTelemetriaContinuaResumida is null)
         {
             ClearPolygonsImutables();
+            return;
+        }
+        // A collection that has left the bound one (removed, replaced or cleared out) is detached
+        // instead.
+        if (!ColecaoDeColecaoTelemetriaContinuaResumida.Any(x => x.Telemetrias == sender))
+        {
+            ((INotifyCollectionChanged)sender).CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
             return;
         }
 

@@ -217,6 +217,10 @@ public class Mapa3DComponentTests
         Assert.Equal([false], Visiveis(map, "flag"));
         colecao.Visivel = true;
         Assert.Equal([true], Visiveis(map, "flag"));
+        var outra = new ColecaoApontamentoAlarmeResumido(Legenda);
+        bandeiras[0] = outra; // an item that comes in by Replace is followed as an added one
+        outra.Alarmes.Add(Alarme(FabricaIdentidadeAlarmeVeiculo.Bandeira, M(5, 5)));
+        Near(new Vector3(-1.5f, 0, -1.5f), Local(E(map, "flag")).Position);
         bandeiras.Clear();
         Assert.Equal([false], Visiveis(map, "flag"));
     }
@@ -357,6 +361,10 @@ public class Mapa3DComponentTests
         map.ColecaoDeInformacaoShapeLinhaMutable = [b];
         b.Linhas.Add(L(5));
         Assert.Equal([3], lines.Select(l => l.Count));
+        map.ColecaoDeInformacaoShapeLinhaMutable.Insert(0, c); // c holds 2 lines
+        map.ColecaoDeInformacaoShapeLinhaMutable.Move(0, 1); // the entries move with their items
+        c.Linhas.RemoveAt(1);
+        Assert.Equal([3, 1], lines.Select(l => l.Count));
 
         var p = new InformacaoShapePoligono(Legenda);
         map.ColecaoDeInformacaoShapePoligonoMutable = [p, new(Legenda)];
@@ -364,6 +372,9 @@ public class Mapa3DComponentTests
         map.ColecaoDeInformacaoShapePoligonoMutable.Insert(0, new(Legenda));
         p.Poligonos.Add(new ShapePoligono(Anel(M(0, 0), M(10, 0), M(10, 20))));
         Assert.Equal([0, 1, 0], Campo<List<List<Polygon3D>>>(map, "polygons").Select(l => l.Count));
+        map.ColecaoDeInformacaoShapePoligonoMutable.Move(1, 2);
+        p.Poligonos.Add(new ShapePoligono(Anel(M(0, 0), M(10, 0), M(10, 20))));
+        Assert.Equal([0, 0, 2], Campo<List<List<Polygon3D>>>(map, "polygons").Select(l => l.Count));
     }
 
     [AvaloniaFact]
@@ -427,6 +438,10 @@ public class Mapa3DComponentTests
         Assert.Empty(areas);
         map.ColecaoDeColecaoTelemetriaContinuaResumida = colecao;
         Assert.Single(areas);
+        colecao[0] = telemetria; // a Replace draws and follows the incoming collection
+        Assert.Equal(2, areas.Count);
+        telemetria.Telemetrias.Add(Area(M(0, 0), M(10, 0), M(10, 10)));
+        Assert.Equal(3, areas.Count);
         map.ColecaoDeColecaoTelemetriaContinuaResumida = null;
         Assert.Empty(areas);
     }
