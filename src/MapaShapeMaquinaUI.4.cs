@@ -238,13 +238,16 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarme();
                     break;
-                // Replace redraws the layer for each new item but does not attach the Alarmes or
-                // PropertyChanged handlers. Only Add does that.
+                // Replace detaches the outgoing collection, then builds the layers again in the
+                // collection's order, each collection wired as Add wires it.
                 case NotifyCollectionChangedAction.Replace:
-                    if (e.NewItems is not null)
-                        foreach (ColecaoApontamentoAlarme colecao in e.NewItems)
-                            MapaComponentMaquina.CriarOuReemplazarApontamentoAlarme(colecao);
-
+                    foreach (ColecaoApontamentoAlarme colecao in e.OldItems!)
+                    {
+                        colecao.Alarmes.CollectionChanged -= ApontamentoAlarme_CollectionChanged;
+                        colecao.PropertyChanged -= ApontamentoAlarme_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarme();
+                    ColecaoApontamentoAlarme_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoApontamentoAlarme.ToList(), 0));
                     break;
             }
         }
@@ -287,12 +290,15 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontual();
                     break;
-                // Replace redraws each new item but does not attach its handlers.
+                // Replace detaches the outgoing collection and builds the layers again, as above.
                 case NotifyCollectionChangedAction.Replace:
-                    if (e.NewItems is not null)
-                        foreach (ColecaoTelemetriaPontual colecao in e.NewItems)
-                            MapaComponentMaquina.CriarOuReemplazarTelemetriaPontoal(colecao);
-
+                    foreach (ColecaoTelemetriaPontual colecao in e.OldItems!)
+                    {
+                        colecao.Telemetrias.CollectionChanged -= TelemetriasPontoal_CollectionChanged;
+                        colecao.PropertyChanged -= ColecaoTelemetriaPontual_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontual();
+                    ColecaoTelemetriaPontual_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaPontual.ToList(), 0));
                     break;
             }
         }
@@ -335,11 +341,15 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolylinesKdTreeTelemetriaIntermitente();
                     break;
+                // Replace detaches the outgoing collection and builds the layers again, as above.
                 case NotifyCollectionChangedAction.Replace:
-                    if (e.NewItems is not null)
-                        foreach (ColecaoTelemetriaIntermitente colecao in e.NewItems)
-                            MapaComponentMaquina.CriarOuReemplazarTelemetriaIntermitente(colecao);
-
+                    foreach (ColecaoTelemetriaIntermitente colecao in e.OldItems!)
+                    {
+                        colecao.Telemetrias.CollectionChanged -= TelemetriasIntermitente_CollectionChanged;
+                        colecao.PropertyChanged -= TelemetriaIntermitente_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPolylinesKdTreeTelemetriaIntermitente();
+                    ColecaoTelemetriaIntermitente_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaIntermitente.ToList(), 0));
                     break;
             }
         }

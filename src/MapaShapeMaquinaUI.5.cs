@@ -60,13 +60,16 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         break;
 
                     case NotifyCollectionChangedAction.Replace:
-                        if (e.NewItems != null)
+                        // The outgoing collection is detached. The layers are then built again in
+                        // the collection's order, each collection wired as Add wires it, so the
+                        // incoming one takes the outgoing one's position and is watched.
+                        foreach (ColecaoApontamentoAlarmeResumido antiga in e.OldItems!)
                         {
-                            foreach (ColecaoApontamentoAlarmeResumido novaOcorrencia in e.NewItems)
-                            {
-                                MapaComponentMaquina.CriarOuReemplazarApontamentoAlarmeResumido(novaOcorrencia);
-                            }
+                            ((INotifyCollectionChanged)antiga.Alarmes).CollectionChanged -= ApontamentoAlarmeResumido_CollectionChanged;
+                            antiga.PropertyChanged -= ApontamentoAlarmeResumido_PropertyChanged;
                         }
+                        MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarmeResumido();
+                        ColecaoApontamentoAlarmeResumido_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoApontamentoAlarmeResumido.ToList(), 0));
                         break;
                 }
             }
