@@ -129,7 +129,9 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
         private void BandeirasAlarmes_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
         {
             // A null Bandeiras removes all flag images whatever the action. Otherwise only Add and
-            // Reset are handled.
+            // Reset are handled, and only for a collection still in Bandeiras: one taken off by a
+            // Clear keeps this handler but changes no flag.
+            if (Bandeiras?.Any(b => b.Alarmes == sender) == false) return;
             if (Bandeiras == null)
                 ClearAllImages();
             else
@@ -320,6 +322,8 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             // An empty Bandeiras collection stops flag visibility changes.
             if (Bandeiras?.Count == 0) return;
             var bandeiras = (ColecaoApontamentoAlarmeResumido)sender!;
+            // A collection taken off Bandeiras by a Clear keeps this handler but changes nothing.
+            if (Bandeiras?.Contains(bandeiras) == false) return;
             switch (e.PropertyName)
             {
                 // Visibility applies to all flag images together; no layer index is looked up.
