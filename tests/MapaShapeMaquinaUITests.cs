@@ -167,6 +167,25 @@ public class MapaShapeMaquinaUITests
     }
 
     [AvaloniaFact]
+    public void ColecoesSubstituidasNaListaDeColecoesSaoSeguidasEAsQueSaemNao()
+    {
+        DispositivoTrabalhandoPorAplicacao d = new(Legenda), e = new(Legenda);
+        var mapa = new MapaShapeMaquinaUI { DispositivosTrabalhandoPorAplicacao = [d] };
+        var k = mapa.MapaComponentMaquina.LayerPrimitiveKdTree;
+        // The control's list of one kind of record collection, reached through the property system.
+        System.Collections.IList Lista(string nome) => (System.Collections.IList)mapa.GetValue(Avalonia.AvaloniaPropertyRegistry.Instance.FindRegistered(mapa, nome)!)!;
+        Lista("ColecaoDeColecaoApontamentoAlarmeResumido")[0] = e.ColecaoApontamentoAlarmeResumido;
+        Lista("ColecaoDeColecaoTelemetriaIntermitente")[0] = e.ColecaoTelemetriaIntermitente;
+
+        // The outgoing collection's layer is gone; the incoming one's changes reach its layer, the outgoing one's no longer do.
+        e.ColecaoApontamentoAlarmeResumido.Visivel = false;
+        e.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(L((0, 0), (0, 100)), [20]));
+        d.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(L((50, 0), (50, 100)), [20]));
+        Assert.False(Assert.Single(k.LayerPontosKdTreeApontamentoAlarmeResumido).Visivel);
+        Assert.Single(Assert.Single(k.LayerPolylineKdTreeTelemetriaIntermitente).Items);
+    }
+
+    [AvaloniaFact]
     public void ListaDeDispositivosPadraoDeCadaMapa()
     {
         var d = new DispositivoTrabalhandoPorAplicacao(Legenda);
