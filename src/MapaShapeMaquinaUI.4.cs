@@ -401,10 +401,21 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                     // The layer to clear is chosen by the removed item's index.
                     MapaComponentMaquina.ClearSpecificLayerPolygonKdTreeTelemetriaContinua(e.OldStartingIndex);
                     break;
-                // Only Add, Remove and Reset are handled here. Other actions leave the layers as
+                // Only Add, Remove, Reset and Replace are handled here. A Move leaves the layers as
                 // they are.
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinua();
+                    break;
+                // Replace detaches the outgoing collection and builds the layers again, as above.
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (ColecaoTelemetriaContinua colecao in e.OldItems!)
+                    {
+                        colecao.Telemetrias.CollectionChanged -= TelemetriasContinuasSecao_CollectionChanged;
+                        colecao.Telemetrias.CollectionChanged -= TelemetriasContinuas_CollectionChanged;
+                        colecao.PropertyChanged -= TelemetriaContinua_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinua();
+                    ColecaoTelemetriaContinuas_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaContinua.ToList(), 0));
                     break;
             }
         }
@@ -445,10 +456,20 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                     // collection.
                     MapaComponentMaquina.ClearSpecificLayerPontosKdTreeTelemetriaPontualResumida(e.OldStartingIndex);
                     break;
-                // Only Add, Remove and Reset are handled. Other actions do not touch the
+                // Only Add, Remove, Reset and Replace are handled. A Move does not touch the
                 // summarized point layers.
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontualResumida();
+                    break;
+                // Replace detaches the outgoing collection and builds the layers again, as above.
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (ColecaoTelemetriaPontualResumida colecao in e.OldItems!)
+                    {
+                        colecao.Telemetrias.CollectionChanged -= TelemetriaPontualResumida_CollectionChanged;
+                        colecao.PropertyChanged -= TelemetriaPontualResumida_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontualResumida();
+                    ColecaoTelemetriaPontualResumida_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaPontualResumida.ToList(), 0));
                     break;
             }
         }
@@ -490,6 +511,16 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolylineKdTreeTelemetriaIntermitenteResumida();
                     break;
+                // Replace detaches the outgoing collection and builds the layers again, as above.
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (ColecaoTelemetriaIntermitenteResumida colecao in e.OldItems!)
+                    {
+                        colecao.Telemetrias.CollectionChanged -= TelemetriaIntermitenteResumida_CollectionChanged;
+                        colecao.PropertyChanged -= TelemetriaIntermitenteResumida_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPolylineKdTreeTelemetriaIntermitenteResumida();
+                    ColecaoTelemetriaIntermitenteResumida_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaIntermitenteResumida.ToList(), 0));
+                    break;
             }
         }
     }
@@ -527,10 +558,20 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                     // The layer to clear is chosen by the removed item's index.
                     MapaComponentMaquina.ClearSpecificLayerPolygonKdTreeTelemetriaContinuaResumida(e.OldStartingIndex);
                     break;
-                // Only Add, Remove and Reset are handled. Other actions do not touch the
+                // Only Add, Remove, Reset and Replace are handled. A Move does not touch the
                 // summarized continuous layers.
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinuaResumida();
+                    break;
+                // Replace detaches the outgoing collection and builds the layers again, as above.
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (ColecaoTelemetriaContinuaResumida colecao in e.OldItems!)
+                    {
+                        colecao.Telemetrias.CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
+                        colecao.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinuaResumida();
+                    ColecaoTelemetriaContinuaResumida_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaContinuaResumida.ToList(), 0));
                     break;
             }
         }

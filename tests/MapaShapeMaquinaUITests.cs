@@ -176,13 +176,15 @@ public class MapaShapeMaquinaUITests
         System.Collections.IList Lista(string nome) => (System.Collections.IList)mapa.GetValue(Avalonia.AvaloniaPropertyRegistry.Instance.FindRegistered(mapa, nome)!)!;
         Lista("ColecaoDeColecaoApontamentoAlarmeResumido")[0] = e.ColecaoApontamentoAlarmeResumido;
         Lista("ColecaoDeColecaoTelemetriaIntermitente")[0] = e.ColecaoTelemetriaIntermitente;
+        Lista("ColecaoDeColecaoTelemetriaContinua")[0] = e.ColecaoTelemetriaContinua;
 
         // The outgoing collection's layer is gone; the incoming one's changes reach its layer, the outgoing one's no longer do.
-        e.ColecaoApontamentoAlarmeResumido.Visivel = false;
+        e.ColecaoApontamentoAlarmeResumido.Visivel = e.ColecaoTelemetriaContinua.Visivel = false;
         e.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(L((0, 0), (0, 100)), [20]));
         d.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(L((50, 0), (50, 100)), [20]));
         Assert.False(Assert.Single(k.LayerPontosKdTreeApontamentoAlarmeResumido).Visivel);
         Assert.Single(Assert.Single(k.LayerPolylineKdTreeTelemetriaIntermitente).Items);
+        Assert.False(Assert.Single(k.LayerPolygonoKdTreeTelemetriaContinua).Visivel);
     }
 
     [AvaloniaFact]
