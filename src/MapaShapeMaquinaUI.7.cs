@@ -456,9 +456,12 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
                     }
                     break;
                 case NotifyCollectionChangedAction.Remove:
-                    // A single removal rebuilds every implement. The layer is cleared and then
-                    // refilled from the current Implements collection, so OldItems is never read,
-                    // and section handlers are attached again for each controller that remains.
+                    // The removed controllers' section handlers are detached. A single removal
+                    // rebuilds every implement. The layer is cleared and then refilled from the
+                    // current Implements collection, and section handlers are attached again for
+                    // each controller that remains.
+                    foreach (Controlador removido in e.OldItems!)
+                        ((INotifyCollectionChanged)removido.Secoes).CollectionChanged -= OnSecoesControlador_CollectionChanged(removido.Identidade);
                     ClearAllImplements();
 
                     // With Implements null or empty, the map is left with no implements after the

@@ -88,6 +88,12 @@ public class MapaShapeMaquinaUITests
         mapa.Implements.Remove(outro);
         secoes[0] = new ControladorSecao(false);
         Perto((120, 120, 120), Cor(w, mapa, P(0, 0), -4.5f, 24.3f));
+
+        // A removed implement's sections no longer drive a later one of the same identity.
+        mapa.Implements.Remove(controlador);
+        mapa.Implements.Add(new Controlador(controlador.Identidade, [new(true), new(true)]));
+        secoes[1] = new ControladorSecao(false);
+        Perto((0, 180, 0), Cor(w, mapa, P(0, 0), 4.5f, 24.3f));
     }
 
     [AvaloniaFact]
