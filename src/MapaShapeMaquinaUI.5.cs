@@ -143,6 +143,11 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                     // taken off as it is wired again.
                     MapaComponentMaquina.ClearAllLayerPontosKdTreeShapePontos();
                     break;
+                // A Move builds the layers between the two positions again at their items' indices,
+                // so each layer keeps matching its item's position.
+                case NotifyCollectionChangedAction.Move:
+                    for (var i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++) CriarOuReemplazarLayerShapePontosKdTree(ColecaoDeInformacaoShapePonto[i], i);
+                    break;
                 case NotifyCollectionChangedAction.Replace:
                     if (e.NewItems != null)
                     {
@@ -231,6 +236,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         // Reset only clears the layers; the handler dictionaries are not touched.
                         MapaComponentMaquina.ClearAllLayerPontosKdTreeShapeLinha();
                         break;
+                    // A Move builds the layers between the two positions again, as for points.
+                    case NotifyCollectionChangedAction.Move:
+                        for (var i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++) CriarOuReemplazarLayerShapePolyLineKdTree(ColecaoDeInformacaoShapeLinha[i], i);
+                        break;
                     case NotifyCollectionChangedAction.Replace:
                         if (e.NewItems != null)
                         {
@@ -318,6 +327,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                     case NotifyCollectionChangedAction.Reset:
                         // Reset only clears the layers; the handler dictionaries are not touched.
                         MapaComponentMaquina.ClearAllLayerPolygonsKdTreeShapePolygon();
+                        break;
+                    // A Move builds the layers between the two positions again, as for points.
+                    case NotifyCollectionChangedAction.Move:
+                        for (var i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++) CriarOuReemplazarLayerShapePolygonosKdTree(ColecaoDeInformacaoShapePoligono[i], i);
                         break;
                     case NotifyCollectionChangedAction.Replace:
                         if (e.NewItems != null)
@@ -408,6 +421,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         // not touched.
                         MapaComponentMaquina.ClearAllLayersPontosPrimitivesMutable();
                         break;
+                    // A Move builds the layers between the two positions again, as for points.
+                    case NotifyCollectionChangedAction.Move:
+                        for (var i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++) CriarOuReemplazarLayerPontosMutable(ColecaoDeInformacaoShapePontoMutable[i], i);
+                        break;
                     case NotifyCollectionChangedAction.Replace:
                         if (e.NewItems != null)
                         {
@@ -492,6 +509,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         // touched.
                         MapaComponentMaquina.ClearAllLayersPolyLinePrimitivesMutable();
                         break;
+                    // A Move builds the layers between the two positions again, as for points.
+                    case NotifyCollectionChangedAction.Move:
+                        for (var i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++) CriarOuReemplazarLayerPolyLineMutable(ColecaoDeInformacaoShapeLinhaMutable[i], i);
+                        break;
                     case NotifyCollectionChangedAction.Replace:
                         if (e.NewItems != null)
                         {
@@ -575,6 +596,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         // Reset clears every editable polygon layer; the handler dictionaries are
                         // not touched.
                         MapaComponentMaquina.ClearAllLayersPolygonoPrimitivesMutable();
+                        break;
+                    // A Move builds the layers between the two positions again, as for points.
+                    case NotifyCollectionChangedAction.Move:
+                        for (var i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++) CriarOuReemplazarLayerPolygonosMutable(ColecaoDeInformacaoShapePoligonoMutable[i], i);
                         break;
                     case NotifyCollectionChangedAction.Replace:
                         if (e.NewItems != null)

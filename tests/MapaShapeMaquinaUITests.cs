@@ -351,7 +351,7 @@ public class MapaShapeMaquinaUITests
         a.Visivel = false;
         Assert.True(camadas[0].Visivel);
 
-        // After a RemoveAt or an Insert, each item reaches its own layer.
+        // After a RemoveAt, an Insert or a Move, each item reaches its own layer.
         mapa.ColecaoDeInformacaoShapePonto.RemoveAt(0);
         b.Visivel = false;
         Assert.False(camadas[0].Visivel);
@@ -359,6 +359,9 @@ public class MapaShapeMaquinaUITests
         verde.Visivel = false;
         b.Visivel = true;
         Assert.True(camadas[0].Legenda == LegendaVerde && !camadas[0].Visivel && camadas[1].Visivel);
+        mapa.ColecaoDeInformacaoShapePonto.Move(0, 1);
+        verde.Visivel = true;
+        Assert.True(camadas[1].Legenda == LegendaVerde && camadas[1].Visivel);
 
         mapa.ColecaoDeInformacaoShapePontoMutable.RemoveAt(0);
         editavel.Pontos.Add(new ShapePonto(P(0, 50)));
