@@ -170,6 +170,13 @@ public class MapaShapeMaquinaUITests
         // A replaced device leaves the map and the incoming one is drawn.
         mapa.DispositivosTrabalhandoPorAplicacao[0] = f;
         Assert.Equal(new[] { d.ColecaoTelemetriaPontual.Identidade, f.ColecaoTelemetriaPontual.Identidade }, m.IndexTelemetriaPontualDictionary.Keys);
+
+        // Back after a Clear with its section legend switched on meanwhile, its continuous records are drawn once.
+        d.ColecaoTelemetriaContinua.LegendaSecao = true;
+        mapa.DispositivosTrabalhandoPorAplicacao.Clear();
+        mapa.DispositivosTrabalhandoPorAplicacao.Add(d);
+        d.ColecaoTelemetriaContinua.Telemetrias.Add(new TelemetriaContinuaGeometria(Quadrado(0, 0), [0]));
+        Assert.Equal(2, Assert.Single(m.LayerPrimitiveKdTree.LayerPolygonoKdTreeTelemetriaContinua).Items.Count);
     }
 
     [AvaloniaFact]
