@@ -238,13 +238,16 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarme();
                     break;
-                // Replace redraws the layer for each new item but does not attach the Alarmes or
-                // PropertyChanged handlers. Only Add does that.
+                // Replace detaches the outgoing collection, then builds the layers again in the
+                // collection's order, each collection wired as Add wires it.
                 case NotifyCollectionChangedAction.Replace:
-                    if (e.NewItems is not null)
-                        foreach (ColecaoApontamentoAlarme colecao in e.NewItems)
-                            MapaComponentMaquina.CriarOuReemplazarApontamentoAlarme(colecao);
-
+                    foreach (ColecaoApontamentoAlarme colecao in e.OldItems!)
+                    {
+                        colecao.Alarmes.CollectionChanged -= ApontamentoAlarme_CollectionChanged;
+                        colecao.PropertyChanged -= ApontamentoAlarme_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarme();
+                    ColecaoApontamentoAlarme_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoApontamentoAlarme.ToList(), 0));
                     break;
             }
         }
@@ -287,12 +290,15 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontual();
                     break;
-                // Replace redraws each new item but does not attach its handlers.
+                // Replace detaches the outgoing collection and builds the layers again, as above.
                 case NotifyCollectionChangedAction.Replace:
-                    if (e.NewItems is not null)
-                        foreach (ColecaoTelemetriaPontual colecao in e.NewItems)
-                            MapaComponentMaquina.CriarOuReemplazarTelemetriaPontoal(colecao);
-
+                    foreach (ColecaoTelemetriaPontual colecao in e.OldItems!)
+                    {
+                        colecao.Telemetrias.CollectionChanged -= TelemetriasPontoal_CollectionChanged;
+                        colecao.PropertyChanged -= ColecaoTelemetriaPontual_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontual();
+                    ColecaoTelemetriaPontual_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaPontual.ToList(), 0));
                     break;
             }
         }
@@ -335,11 +341,15 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolylinesKdTreeTelemetriaIntermitente();
                     break;
+                // Replace detaches the outgoing collection and builds the layers again, as above.
                 case NotifyCollectionChangedAction.Replace:
-                    if (e.NewItems is not null)
-                        foreach (ColecaoTelemetriaIntermitente colecao in e.NewItems)
-                            MapaComponentMaquina.CriarOuReemplazarTelemetriaIntermitente(colecao);
-
+                    foreach (ColecaoTelemetriaIntermitente colecao in e.OldItems!)
+                    {
+                        colecao.Telemetrias.CollectionChanged -= TelemetriasIntermitente_CollectionChanged;
+                        colecao.PropertyChanged -= TelemetriaIntermitente_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPolylinesKdTreeTelemetriaIntermitente();
+                    ColecaoTelemetriaIntermitente_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaIntermitente.ToList(), 0));
                     break;
             }
         }
@@ -391,10 +401,21 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                     // The layer to clear is chosen by the removed item's index.
                     MapaComponentMaquina.ClearSpecificLayerPolygonKdTreeTelemetriaContinua(e.OldStartingIndex);
                     break;
-                // Only Add, Remove and Reset are handled here. Other actions leave the layers as
+                // Only Add, Remove, Reset and Replace are handled here. A Move leaves the layers as
                 // they are.
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinua();
+                    break;
+                // Replace detaches the outgoing collection and builds the layers again, as above.
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (ColecaoTelemetriaContinua colecao in e.OldItems!)
+                    {
+                        colecao.Telemetrias.CollectionChanged -= TelemetriasContinuasSecao_CollectionChanged;
+                        colecao.Telemetrias.CollectionChanged -= TelemetriasContinuas_CollectionChanged;
+                        colecao.PropertyChanged -= TelemetriaContinua_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinua();
+                    ColecaoTelemetriaContinuas_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaContinua.ToList(), 0));
                     break;
             }
         }
@@ -435,10 +456,20 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                     // collection.
                     MapaComponentMaquina.ClearSpecificLayerPontosKdTreeTelemetriaPontualResumida(e.OldStartingIndex);
                     break;
-                // Only Add, Remove and Reset are handled. Other actions do not touch the
+                // Only Add, Remove, Reset and Replace are handled. A Move does not touch the
                 // summarized point layers.
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontualResumida();
+                    break;
+                // Replace detaches the outgoing collection and builds the layers again, as above.
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (ColecaoTelemetriaPontualResumida colecao in e.OldItems!)
+                    {
+                        colecao.Telemetrias.CollectionChanged -= TelemetriaPontualResumida_CollectionChanged;
+                        colecao.PropertyChanged -= TelemetriaPontualResumida_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontualResumida();
+                    ColecaoTelemetriaPontualResumida_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaPontualResumida.ToList(), 0));
                     break;
             }
         }
@@ -480,6 +511,16 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolylineKdTreeTelemetriaIntermitenteResumida();
                     break;
+                // Replace detaches the outgoing collection and builds the layers again, as above.
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (ColecaoTelemetriaIntermitenteResumida colecao in e.OldItems!)
+                    {
+                        colecao.Telemetrias.CollectionChanged -= TelemetriaIntermitenteResumida_CollectionChanged;
+                        colecao.PropertyChanged -= TelemetriaIntermitenteResumida_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPolylineKdTreeTelemetriaIntermitenteResumida();
+                    ColecaoTelemetriaIntermitenteResumida_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaIntermitenteResumida.ToList(), 0));
+                    break;
             }
         }
     }
@@ -517,10 +558,20 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                     // The layer to clear is chosen by the removed item's index.
                     MapaComponentMaquina.ClearSpecificLayerPolygonKdTreeTelemetriaContinuaResumida(e.OldStartingIndex);
                     break;
-                // Only Add, Remove and Reset are handled. Other actions do not touch the
+                // Only Add, Remove, Reset and Replace are handled. A Move does not touch the
                 // summarized continuous layers.
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinuaResumida();
+                    break;
+                // Replace detaches the outgoing collection and builds the layers again, as above.
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (ColecaoTelemetriaContinuaResumida colecao in e.OldItems!)
+                    {
+                        colecao.Telemetrias.CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
+                        colecao.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinuaResumida();
+                    ColecaoTelemetriaContinuaResumida_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaContinuaResumida.ToList(), 0));
                     break;
             }
         }

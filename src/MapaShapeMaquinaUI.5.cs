@@ -60,13 +60,16 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         break;
 
                     case NotifyCollectionChangedAction.Replace:
-                        if (e.NewItems != null)
+                        // The outgoing collection is detached. The layers are then built again in
+                        // the collection's order, each collection wired as Add wires it, so the
+                        // incoming one takes the outgoing one's position and is watched.
+                        foreach (ColecaoApontamentoAlarmeResumido antiga in e.OldItems!)
                         {
-                            foreach (ColecaoApontamentoAlarmeResumido novaOcorrencia in e.NewItems)
-                            {
-                                MapaComponentMaquina.CriarOuReemplazarApontamentoAlarmeResumido(novaOcorrencia);
-                            }
+                            ((INotifyCollectionChanged)antiga.Alarmes).CollectionChanged -= ApontamentoAlarmeResumido_CollectionChanged;
+                            antiga.PropertyChanged -= ApontamentoAlarmeResumido_PropertyChanged;
                         }
+                        MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarmeResumido();
+                        ColecaoApontamentoAlarmeResumido_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoApontamentoAlarmeResumido.ToList(), 0));
                         break;
                 }
             }
@@ -139,6 +142,11 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                     // dictionaries are not touched. An item that comes back has its old handlers
                     // taken off as it is wired again.
                     MapaComponentMaquina.ClearAllLayerPontosKdTreeShapePontos();
+                    break;
+                // A Move builds the layers between the two positions again at their items' indices,
+                // so each layer keeps matching its item's position.
+                case NotifyCollectionChangedAction.Move:
+                    for (var i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++) CriarOuReemplazarLayerShapePontosKdTree(ColecaoDeInformacaoShapePonto[i], i);
                     break;
                 case NotifyCollectionChangedAction.Replace:
                     if (e.NewItems != null)
@@ -228,6 +236,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         // Reset only clears the layers; the handler dictionaries are not touched.
                         MapaComponentMaquina.ClearAllLayerPontosKdTreeShapeLinha();
                         break;
+                    // A Move builds the layers between the two positions again, as for points.
+                    case NotifyCollectionChangedAction.Move:
+                        for (var i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++) CriarOuReemplazarLayerShapePolyLineKdTree(ColecaoDeInformacaoShapeLinha[i], i);
+                        break;
                     case NotifyCollectionChangedAction.Replace:
                         if (e.NewItems != null)
                         {
@@ -315,6 +327,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                     case NotifyCollectionChangedAction.Reset:
                         // Reset only clears the layers; the handler dictionaries are not touched.
                         MapaComponentMaquina.ClearAllLayerPolygonsKdTreeShapePolygon();
+                        break;
+                    // A Move builds the layers between the two positions again, as for points.
+                    case NotifyCollectionChangedAction.Move:
+                        for (var i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++) CriarOuReemplazarLayerShapePolygonosKdTree(ColecaoDeInformacaoShapePoligono[i], i);
                         break;
                     case NotifyCollectionChangedAction.Replace:
                         if (e.NewItems != null)
@@ -405,6 +421,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         // not touched.
                         MapaComponentMaquina.ClearAllLayersPontosPrimitivesMutable();
                         break;
+                    // A Move builds the layers between the two positions again, as for points.
+                    case NotifyCollectionChangedAction.Move:
+                        for (var i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++) CriarOuReemplazarLayerPontosMutable(ColecaoDeInformacaoShapePontoMutable[i], i);
+                        break;
                     case NotifyCollectionChangedAction.Replace:
                         if (e.NewItems != null)
                         {
@@ -489,6 +509,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         // touched.
                         MapaComponentMaquina.ClearAllLayersPolyLinePrimitivesMutable();
                         break;
+                    // A Move builds the layers between the two positions again, as for points.
+                    case NotifyCollectionChangedAction.Move:
+                        for (var i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++) CriarOuReemplazarLayerPolyLineMutable(ColecaoDeInformacaoShapeLinhaMutable[i], i);
+                        break;
                     case NotifyCollectionChangedAction.Replace:
                         if (e.NewItems != null)
                         {
@@ -572,6 +596,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                         // Reset clears every editable polygon layer; the handler dictionaries are
                         // not touched.
                         MapaComponentMaquina.ClearAllLayersPolygonoPrimitivesMutable();
+                        break;
+                    // A Move builds the layers between the two positions again, as for points.
+                    case NotifyCollectionChangedAction.Move:
+                        for (var i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++) CriarOuReemplazarLayerPolygonosMutable(ColecaoDeInformacaoShapePoligonoMutable[i], i);
                         break;
                     case NotifyCollectionChangedAction.Replace:
                         if (e.NewItems != null)

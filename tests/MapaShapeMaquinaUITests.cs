@@ -88,6 +88,12 @@ public class MapaShapeMaquinaUITests
         mapa.Implements.Remove(outro);
         secoes[0] = new ControladorSecao(false);
         Perto((120, 120, 120), Cor(w, mapa, P(0, 0), -4.5f, 24.3f));
+
+        // A removed implement's sections no longer drive a later one of the same identity.
+        mapa.Implements.Remove(controlador);
+        mapa.Implements.Add(new Controlador(controlador.Identidade, [new(true), new(true)]));
+        secoes[1] = new ControladorSecao(false);
+        Perto((0, 180, 0), Cor(w, mapa, P(0, 0), 4.5f, 24.3f));
     }
 
     [AvaloniaFact]
@@ -164,6 +170,34 @@ public class MapaShapeMaquinaUITests
         // A replaced device leaves the map and the incoming one is drawn.
         mapa.DispositivosTrabalhandoPorAplicacao[0] = f;
         Assert.Equal(new[] { d.ColecaoTelemetriaPontual.Identidade, f.ColecaoTelemetriaPontual.Identidade }, m.IndexTelemetriaPontualDictionary.Keys);
+
+        // Back after a Clear with its section legend switched on meanwhile, its continuous records are drawn once.
+        d.ColecaoTelemetriaContinua.LegendaSecao = true;
+        mapa.DispositivosTrabalhandoPorAplicacao.Clear();
+        mapa.DispositivosTrabalhandoPorAplicacao.Add(d);
+        d.ColecaoTelemetriaContinua.Telemetrias.Add(new TelemetriaContinuaGeometria(Quadrado(0, 0), [0]));
+        Assert.Equal(2, Assert.Single(m.LayerPrimitiveKdTree.LayerPolygonoKdTreeTelemetriaContinua).Items.Count);
+    }
+
+    [AvaloniaFact]
+    public void ColecoesSubstituidasNaListaDeColecoesSaoSeguidasEAsQueSaemNao()
+    {
+        DispositivoTrabalhandoPorAplicacao d = new(Legenda), e = new(Legenda);
+        var mapa = new MapaShapeMaquinaUI { DispositivosTrabalhandoPorAplicacao = [d] };
+        var k = mapa.MapaComponentMaquina.LayerPrimitiveKdTree;
+        // The control's list of one kind of record collection, reached through the property system.
+        System.Collections.IList Lista(string nome) => (System.Collections.IList)mapa.GetValue(Avalonia.AvaloniaPropertyRegistry.Instance.FindRegistered(mapa, nome)!)!;
+        Lista("ColecaoDeColecaoApontamentoAlarmeResumido")[0] = e.ColecaoApontamentoAlarmeResumido;
+        Lista("ColecaoDeColecaoTelemetriaIntermitente")[0] = e.ColecaoTelemetriaIntermitente;
+        Lista("ColecaoDeColecaoTelemetriaContinua")[0] = e.ColecaoTelemetriaContinua;
+
+        // The outgoing collection's layer is gone; the incoming one's changes reach its layer, the outgoing one's no longer do.
+        e.ColecaoApontamentoAlarmeResumido.Visivel = e.ColecaoTelemetriaContinua.Visivel = false;
+        e.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(L((0, 0), (0, 100)), [20]));
+        d.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(L((50, 0), (50, 100)), [20]));
+        Assert.False(Assert.Single(k.LayerPontosKdTreeApontamentoAlarmeResumido).Visivel);
+        Assert.Single(Assert.Single(k.LayerPolylineKdTreeTelemetriaIntermitente).Items);
+        Assert.False(Assert.Single(k.LayerPolygonoKdTreeTelemetriaContinua).Visivel);
     }
 
     [AvaloniaFact]
@@ -324,7 +358,7 @@ public class MapaShapeMaquinaUITests
         a.Visivel = false;
         Assert.True(camadas[0].Visivel);
 
-        // After a RemoveAt or an Insert, each item reaches its own layer.
+        // After a RemoveAt, an Insert or a Move, each item reaches its own layer.
         mapa.ColecaoDeInformacaoShapePonto.RemoveAt(0);
         b.Visivel = false;
         Assert.False(camadas[0].Visivel);
@@ -332,6 +366,9 @@ public class MapaShapeMaquinaUITests
         verde.Visivel = false;
         b.Visivel = true;
         Assert.True(camadas[0].Legenda == LegendaVerde && !camadas[0].Visivel && camadas[1].Visivel);
+        mapa.ColecaoDeInformacaoShapePonto.Move(0, 1);
+        verde.Visivel = true;
+        Assert.True(camadas[1].Legenda == LegendaVerde && camadas[1].Visivel);
 
         mapa.ColecaoDeInformacaoShapePontoMutable.RemoveAt(0);
         editavel.Pontos.Add(new ShapePonto(P(0, 50)));
