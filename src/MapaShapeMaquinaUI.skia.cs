@@ -471,6 +471,14 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     {
                         foreach (ColecaoApontamentoAlarme colecaoApontamentoAlarme in e.NewItems)
                         {
+                            // The outgoing item is detached and the incoming one wired as Add does.
+                            var antiga = (ColecaoApontamentoAlarme)e.OldItems[0];
+                            ((INotifyCollectionChanged)antiga.Alarmes).CollectionChanged -= ApontamentoAlarme_CollectionChanged;
+                            antiga.PropertyChanged -= ApontamentoAlarme_PropertyChanged;
+                            ((INotifyCollectionChanged)colecaoApontamentoAlarme.Alarmes).CollectionChanged -= ApontamentoAlarme_CollectionChanged;
+                            colecaoApontamentoAlarme.PropertyChanged -= ApontamentoAlarme_PropertyChanged;
+                            ((INotifyCollectionChanged)colecaoApontamentoAlarme.Alarmes).CollectionChanged += ApontamentoAlarme_CollectionChanged;
+                            colecaoApontamentoAlarme.PropertyChanged += ApontamentoAlarme_PropertyChanged;
                             MapaComponentMaquina.CriarOuReemplazarApontamentoAlarme(colecaoApontamentoAlarme);
                         }
                     }
@@ -536,6 +544,14 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     {
                         foreach (ColecaoTelemetriaPontual colecaoTelemetriaPontual in e.NewItems)
                         {
+                            // The outgoing item is detached and the incoming one wired as Add does.
+                            var antiga = (ColecaoTelemetriaPontual)e.OldItems[0];
+                            ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriasPontoal_CollectionChanged;
+                            antiga.PropertyChanged -= ColecaoTelemetriaPontual_PropertyChanged;
+                            ((INotifyCollectionChanged)colecaoTelemetriaPontual.Telemetrias).CollectionChanged -= TelemetriasPontoal_CollectionChanged;
+                            colecaoTelemetriaPontual.PropertyChanged -= ColecaoTelemetriaPontual_PropertyChanged;
+                            ((INotifyCollectionChanged)colecaoTelemetriaPontual.Telemetrias).CollectionChanged += TelemetriasPontoal_CollectionChanged;
+                            colecaoTelemetriaPontual.PropertyChanged += ColecaoTelemetriaPontual_PropertyChanged;
                             MapaComponentMaquina.CriarOuReemplazarTelemetriaPontoal(colecaoTelemetriaPontual);
 
                         }

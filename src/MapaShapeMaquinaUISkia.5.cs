@@ -63,6 +63,14 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     {
                         foreach (ColecaoTelemetriaIntermitente ColecaoTelemetria in e.NewItems)
                         {
+                            // The outgoing item is detached and the incoming one wired as Add does.
+                            var antiga = (ColecaoTelemetriaIntermitente)e.OldItems[0];
+                            ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriasIntermitente_CollectionChanged;
+                            antiga.PropertyChanged -= TelemetriaIntermitente_PropertyChanged;
+                            ((INotifyCollectionChanged)ColecaoTelemetria.Telemetrias).CollectionChanged -= TelemetriasIntermitente_CollectionChanged;
+                            ColecaoTelemetria.PropertyChanged -= TelemetriaIntermitente_PropertyChanged;
+                            ((INotifyCollectionChanged)ColecaoTelemetria.Telemetrias).CollectionChanged += TelemetriasIntermitente_CollectionChanged;
+                            ColecaoTelemetria.PropertyChanged += TelemetriaIntermitente_PropertyChanged;
                             // Replace rebuilds the layer from the new item through the same
                             // create-or-replace call that Add uses.
                             MapaComponentMaquina.CriarOuReemplazarTelemetriaIntermitente(ColecaoTelemetria);
@@ -75,7 +83,8 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
     /// <summary>
     /// Keeps the continuous-telemetry polygon layers in step with the outer collection. Add
-    /// subscribes and builds, Remove clears one position, and Reset clears all.
+    /// subscribes and builds, Remove clears one position, Reset clears all, and Replace detaches the
+    /// outgoing item and adds the incoming one.
     /// </summary>
     private void ColecaoTelemetriaContinuas_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -117,13 +126,24 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinua();
                     break;
+
+                case NotifyCollectionChangedAction.Replace:
+                    // The outgoing item is detached, and the incoming one is wired and drawn as Add does.
+                    foreach (ColecaoTelemetriaContinua antiga in e.OldItems!)
+                    {
+                        antiga.PropertyChanged -= TelemetriaContinua_PropertyChanged;
+                        ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriasContinuasSecao_CollectionChanged;
+                        ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriasContinuas_CollectionChanged;
+                    }
+                    goto case NotifyCollectionChangedAction.Add;
             }
         }
     }
 
     /// <summary>
     /// Keeps the point-telemetry summary layers in step with the outer collection. Add subscribes
-    /// and builds, Remove clears one position, and Reset clears all.
+    /// and builds, Remove clears one position, Reset clears all, and Replace detaches the outgoing
+    /// item and adds the incoming one.
     /// </summary>
     private void ColecaoTelemetriaPontualResumida_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -154,13 +174,23 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontualResumida();
                     break;
+
+                case NotifyCollectionChangedAction.Replace:
+                    // The outgoing item is detached, and the incoming one is wired and drawn as Add does.
+                    foreach (ColecaoTelemetriaPontualResumida antiga in e.OldItems!)
+                    {
+                        ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriaPontualResumida_CollectionChanged;
+                        antiga.PropertyChanged -= TelemetriaPontualResumida_PropertyChanged;
+                    }
+                    goto case NotifyCollectionChangedAction.Add;
             }
         }
     }
 
     /// <summary>
     /// Keeps the intermittent-telemetry summary polyline layers in step with the outer collection.
-    /// Add subscribes and builds, Remove clears one position, and Reset clears all.
+    /// Add subscribes and builds, Remove clears one position, Reset clears all, and Replace detaches
+    /// the outgoing item and adds the incoming one.
     /// </summary>
     private void ColecaoTelemetriaIntermitenteResumida_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -191,13 +221,23 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolylineKdTreeTelemetriaIntermitenteResumida();
                     break;
+
+                case NotifyCollectionChangedAction.Replace:
+                    // The outgoing item is detached, and the incoming one is wired and drawn as Add does.
+                    foreach (ColecaoTelemetriaIntermitenteResumida antiga in e.OldItems!)
+                    {
+                        ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriaIntermitenteResumida_CollectionChanged;
+                        antiga.PropertyChanged -= TelemetriaIntermitenteResumida_PropertyChanged;
+                    }
+                    goto case NotifyCollectionChangedAction.Add;
             }
         }
     }
 
     /// <summary>
     /// Keeps the continuous-telemetry summary polygon layers in step with the outer collection. Add
-    /// subscribes and builds, Remove clears one position, and Reset clears all.
+    /// subscribes and builds, Remove clears one position, Reset clears all, and Replace detaches the
+    /// outgoing item and adds the incoming one.
     /// </summary>
     private void ColecaoTelemetriaContinuaResumida_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -228,6 +268,15 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinuaResumida();
                     break;
+
+                case NotifyCollectionChangedAction.Replace:
+                    // The outgoing item is detached, and the incoming one is wired and drawn as Add does.
+                    foreach (ColecaoTelemetriaContinuaResumida antiga in e.OldItems!)
+                    {
+                        ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
+                        antiga.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
+                    }
+                    goto case NotifyCollectionChangedAction.Add;
             }
         }
     }
@@ -273,6 +322,14 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     {
                         foreach (ColecaoApontamentoAlarmeResumido ColecaoTelemetria in e.NewItems)
                         {
+                            // The outgoing item is detached and the incoming one wired as Add does.
+                            var antiga = (ColecaoApontamentoAlarmeResumido)e.OldItems[0];
+                            ((INotifyCollectionChanged)antiga.Alarmes).CollectionChanged -= ApontamentoAlarmeResumido_CollectionChanged;
+                            antiga.PropertyChanged -= ApontamentoAlarmeResumido_PropertyChanged;
+                            ((INotifyCollectionChanged)ColecaoTelemetria.Alarmes).CollectionChanged -= ApontamentoAlarmeResumido_CollectionChanged;
+                            ColecaoTelemetria.PropertyChanged -= ApontamentoAlarmeResumido_PropertyChanged;
+                            ((INotifyCollectionChanged)ColecaoTelemetria.Alarmes).CollectionChanged += ApontamentoAlarmeResumido_CollectionChanged;
+                            ColecaoTelemetria.PropertyChanged += ApontamentoAlarmeResumido_PropertyChanged;
                             MapaComponentMaquina.CriarOuReemplazarApontamentoAlarmeResumido(ColecaoTelemetria);
                         }
                     }

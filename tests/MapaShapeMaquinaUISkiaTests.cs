@@ -11,6 +11,8 @@ using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Dispositi
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloVeiculo.Dados;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitente;
 using Solribex.Maquina.Cadastro.Mapas.Avalonia;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados;
@@ -237,6 +239,29 @@ public class MapaShapeMaquinaUISkiaTests
         mapa.ClearAllPrimitivesAndVehicles();
         b.Status = Status(0, 0);
         d3.ColecaoTelemetriaPontual.Visivel = false;
+    }
+
+    [AvaloniaFact]
+    public void DeviceCollectionReplacedInItsOuterList_TheIncomingOneIsFollowed_AndTheOutgoingOneNoLonger()
+    {
+        var d = new DispositivoTrabalhandoPorAplicacao(Legenda);
+        var mapa = new MapaShapeMaquinaUISkia { DispositivosTrabalhandoPorAplicacao = [d] };
+        Mostrar(mapa);
+        ColecaoTelemetriaIntermitente intermitente = new(Legenda);
+        ColecaoApontamentoAlarmeResumido alarmes = new(Legenda);
+        mapa.GetValue(MapaShapeMaquinaUISkia.ColecaoDeColecaoTelemetriaIntermitenteProperty)![0] = intermitente;
+        mapa.GetValue(MapaShapeMaquinaUISkia.ColecaoDeColecaoApontamentoAlarmeResumidoProperty)![0] = alarmes;
+
+        intermitente.Telemetrias.Add(new TelemetriaIntermitente(new(P(0, 0), P(0, 100)), [5]));
+        d.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(new(P(100, 0), P(100, 100)), [5]));
+        alarmes.Visivel = false;
+        d.ColecaoApontamentoAlarmeResumido.Visivel = false;
+        var m = mapa.MapaComponentMaquina;
+        var linhas = m.LayerPrimitiveKdTree.LayerPolylineKdTreeTelemetriaIntermitente;
+        Assert.Single(linhas[m.IndexTelemetriaIntermitenteDictionary[intermitente.Identidade]].Items);
+        Assert.Equal(1, linhas.Sum(l => l.Items.Count));
+        var pontos = m.LayerPrimitiveKdTree.LayerPontosKdTreeApontamentoAlarmeResumido;
+        Assert.Same(pontos[m.IndexApontametoAlarmeResumidoDictionary[alarmes.Identidade]], Assert.Single(pontos, l => !l.Visivel));
     }
 
     [AvaloniaFact]
