@@ -509,9 +509,12 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
                     }
                     break;
                 case NotifyCollectionChangedAction.Remove:
-                    // A removal does not touch the single removed item. All implements are cleared
+                    // The removed items' section handlers are detached. All implements are cleared
                     // and every one still in Implements is added again, so the map always mirrors
                     // the current collection.
+                    foreach (Controlador removido in e.OldItems!)
+                        if (eventCollectionHandlerDictionary.Remove(removido.Identidade.ToString(), out var handlerRemovido))
+                            ((INotifyCollectionChanged)removido.Secoes).CollectionChanged -= handlerRemovido;
                     ClearAllImplements();
                     if (Implements != null && Implements.Count > 0)
                     {
