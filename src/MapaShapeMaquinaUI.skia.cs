@@ -465,24 +465,16 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarme();
                     break;
-                // A Replace redraws the new items in place.
+                // A Replace detaches the outgoing collection, then builds the layers again in the
+                // collection's order, each collection wired as Add wires it.
                 case NotifyCollectionChangedAction.Replace:
-                    if (e.NewItems != null)
+                    foreach (ColecaoApontamentoAlarme antiga in e.OldItems!)
                     {
-                        foreach (ColecaoApontamentoAlarme colecaoApontamentoAlarme in e.NewItems)
-                        {
-                            // The outgoing item is detached and the incoming one wired as Add does.
-                            var antiga = (ColecaoApontamentoAlarme)e.OldItems[0];
-                            ((INotifyCollectionChanged)antiga.Alarmes).CollectionChanged -= ApontamentoAlarme_CollectionChanged;
-                            antiga.PropertyChanged -= ApontamentoAlarme_PropertyChanged;
-                            ((INotifyCollectionChanged)colecaoApontamentoAlarme.Alarmes).CollectionChanged -= ApontamentoAlarme_CollectionChanged;
-                            colecaoApontamentoAlarme.PropertyChanged -= ApontamentoAlarme_PropertyChanged;
-                            ((INotifyCollectionChanged)colecaoApontamentoAlarme.Alarmes).CollectionChanged += ApontamentoAlarme_CollectionChanged;
-                            colecaoApontamentoAlarme.PropertyChanged += ApontamentoAlarme_PropertyChanged;
-                            MapaComponentMaquina.CriarOuReemplazarApontamentoAlarme(colecaoApontamentoAlarme);
-                        }
+                        ((INotifyCollectionChanged)antiga.Alarmes).CollectionChanged -= ApontamentoAlarme_CollectionChanged;
+                        antiga.PropertyChanged -= ApontamentoAlarme_PropertyChanged;
                     }
-
+                    MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarme();
+                    ColecaoApontamentoAlarme_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoApontamentoAlarme.ToList(), 0));
                     break;
                 // Other actions, such as Move, change nothing on the map.
                 default:
@@ -538,25 +530,15 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontual();
                     break;
-                // A Replace redraws the new items in place.
+                // A Replace detaches the outgoing collection and builds the layers again, as above.
                 case NotifyCollectionChangedAction.Replace:
-                    if (e.NewItems != null)
+                    foreach (ColecaoTelemetriaPontual antiga in e.OldItems!)
                     {
-                        foreach (ColecaoTelemetriaPontual colecaoTelemetriaPontual in e.NewItems)
-                        {
-                            // The outgoing item is detached and the incoming one wired as Add does.
-                            var antiga = (ColecaoTelemetriaPontual)e.OldItems[0];
-                            ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriasPontoal_CollectionChanged;
-                            antiga.PropertyChanged -= ColecaoTelemetriaPontual_PropertyChanged;
-                            ((INotifyCollectionChanged)colecaoTelemetriaPontual.Telemetrias).CollectionChanged -= TelemetriasPontoal_CollectionChanged;
-                            colecaoTelemetriaPontual.PropertyChanged -= ColecaoTelemetriaPontual_PropertyChanged;
-                            ((INotifyCollectionChanged)colecaoTelemetriaPontual.Telemetrias).CollectionChanged += TelemetriasPontoal_CollectionChanged;
-                            colecaoTelemetriaPontual.PropertyChanged += ColecaoTelemetriaPontual_PropertyChanged;
-                            MapaComponentMaquina.CriarOuReemplazarTelemetriaPontoal(colecaoTelemetriaPontual);
-
-                        }
+                        ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriasPontoal_CollectionChanged;
+                        antiga.PropertyChanged -= ColecaoTelemetriaPontual_PropertyChanged;
                     }
-
+                    MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontual();
+                    ColecaoTelemetriaPontual_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaPontual.ToList(), 0));
                     break;
                 // Other actions, such as Move, leave the map unchanged.
                 default:

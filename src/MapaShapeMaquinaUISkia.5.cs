@@ -18,8 +18,8 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
     /// <summary>
     /// Keeps the intermittent-telemetry polyline layers in step with the outer collection. Add
-    /// subscribes and builds, Remove clears one position, Reset clears all, and Replace rebuilds
-    /// from the new items.
+    /// subscribes and builds, Remove clears one position, Reset clears all, and Replace detaches
+    /// the outgoing item and builds the layers again.
     /// </summary>
     private void ColecaoTelemetriaIntermitente_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -59,23 +59,15 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     break;
 
                 case NotifyCollectionChangedAction.Replace:
-                    if (e.NewItems != null)
+                    // The outgoing item is detached. The layers are then built again in the
+                    // collection's order through the Add path, which wires each item.
+                    foreach (ColecaoTelemetriaIntermitente antiga in e.OldItems!)
                     {
-                        foreach (ColecaoTelemetriaIntermitente ColecaoTelemetria in e.NewItems)
-                        {
-                            // The outgoing item is detached and the incoming one wired as Add does.
-                            var antiga = (ColecaoTelemetriaIntermitente)e.OldItems[0];
-                            ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriasIntermitente_CollectionChanged;
-                            antiga.PropertyChanged -= TelemetriaIntermitente_PropertyChanged;
-                            ((INotifyCollectionChanged)ColecaoTelemetria.Telemetrias).CollectionChanged -= TelemetriasIntermitente_CollectionChanged;
-                            ColecaoTelemetria.PropertyChanged -= TelemetriaIntermitente_PropertyChanged;
-                            ((INotifyCollectionChanged)ColecaoTelemetria.Telemetrias).CollectionChanged += TelemetriasIntermitente_CollectionChanged;
-                            ColecaoTelemetria.PropertyChanged += TelemetriaIntermitente_PropertyChanged;
-                            // Replace rebuilds the layer from the new item through the same
-                            // create-or-replace call that Add uses.
-                            MapaComponentMaquina.CriarOuReemplazarTelemetriaIntermitente(ColecaoTelemetria);
-                        }
+                        ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriasIntermitente_CollectionChanged;
+                        antiga.PropertyChanged -= TelemetriaIntermitente_PropertyChanged;
                     }
+                    MapaComponentMaquina.ClearAllLayerPolylinesKdTreeTelemetriaIntermitente();
+                    ColecaoTelemetriaIntermitente_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaIntermitente.ToList(), 0));
                     break;
             }
         }
@@ -84,7 +76,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
     /// <summary>
     /// Keeps the continuous-telemetry polygon layers in step with the outer collection. Add
     /// subscribes and builds, Remove clears one position, Reset clears all, and Replace detaches the
-    /// outgoing item and adds the incoming one.
+    /// outgoing item and builds the layers again.
     /// </summary>
     private void ColecaoTelemetriaContinuas_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -128,14 +120,17 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     break;
 
                 case NotifyCollectionChangedAction.Replace:
-                    // The outgoing item is detached, and the incoming one is wired and drawn as Add does.
+                    // The outgoing item is detached. The layers are then built again in the
+                    // collection's order through the Add path, which wires each item.
                     foreach (ColecaoTelemetriaContinua antiga in e.OldItems!)
                     {
                         antiga.PropertyChanged -= TelemetriaContinua_PropertyChanged;
                         ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriasContinuasSecao_CollectionChanged;
                         ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriasContinuas_CollectionChanged;
                     }
-                    goto case NotifyCollectionChangedAction.Add;
+                    MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinua();
+                    ColecaoTelemetriaContinuas_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaContinua.ToList(), 0));
+                    break;
             }
         }
     }
@@ -143,7 +138,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
     /// <summary>
     /// Keeps the point-telemetry summary layers in step with the outer collection. Add subscribes
     /// and builds, Remove clears one position, Reset clears all, and Replace detaches the outgoing
-    /// item and adds the incoming one.
+    /// item and builds the layers again.
     /// </summary>
     private void ColecaoTelemetriaPontualResumida_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -176,13 +171,16 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     break;
 
                 case NotifyCollectionChangedAction.Replace:
-                    // The outgoing item is detached, and the incoming one is wired and drawn as Add does.
+                    // The outgoing item is detached. The layers are then built again in the
+                    // collection's order through the Add path, which wires each item.
                     foreach (ColecaoTelemetriaPontualResumida antiga in e.OldItems!)
                     {
                         ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriaPontualResumida_CollectionChanged;
                         antiga.PropertyChanged -= TelemetriaPontualResumida_PropertyChanged;
                     }
-                    goto case NotifyCollectionChangedAction.Add;
+                    MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontualResumida();
+                    ColecaoTelemetriaPontualResumida_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaPontualResumida.ToList(), 0));
+                    break;
             }
         }
     }
@@ -190,7 +188,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
     /// <summary>
     /// Keeps the intermittent-telemetry summary polyline layers in step with the outer collection.
     /// Add subscribes and builds, Remove clears one position, Reset clears all, and Replace detaches
-    /// the outgoing item and adds the incoming one.
+    /// the outgoing item and builds the layers again.
     /// </summary>
     private void ColecaoTelemetriaIntermitenteResumida_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -223,13 +221,16 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     break;
 
                 case NotifyCollectionChangedAction.Replace:
-                    // The outgoing item is detached, and the incoming one is wired and drawn as Add does.
+                    // The outgoing item is detached. The layers are then built again in the
+                    // collection's order through the Add path, which wires each item.
                     foreach (ColecaoTelemetriaIntermitenteResumida antiga in e.OldItems!)
                     {
                         ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriaIntermitenteResumida_CollectionChanged;
                         antiga.PropertyChanged -= TelemetriaIntermitenteResumida_PropertyChanged;
                     }
-                    goto case NotifyCollectionChangedAction.Add;
+                    MapaComponentMaquina.ClearAllLayerPolylineKdTreeTelemetriaIntermitenteResumida();
+                    ColecaoTelemetriaIntermitenteResumida_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaIntermitenteResumida.ToList(), 0));
+                    break;
             }
         }
     }
@@ -237,7 +238,7 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
     /// <summary>
     /// Keeps the continuous-telemetry summary polygon layers in step with the outer collection. Add
     /// subscribes and builds, Remove clears one position, Reset clears all, and Replace detaches the
-    /// outgoing item and adds the incoming one.
+    /// outgoing item and builds the layers again.
     /// </summary>
     private void ColecaoTelemetriaContinuaResumida_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -270,20 +271,23 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     break;
 
                 case NotifyCollectionChangedAction.Replace:
-                    // The outgoing item is detached, and the incoming one is wired and drawn as Add does.
+                    // The outgoing item is detached. The layers are then built again in the
+                    // collection's order through the Add path, which wires each item.
                     foreach (ColecaoTelemetriaContinuaResumida antiga in e.OldItems!)
                     {
                         ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
                         antiga.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
                     }
-                    goto case NotifyCollectionChangedAction.Add;
+                    MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinuaResumida();
+                    ColecaoTelemetriaContinuaResumida_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaContinuaResumida.ToList(), 0));
+                    break;
             }
         }
     }
     /// <summary>
     /// Keeps the alarm summary point layers in step with the outer collection. Add subscribes and
-    /// builds, Remove clears one position, Reset clears all, and Replace rebuilds from the new
-    /// items.
+    /// builds, Remove clears one position, Reset clears all, and Replace detaches the outgoing
+    /// item and builds the layers again.
     /// </summary>
     private void ColecaoApontamentoAlarmeResumido_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -318,21 +322,15 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     break;
 
                 case NotifyCollectionChangedAction.Replace:
-                    if (e.NewItems != null)
+                    // The outgoing item is detached. The layers are then built again in the
+                    // collection's order through the Add path, which wires each item.
+                    foreach (ColecaoApontamentoAlarmeResumido antiga in e.OldItems!)
                     {
-                        foreach (ColecaoApontamentoAlarmeResumido ColecaoTelemetria in e.NewItems)
-                        {
-                            // The outgoing item is detached and the incoming one wired as Add does.
-                            var antiga = (ColecaoApontamentoAlarmeResumido)e.OldItems[0];
-                            ((INotifyCollectionChanged)antiga.Alarmes).CollectionChanged -= ApontamentoAlarmeResumido_CollectionChanged;
-                            antiga.PropertyChanged -= ApontamentoAlarmeResumido_PropertyChanged;
-                            ((INotifyCollectionChanged)ColecaoTelemetria.Alarmes).CollectionChanged -= ApontamentoAlarmeResumido_CollectionChanged;
-                            ColecaoTelemetria.PropertyChanged -= ApontamentoAlarmeResumido_PropertyChanged;
-                            ((INotifyCollectionChanged)ColecaoTelemetria.Alarmes).CollectionChanged += ApontamentoAlarmeResumido_CollectionChanged;
-                            ColecaoTelemetria.PropertyChanged += ApontamentoAlarmeResumido_PropertyChanged;
-                            MapaComponentMaquina.CriarOuReemplazarApontamentoAlarmeResumido(ColecaoTelemetria);
-                        }
+                        ((INotifyCollectionChanged)antiga.Alarmes).CollectionChanged -= ApontamentoAlarmeResumido_CollectionChanged;
+                        antiga.PropertyChanged -= ApontamentoAlarmeResumido_PropertyChanged;
                     }
+                    MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarmeResumido();
+                    ColecaoApontamentoAlarmeResumido_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoApontamentoAlarmeResumido.ToList(), 0));
                     break;
             }
         }

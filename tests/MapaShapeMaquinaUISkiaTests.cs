@@ -258,10 +258,10 @@ public class MapaShapeMaquinaUISkiaTests
         d.ColecaoApontamentoAlarmeResumido.Visivel = false;
         var m = mapa.MapaComponentMaquina;
         var linhas = m.LayerPrimitiveKdTree.LayerPolylineKdTreeTelemetriaIntermitente;
-        Assert.Single(linhas[m.IndexTelemetriaIntermitenteDictionary[intermitente.Identidade]].Items);
-        Assert.Equal(1, linhas.Sum(l => l.Items.Count));
+        Assert.Single(Assert.Single(linhas).Items);
+        Assert.Equal(0, m.IndexTelemetriaIntermitenteDictionary[intermitente.Identidade]);
         var pontos = m.LayerPrimitiveKdTree.LayerPontosKdTreeApontamentoAlarmeResumido;
-        Assert.Same(pontos[m.IndexApontametoAlarmeResumidoDictionary[alarmes.Identidade]], Assert.Single(pontos, l => !l.Visivel));
+        Assert.False(Assert.Single(pontos).Visivel);
     }
 
     [AvaloniaFact]
