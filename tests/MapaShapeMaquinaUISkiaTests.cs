@@ -334,7 +334,8 @@ public class MapaShapeMaquinaUISkiaTests
         var pontos = new InformacaoShapePonto(Legenda);
         pontos.Pontos.Add(new ShapePonto(P(100, 0)) { Coluna1 = 20 });
         pontos.Pontos.Add(new ShapePonto(P(0, 100)));
-        var mapa = new MapaShapeMaquinaUISkia { ColecaoDeInformacaoShapePoligonoMutable = [poligonos], ColecaoDeInformacaoShapePontoMutable = [pontos] };
+        var linhas = new InformacaoShapeLinha(Legenda) { Linhas = { new ShapeLinha(L((0, 80), (0, 90))), new ShapeLinha(L((10, 80), (10, 90))) } };
+        var mapa = new MapaShapeMaquinaUISkia { ColecaoDeInformacaoShapePoligonoMutable = [poligonos], ColecaoDeInformacaoShapePontoMutable = [pontos], ColecaoDeInformacaoShapeLinhaMutable = [linhas] };
         var janela = Mostrar(mapa);
         var px = Quadro(janela);
         Cor(VermelhoMeio, px(Tela(mapa, P(20, 20))));
@@ -344,7 +345,9 @@ public class MapaShapeMaquinaUISkiaTests
         poligonos.Poligonos.RemoveAt(0);
         pontos.Pontos.RemoveAt(1);
         pontos.Pontos.Add(new ShapePonto(P(50, 100)));
+        linhas.Linhas.RemoveAt(0);
         var camadas = mapa.MapaComponentMaquina.LayerPrimitiveKdTree;
+        Assert.Single(Assert.Single(camadas.LayerPolylineMutable).Items);
         Assert.Equal(P(60, 0), Assert.Single(Assert.Single(camadas.LayerPolygonoMutable).Items)[0]);
         Assert.Equal([P(100, 0), P(50, 100)], Assert.Single(camadas.LayerPontosMutable).Items);
         px = Quadro(janela);
