@@ -393,6 +393,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             case NotifyCollectionChangedAction.Reset:
                 MapaComponentMaquina.ClearAllLayerPontosKdTreeShapePontos();
                 break;
+            case NotifyCollectionChangedAction.Move:
+                // The layers between the two positions are built again from the items now there.
+                for (int i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++)
+                    CriarOuReemplazarLayerShapePontosKdTree(ColecaoDeInformacaoShapePonto[i], i);
+                break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems != null)
                 {
@@ -475,6 +480,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             case NotifyCollectionChangedAction.Reset:
                 MapaComponentMaquina.ClearAllLayerPontosKdTreeShapeLinha();
                 break;
+            case NotifyCollectionChangedAction.Move:
+                // The layers between the two positions are built again from the items now there.
+                for (int i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++)
+                    CriarOuReemplazarLayerShapePolyLineKdTree(ColecaoDeInformacaoShapeLinha[i], i);
+                break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems != null)
                 {
@@ -549,6 +559,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 break;
             case NotifyCollectionChangedAction.Reset:
                 MapaComponentMaquina.ClearAllLayerPolygonsKdTreeShapePolygon();
+                break;
+            case NotifyCollectionChangedAction.Move:
+                // The layers between the two positions are built again from the items now there.
+                for (int i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++)
+                    CriarOuReemplazarLayerShapePolygonosKdTree(ColecaoDeInformacaoShapePoligono[i], i);
                 break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems != null)
@@ -631,6 +646,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             case NotifyCollectionChangedAction.Reset:
                 MapaComponentMaquina.ClearAllLayersPontosPrimitivesMutable();
                 break;
+            case NotifyCollectionChangedAction.Move:
+                // The layers between the two positions are built again from the items now there.
+                for (int i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++)
+                    CriarOuReemplazarLayerPontosMutable(ColecaoDeInformacaoShapePontoMutable[i], i);
+                break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems != null)
                 {
@@ -711,6 +731,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 break;
             case NotifyCollectionChangedAction.Reset:
                 MapaComponentMaquina.ClearAllLayersPolyLinePrimitivesMutable();
+                break;
+            case NotifyCollectionChangedAction.Move:
+                // The layers between the two positions are built again from the items now there.
+                for (int i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++)
+                    CriarOuReemplazarLayerPolyLineMutable(ColecaoDeInformacaoShapeLinhaMutable[i], i);
                 break;
             case NotifyCollectionChangedAction.Replace:
 

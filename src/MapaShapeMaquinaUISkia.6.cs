@@ -79,6 +79,12 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 MapaComponentMaquina.ClearAllLayersPolygonoPrimitivesMutable();
                 break;
 
+            case NotifyCollectionChangedAction.Move:
+                // The layers between the two positions are built again from the items now there.
+                for (int i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++)
+                    CriarOuReemplazarLayerPolygonosMutable(ColecaoDeInformacaoShapePoligonoMutable[i], i);
+                break;
+
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems is null) break;
                 foreach (InformacaoShapePoligono newItem in e.NewItems)

@@ -382,6 +382,12 @@ public class MapaShapeMaquinaUISkiaTests
         Assert.Equal([false, true], camadas.Select(l => l.Visivel));
         Assert.Equal([P(0, 60)], camadas[0].Items);
         Assert.Equal([P(50, 20)], camadas[1].Items);
+
+        // After an outer Move each item still drives its own layer.
+        itens.Move(0, 1);
+        b.Pontos.Add(new ShapePonto(P(50, 40)));
+        Assert.Equal([P(50, 20), P(50, 40)], camadas[0].Items);
+        Assert.Equal([P(0, 60)], camadas[1].Items);
     }
 
     [AvaloniaFact]
