@@ -18,8 +18,8 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
     /// <summary>
     /// Keeps the intermittent-telemetry polyline layers in step with the outer collection. Add
-    /// subscribes and builds, Remove clears one position, Reset clears all, and Replace rebuilds
-    /// from the new items.
+    /// subscribes and builds, Remove clears one position, Reset clears all, and Replace detaches
+    /// the outgoing item and builds the layers again.
     /// </summary>
     private void ColecaoTelemetriaIntermitente_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -59,15 +59,15 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     break;
 
                 case NotifyCollectionChangedAction.Replace:
-                    if (e.NewItems != null)
+                    // The outgoing item is detached. The layers are then built again in the
+                    // collection's order through the Add path, which wires each item.
+                    foreach (ColecaoTelemetriaIntermitente antiga in e.OldItems!)
                     {
-                        foreach (ColecaoTelemetriaIntermitente ColecaoTelemetria in e.NewItems)
-                        {
-                            // Replace rebuilds the layer from the new item through the same
-                            // create-or-replace call that Add uses.
-                            MapaComponentMaquina.CriarOuReemplazarTelemetriaIntermitente(ColecaoTelemetria);
-                        }
+                        ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriasIntermitente_CollectionChanged;
+                        antiga.PropertyChanged -= TelemetriaIntermitente_PropertyChanged;
                     }
+                    MapaComponentMaquina.ClearAllLayerPolylinesKdTreeTelemetriaIntermitente();
+                    ColecaoTelemetriaIntermitente_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaIntermitente.ToList(), 0));
                     break;
             }
         }
@@ -75,7 +75,8 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
     /// <summary>
     /// Keeps the continuous-telemetry polygon layers in step with the outer collection. Add
-    /// subscribes and builds, Remove clears one position, and Reset clears all.
+    /// subscribes and builds, Remove clears one position, Reset clears all, and Replace detaches the
+    /// outgoing item and builds the layers again.
     /// </summary>
     private void ColecaoTelemetriaContinuas_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -117,13 +118,27 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinua();
                     break;
+
+                case NotifyCollectionChangedAction.Replace:
+                    // The outgoing item is detached. The layers are then built again in the
+                    // collection's order through the Add path, which wires each item.
+                    foreach (ColecaoTelemetriaContinua antiga in e.OldItems!)
+                    {
+                        antiga.PropertyChanged -= TelemetriaContinua_PropertyChanged;
+                        ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriasContinuasSecao_CollectionChanged;
+                        ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriasContinuas_CollectionChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinua();
+                    ColecaoTelemetriaContinuas_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaContinua.ToList(), 0));
+                    break;
             }
         }
     }
 
     /// <summary>
     /// Keeps the point-telemetry summary layers in step with the outer collection. Add subscribes
-    /// and builds, Remove clears one position, and Reset clears all.
+    /// and builds, Remove clears one position, Reset clears all, and Replace detaches the outgoing
+    /// item and builds the layers again.
     /// </summary>
     private void ColecaoTelemetriaPontualResumida_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -154,13 +169,26 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontualResumida();
                     break;
+
+                case NotifyCollectionChangedAction.Replace:
+                    // The outgoing item is detached. The layers are then built again in the
+                    // collection's order through the Add path, which wires each item.
+                    foreach (ColecaoTelemetriaPontualResumida antiga in e.OldItems!)
+                    {
+                        ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriaPontualResumida_CollectionChanged;
+                        antiga.PropertyChanged -= TelemetriaPontualResumida_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPontosKdTreeTelemetriaPontualResumida();
+                    ColecaoTelemetriaPontualResumida_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaPontualResumida.ToList(), 0));
+                    break;
             }
         }
     }
 
     /// <summary>
     /// Keeps the intermittent-telemetry summary polyline layers in step with the outer collection.
-    /// Add subscribes and builds, Remove clears one position, and Reset clears all.
+    /// Add subscribes and builds, Remove clears one position, Reset clears all, and Replace detaches
+    /// the outgoing item and builds the layers again.
     /// </summary>
     private void ColecaoTelemetriaIntermitenteResumida_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -191,13 +219,26 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolylineKdTreeTelemetriaIntermitenteResumida();
                     break;
+
+                case NotifyCollectionChangedAction.Replace:
+                    // The outgoing item is detached. The layers are then built again in the
+                    // collection's order through the Add path, which wires each item.
+                    foreach (ColecaoTelemetriaIntermitenteResumida antiga in e.OldItems!)
+                    {
+                        ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriaIntermitenteResumida_CollectionChanged;
+                        antiga.PropertyChanged -= TelemetriaIntermitenteResumida_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPolylineKdTreeTelemetriaIntermitenteResumida();
+                    ColecaoTelemetriaIntermitenteResumida_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaIntermitenteResumida.ToList(), 0));
+                    break;
             }
         }
     }
 
     /// <summary>
     /// Keeps the continuous-telemetry summary polygon layers in step with the outer collection. Add
-    /// subscribes and builds, Remove clears one position, and Reset clears all.
+    /// subscribes and builds, Remove clears one position, Reset clears all, and Replace detaches the
+    /// outgoing item and builds the layers again.
     /// </summary>
     private void ColecaoTelemetriaContinuaResumida_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -228,13 +269,25 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 case NotifyCollectionChangedAction.Reset:
                     MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinuaResumida();
                     break;
+
+                case NotifyCollectionChangedAction.Replace:
+                    // The outgoing item is detached. The layers are then built again in the
+                    // collection's order through the Add path, which wires each item.
+                    foreach (ColecaoTelemetriaContinuaResumida antiga in e.OldItems!)
+                    {
+                        ((INotifyCollectionChanged)antiga.Telemetrias).CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
+                        antiga.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
+                    }
+                    MapaComponentMaquina.ClearAllLayerPolygonKdTreeTelemetriaContinuaResumida();
+                    ColecaoTelemetriaContinuaResumida_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoTelemetriaContinuaResumida.ToList(), 0));
+                    break;
             }
         }
     }
     /// <summary>
     /// Keeps the alarm summary point layers in step with the outer collection. Add subscribes and
-    /// builds, Remove clears one position, Reset clears all, and Replace rebuilds from the new
-    /// items.
+    /// builds, Remove clears one position, Reset clears all, and Replace detaches the outgoing
+    /// item and builds the layers again.
     /// </summary>
     private void ColecaoApontamentoAlarmeResumido_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
@@ -269,13 +322,15 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     break;
 
                 case NotifyCollectionChangedAction.Replace:
-                    if (e.NewItems != null)
+                    // The outgoing item is detached. The layers are then built again in the
+                    // collection's order through the Add path, which wires each item.
+                    foreach (ColecaoApontamentoAlarmeResumido antiga in e.OldItems!)
                     {
-                        foreach (ColecaoApontamentoAlarmeResumido ColecaoTelemetria in e.NewItems)
-                        {
-                            MapaComponentMaquina.CriarOuReemplazarApontamentoAlarmeResumido(ColecaoTelemetria);
-                        }
+                        ((INotifyCollectionChanged)antiga.Alarmes).CollectionChanged -= ApontamentoAlarmeResumido_CollectionChanged;
+                        antiga.PropertyChanged -= ApontamentoAlarmeResumido_PropertyChanged;
                     }
+                    MapaComponentMaquina.ClearAllLayerPontosKdTreeApontamentoAlarmeResumido();
+                    ColecaoApontamentoAlarmeResumido_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ColecaoDeColecaoApontamentoAlarmeResumido.ToList(), 0));
                     break;
             }
         }
@@ -337,6 +392,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 break;
             case NotifyCollectionChangedAction.Reset:
                 MapaComponentMaquina.ClearAllLayerPontosKdTreeShapePontos();
+                break;
+            case NotifyCollectionChangedAction.Move:
+                // The layers between the two positions are built again from the items now there.
+                for (int i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++)
+                    CriarOuReemplazarLayerShapePontosKdTree(ColecaoDeInformacaoShapePonto[i], i);
                 break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems != null)
@@ -420,6 +480,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             case NotifyCollectionChangedAction.Reset:
                 MapaComponentMaquina.ClearAllLayerPontosKdTreeShapeLinha();
                 break;
+            case NotifyCollectionChangedAction.Move:
+                // The layers between the two positions are built again from the items now there.
+                for (int i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++)
+                    CriarOuReemplazarLayerShapePolyLineKdTree(ColecaoDeInformacaoShapeLinha[i], i);
+                break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems != null)
                 {
@@ -494,6 +559,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 break;
             case NotifyCollectionChangedAction.Reset:
                 MapaComponentMaquina.ClearAllLayerPolygonsKdTreeShapePolygon();
+                break;
+            case NotifyCollectionChangedAction.Move:
+                // The layers between the two positions are built again from the items now there.
+                for (int i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++)
+                    CriarOuReemplazarLayerShapePolygonosKdTree(ColecaoDeInformacaoShapePoligono[i], i);
                 break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems != null)
@@ -576,6 +646,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             case NotifyCollectionChangedAction.Reset:
                 MapaComponentMaquina.ClearAllLayersPontosPrimitivesMutable();
                 break;
+            case NotifyCollectionChangedAction.Move:
+                // The layers between the two positions are built again from the items now there.
+                for (int i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++)
+                    CriarOuReemplazarLayerPontosMutable(ColecaoDeInformacaoShapePontoMutable[i], i);
+                break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems != null)
                 {
@@ -656,6 +731,11 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 break;
             case NotifyCollectionChangedAction.Reset:
                 MapaComponentMaquina.ClearAllLayersPolyLinePrimitivesMutable();
+                break;
+            case NotifyCollectionChangedAction.Move:
+                // The layers between the two positions are built again from the items now there.
+                for (int i = Math.Min(e.OldStartingIndex, e.NewStartingIndex); i <= Math.Max(e.OldStartingIndex, e.NewStartingIndex); i++)
+                    CriarOuReemplazarLayerPolyLineMutable(ColecaoDeInformacaoShapeLinhaMutable[i], i);
                 break;
             case NotifyCollectionChangedAction.Replace:
 

@@ -11,6 +11,8 @@ using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Dispositi
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloVeiculo.Dados;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
+using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitente;
 using Solribex.Maquina.Cadastro.Mapas.Avalonia;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados;
@@ -240,6 +242,29 @@ public class MapaShapeMaquinaUISkiaTests
     }
 
     [AvaloniaFact]
+    public void DeviceCollectionReplacedInItsOuterList_TheIncomingOneIsFollowed_AndTheOutgoingOneNoLonger()
+    {
+        var d = new DispositivoTrabalhandoPorAplicacao(Legenda);
+        var mapa = new MapaShapeMaquinaUISkia { DispositivosTrabalhandoPorAplicacao = [d] };
+        Mostrar(mapa);
+        ColecaoTelemetriaIntermitente intermitente = new(Legenda);
+        ColecaoApontamentoAlarmeResumido alarmes = new(Legenda);
+        mapa.GetValue(MapaShapeMaquinaUISkia.ColecaoDeColecaoTelemetriaIntermitenteProperty)![0] = intermitente;
+        mapa.GetValue(MapaShapeMaquinaUISkia.ColecaoDeColecaoApontamentoAlarmeResumidoProperty)![0] = alarmes;
+
+        intermitente.Telemetrias.Add(new TelemetriaIntermitente(new(P(0, 0), P(0, 100)), [5]));
+        d.ColecaoTelemetriaIntermitente.Telemetrias.Add(new TelemetriaIntermitente(new(P(100, 0), P(100, 100)), [5]));
+        alarmes.Visivel = false;
+        d.ColecaoApontamentoAlarmeResumido.Visivel = false;
+        var m = mapa.MapaComponentMaquina;
+        var linhas = m.LayerPrimitiveKdTree.LayerPolylineKdTreeTelemetriaIntermitente;
+        Assert.Single(Assert.Single(linhas).Items);
+        Assert.Equal(0, m.IndexTelemetriaIntermitenteDictionary[intermitente.Identidade]);
+        var pontos = m.LayerPrimitiveKdTree.LayerPontosKdTreeApontamentoAlarmeResumido;
+        Assert.False(Assert.Single(pontos).Visivel);
+    }
+
+    [AvaloniaFact]
     public void Bandeiras_EachPositionAddsAFlag_ThatHideShowBanderaAndHideShowAllImagesToggle()
     {
         // Two vehicles in the other corners hold the aerial view still.
@@ -309,7 +334,8 @@ public class MapaShapeMaquinaUISkiaTests
         var pontos = new InformacaoShapePonto(Legenda);
         pontos.Pontos.Add(new ShapePonto(P(100, 0)) { Coluna1 = 20 });
         pontos.Pontos.Add(new ShapePonto(P(0, 100)));
-        var mapa = new MapaShapeMaquinaUISkia { ColecaoDeInformacaoShapePoligonoMutable = [poligonos], ColecaoDeInformacaoShapePontoMutable = [pontos] };
+        var linhas = new InformacaoShapeLinha(Legenda) { Linhas = { new ShapeLinha(L((0, 80), (0, 90))), new ShapeLinha(L((10, 80), (10, 90))) } };
+        var mapa = new MapaShapeMaquinaUISkia { ColecaoDeInformacaoShapePoligonoMutable = [poligonos], ColecaoDeInformacaoShapePontoMutable = [pontos], ColecaoDeInformacaoShapeLinhaMutable = [linhas] };
         var janela = Mostrar(mapa);
         var px = Quadro(janela);
         Cor(VermelhoMeio, px(Tela(mapa, P(20, 20))));
@@ -319,7 +345,9 @@ public class MapaShapeMaquinaUISkiaTests
         poligonos.Poligonos.RemoveAt(0);
         pontos.Pontos.RemoveAt(1);
         pontos.Pontos.Add(new ShapePonto(P(50, 100)));
+        linhas.Linhas.RemoveAt(0);
         var camadas = mapa.MapaComponentMaquina.LayerPrimitiveKdTree;
+        Assert.Single(Assert.Single(camadas.LayerPolylineMutable).Items);
         Assert.Equal(P(60, 0), Assert.Single(Assert.Single(camadas.LayerPolygonoMutable).Items)[0]);
         Assert.Equal([P(100, 0), P(50, 100)], Assert.Single(camadas.LayerPontosMutable).Items);
         px = Quadro(janela);
@@ -354,6 +382,12 @@ public class MapaShapeMaquinaUISkiaTests
         Assert.Equal([false, true], camadas.Select(l => l.Visivel));
         Assert.Equal([P(0, 60)], camadas[0].Items);
         Assert.Equal([P(50, 20)], camadas[1].Items);
+
+        // After an outer Move each item still drives its own layer.
+        itens.Move(0, 1);
+        b.Pontos.Add(new ShapePonto(P(50, 40)));
+        Assert.Equal([P(50, 20), P(50, 40)], camadas[0].Items);
+        Assert.Equal([P(0, 60)], camadas[1].Items);
     }
 
     [AvaloniaFact]
