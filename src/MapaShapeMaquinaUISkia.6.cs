@@ -147,6 +147,26 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
                 foreach (DispositivoTrabalhandoPorAplicacao newItem in e.OldItems)
                 {
+                    // The removed device's collections are detached first, so a later change on one
+                    // of them no longer reaches the map.
+                    ((INotifyCollectionChanged)newItem.ColecaoApontamentoAlarme.Alarmes).CollectionChanged -= ApontamentoAlarme_CollectionChanged;
+                    newItem.ColecaoApontamentoAlarme.PropertyChanged -= ApontamentoAlarme_PropertyChanged;
+                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaPontual.Telemetrias).CollectionChanged -= TelemetriasPontoal_CollectionChanged;
+                    newItem.ColecaoTelemetriaPontual.PropertyChanged -= ColecaoTelemetriaPontual_PropertyChanged;
+                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaIntermitente.Telemetrias).CollectionChanged -= TelemetriasIntermitente_CollectionChanged;
+                    newItem.ColecaoTelemetriaIntermitente.PropertyChanged -= TelemetriaIntermitente_PropertyChanged;
+                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaContinua.Telemetrias).CollectionChanged -= TelemetriasContinuasSecao_CollectionChanged;
+                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaContinua.Telemetrias).CollectionChanged -= TelemetriasContinuas_CollectionChanged;
+                    newItem.ColecaoTelemetriaContinua.PropertyChanged -= TelemetriaContinua_PropertyChanged;
+                    ((INotifyCollectionChanged)newItem.ColecaoApontamentoAlarmeResumido.Alarmes).CollectionChanged -= ApontamentoAlarmeResumido_CollectionChanged;
+                    newItem.ColecaoApontamentoAlarmeResumido.PropertyChanged -= ApontamentoAlarmeResumido_PropertyChanged;
+                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaPontualResumida.Telemetrias).CollectionChanged -= TelemetriaPontualResumida_CollectionChanged;
+                    newItem.ColecaoTelemetriaPontualResumida.PropertyChanged -= TelemetriaPontualResumida_PropertyChanged;
+                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaIntermitenteResumida.Telemetrias).CollectionChanged -= TelemetriaIntermitenteResumida_CollectionChanged;
+                    newItem.ColecaoTelemetriaIntermitenteResumida.PropertyChanged -= TelemetriaIntermitenteResumida_PropertyChanged;
+                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaContinuaResumida.Telemetrias).CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
+                    newItem.ColecaoTelemetriaContinuaResumida.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
+
                     // The result is null when the aggregate is null and -1 when the collection is
                     // not in it. Only a non-negative result removes anything, so a device whose
                     // collections were never added is ignored.
