@@ -27,8 +27,8 @@ sealed class TractorController : Behaviour
     float radiusT = 1.945f;
 
     int[] numberOfSections = { 1, 2, 3, 6, 9, 18 };
-    List<Entity> spryers = new();
-    int currenctSectionCount;
+    List<Entity> sprayers = new();
+    int currentSectionCount;
 
     public override void OnCreate()
     {
@@ -40,7 +40,7 @@ sealed class TractorController : Behaviour
 
         // Sorting by name fixes the sprayer order that SetSection relies on for its groups. Names
         // must sort in their physical order along the boom.
-        spryers = CurrentScene.FindEntitiesStartsWith(entity,"Point")
+        sprayers = CurrentScene.FindEntitiesStartsWith(entity,"Point")
             .OrderBy(f => f.Get<TagComponent>().Name)
             .ToList();
 
@@ -84,13 +84,13 @@ sealed class TractorController : Behaviour
     {
         if (numberOfSections.Contains(sectionCount))
         {
-            currenctSectionCount = sectionCount;
+            currentSectionCount = sectionCount;
             return true;
         }
 
         // A rejected count clears the current one, so SetSection stays off until a valid count is
         // given.
-        currenctSectionCount = 0;
+        currentSectionCount = 0;
         return false;
     }
 
@@ -98,18 +98,18 @@ sealed class TractorController : Behaviour
     {
         // Does nothing until ValidateNumberOfSections accepts a count, or when no sprayer points
         // were found.
-        if (currenctSectionCount == 0 || spryers.Count == 0) return;
+        if (currentSectionCount == 0 || sprayers.Count == 0) return;
 
         // 18 is the fixed total, and every allowed count divides it. For example, 6 sections give
         // 3 sprayers per group.
-        int sprayersByGroup = 18 / currenctSectionCount;
+        int sprayersByGroup = 18 / currentSectionCount;
         // Sections are numbered from zero. Group 2 of 6 covers sprayers 6 to 8. A number past the
         // last group indexes beyond the list and throws.
         int initialIndex = number * sprayersByGroup;
 
         for (int i = initialIndex; i < initialIndex + sprayersByGroup; i++)
         {
-            var sprayer = spryers[i];
+            var sprayer = sprayers[i];
             sprayer.Get<EmitterComponent>().Running = enable;
         }
     }
@@ -164,7 +164,7 @@ sealed class CircularArray
     Queue<Vector2> array = new Queue<Vector2>();
     int maxSize = 4;
 
-    public bool Enable() => array.Count == 4;
+    public bool Enable() => array.Count == maxSize;
 
     public void Add(Vector2 value)
     {

@@ -112,13 +112,13 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         var newItems = (ObservableCollection<ColecaoApontamentoAlarmeResumido>)e.NewValue;
         var oldItems = (ObservableCollection<ColecaoApontamentoAlarmeResumido>)e.OldValue;
 
-        if (oldItems is INotifyCollectionChanged oldClone)
+        if (oldItems is INotifyCollectionChanged oldCollection)
         {
-            oldClone.CollectionChanged -= map3d.Bandeiras_CollectionChanged;
+            oldCollection.CollectionChanged -= map3d.Bandeiras_CollectionChanged;
         }
-        if (newItems is INotifyCollectionChanged newClone)
+        if (newItems is INotifyCollectionChanged newCollection)
         {
-            newClone.CollectionChanged += map3d.Bandeiras_CollectionChanged;
+            newCollection.CollectionChanged += map3d.Bandeiras_CollectionChanged;
         }
         if (oldItems is not null)
         {
@@ -153,13 +153,13 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         var newItems = (ObservableCollection<InformacaoShapeLinha>)e.NewValue;
         var oldItems = (ObservableCollection<InformacaoShapeLinha>)e.OldValue;
 
-        if (oldItems is INotifyCollectionChanged oldClone)
+        if (oldItems is INotifyCollectionChanged oldCollection)
         {
-            oldClone.CollectionChanged -= map3D.ColecaoInformacaoShapeLinhaMutable_CollectionChanged;
+            oldCollection.CollectionChanged -= map3D.ColecaoInformacaoShapeLinhaMutable_CollectionChanged;
         }
-        if (newItems is INotifyCollectionChanged newClone)
+        if (newItems is INotifyCollectionChanged newCollection)
         {
-            newClone.CollectionChanged += map3D.ColecaoInformacaoShapeLinhaMutable_CollectionChanged;
+            newCollection.CollectionChanged += map3D.ColecaoInformacaoShapeLinhaMutable_CollectionChanged;
         }
         if (oldItems is not null)
         {
@@ -205,13 +205,13 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         var newItems = (ObservableCollection<InformacaoShapePoligono>)e.NewValue;
         var oldItems = (ObservableCollection<InformacaoShapePoligono>)e.OldValue;
 
-        if (oldItems is INotifyCollectionChanged oldClone)
+        if (oldItems is INotifyCollectionChanged oldCollection)
         {
-            oldClone.CollectionChanged -= map3D.ColecaoInformacaoShapePoligonoMutable_CollectionChanged;
+            oldCollection.CollectionChanged -= map3D.ColecaoInformacaoShapePoligonoMutable_CollectionChanged;
         }
-        if (newItems is INotifyCollectionChanged newClone)
+        if (newItems is INotifyCollectionChanged newCollection)
         {
-            newClone.CollectionChanged += map3D.ColecaoInformacaoShapePoligonoMutable_CollectionChanged;
+            newCollection.CollectionChanged += map3D.ColecaoInformacaoShapePoligonoMutable_CollectionChanged;
         }
         if (oldItems is not null)
         {
@@ -255,13 +255,13 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         var newItems = (ObservableCollection<ColecaoTelemetriaContinuaResumida>)e.NewValue;
         var oldItems = (ObservableCollection<ColecaoTelemetriaContinuaResumida>)e.OldValue;
 
-        if (oldItems is INotifyCollectionChanged oldClone)
+        if (oldItems is INotifyCollectionChanged oldCollection)
         {
-            oldClone.CollectionChanged -= map3d.ColecaoTelemetriaContinuaResumida_CollectionChanged;
+            oldCollection.CollectionChanged -= map3d.ColecaoTelemetriaContinuaResumida_CollectionChanged;
         }
-        if (newItems is INotifyCollectionChanged newClone)
+        if (newItems is INotifyCollectionChanged newCollection)
         {
-            newClone.CollectionChanged += map3d.ColecaoTelemetriaContinuaResumida_CollectionChanged;
+            newCollection.CollectionChanged += map3d.ColecaoTelemetriaContinuaResumida_CollectionChanged;
         }
         if (oldItems is not null)
         {
@@ -405,7 +405,7 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
     /// World units per metre for every position, and for velocity as well. For example, 10 m
     /// becomes 3 scene units.
     /// </summary>
-    private float dataSacale = 0.3f;
+    private float dataScale = 0.3f;
     /// <summary>
     /// Speed above which heading updates are applied. Below it the vehicle keeps its last rotation.
     /// </summary>
@@ -639,9 +639,9 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
         // Maps a metre point (X, Y) to scene (-Y, 0, -X) scaled. For example, (10, 20) becomes
         // (-6, 0, -3). All three cursors share the position, so switching cursors does not jump.
-        arrow.Get<TransformComponent>().localTransform.Position = new Vector3(-singlePoint.Y, 0f, -singlePoint.X) * dataSacale;
-        genericTractor.Get<TransformComponent>().localTransform.Position = new Vector3(-singlePoint.Y, 0f, -singlePoint.X) * dataSacale;
-        sprayer.Get<TransformComponent>().localTransform.Position = new Vector3(-singlePoint.Y, 0f, -singlePoint.X) * dataSacale;
+        arrow.Get<TransformComponent>().localTransform.Position = new Vector3(-singlePoint.Y, 0f, -singlePoint.X) * dataScale;
+        genericTractor.Get<TransformComponent>().localTransform.Position = new Vector3(-singlePoint.Y, 0f, -singlePoint.X) * dataScale;
+        sprayer.Get<TransformComponent>().localTransform.Position = new Vector3(-singlePoint.Y, 0f, -singlePoint.X) * dataScale;
 
         // The buffer stores unscaled horizontal positions. Once enough samples exist, two segments
         // of it give the turn angle.
@@ -649,9 +649,9 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
         if (circularArray.Enable())
         {
-            var labels = circularArray.Get();
-            var vector1 = labels[1] - labels[0];
-            var vector2 = labels[3] - labels[2];
+            var positions = circularArray.Get();
+            var vector1 = positions[1] - positions[0];
+            var vector2 = positions[3] - positions[2];
 
             // Acos yields an angle in 0..π with no sign; the sign of the 2D cross product of the
             // two segments gives the direction of the turn.
@@ -697,7 +697,7 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         var singlePoint = Point2DConversion.ToSinglePrecision(currentReferencePosition.ConvertGeoToUtm(position).ToMetrePoint());
 
         ref var transformComponent = ref markA.Get<TransformComponent>();
-        transformComponent.localTransform.Position = new Vector3(-singlePoint.Y, 0f, -singlePoint.X) * dataSacale;
+        transformComponent.localTransform.Position = new Vector3(-singlePoint.Y, 0f, -singlePoint.X) * dataScale;
         // The mark copies the arrow's current rotation, so it is oriented by the vehicle heading
         // at the moment it is set.
         transformComponent.localTransform.Rotation = arrow.Get<TransformComponent>().localTransform.Rotation;
@@ -718,7 +718,7 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         var singlePoint = Point2DConversion.ToSinglePrecision(currentReferencePosition.ConvertGeoToUtm(position).ToMetrePoint());
 
         ref var transformComponent = ref markB.Get<TransformComponent>();
-        transformComponent.localTransform.Position = new Vector3(-singlePoint.Y, 0f, -singlePoint.X) * dataSacale;
+        transformComponent.localTransform.Position = new Vector3(-singlePoint.Y, 0f, -singlePoint.X) * dataScale;
         transformComponent.localTransform.Rotation = arrow.Get<TransformComponent>().localTransform.Rotation;
 
         scene.SetVisible(markB, true);
@@ -740,7 +740,7 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         var singlePoint = Point2DConversion.ToSinglePrecision(currentReferencePosition.ConvertGeoToUtm(position).ToMetrePoint());
 
         ref var transformComponent = ref flag.Get<TransformComponent>();
-        transformComponent.localTransform.Position = new Vector3(-singlePoint.Y, 0f, -singlePoint.X) * dataSacale;
+        transformComponent.localTransform.Position = new Vector3(-singlePoint.Y, 0f, -singlePoint.X) * dataScale;
         transformComponent.localTransform.Rotation = arrow.Get<TransformComponent>().localTransform.Rotation;
 
         scene.SetVisible(flag, true);
@@ -916,15 +916,15 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
             _ => 0
         };
 
-        var geoPolygun = items.ToArray();
+        var geoPolygon = items.ToArray();
         var geometries = new List<Polygon3D>();
         var sensorsCollection = sensors.ToArray();
-        for (int i = 0; i < geoPolygun.Length; i++)
+        for (int i = 0; i < geoPolygon.Length; i++)
         {
             // Colour comes from the legend at item i's selected sensor value. The legend is also
             // stored in colors for later repaints.
             var paint = informacaoShapePoligono.Legenda.GetPaint(sensorsCollection[i].SensorsValue[index]);
-            geometries.Add(GeoPolygonToPolygon3D(geoPolygun[i], paint));
+            geometries.Add(GeoPolygonToPolygon3D(geoPolygon[i], paint));
         }
 
         polygons.Add(geometries);
@@ -1111,8 +1111,8 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
         if (!componentInitialized)
             return;
 
-        (genericTractor.Get<ScriptComponet>().behaviour as TractorController).SetVelocity(velocity * dataSacale);
-        (sprayer.Get<ScriptComponet>().behaviour as TractorController).SetVelocity(velocity * dataSacale);
+        (genericTractor.Get<ScriptComponet>().behaviour as TractorController).SetVelocity(velocity * dataScale);
+        (sprayer.Get<ScriptComponet>().behaviour as TractorController).SetVelocity(velocity * dataScale);
     }
 
     public void SetAngleAxis(float angle)
@@ -1179,7 +1179,7 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
             // Same axis mapping and scale as the vehicle positions, so lines line up with the
             // cursors.
-            geometry[i] = new System.Numerics.Vector2(-point.Y, -point.X) * dataSacale;
+            geometry[i] = new System.Numerics.Vector2(-point.Y, -point.X) * dataScale;
         }
 
         var color = new System.Numerics.Vector4(paint.Color.Red / 255.0f, paint.Color.Green / 255.0f, paint.Color.Blue / 255.0f, paint.Color.Alpha / 255.0f);
@@ -1203,8 +1203,8 @@ public partial class Mapa3DComponent : GPUAcceleratedComponent
 
             var point = Point2DConversion.ToSinglePrecision(currentReferencePosition.ConvertGeoToUtm(geoPolygon[j]).ToMetrePoint());
 
-            geometry[2 * j] = -(double)point.Y * dataSacale;
-            geometry[2 * j + 1] = -(double)point.X * dataSacale;
+            geometry[2 * j] = -(double)point.Y * dataScale;
+            geometry[2 * j + 1] = -(double)point.X * dataScale;
         }
 
         // The alpha in the paint is ignored. Polygons are always 50 % translucent, so overlapping
