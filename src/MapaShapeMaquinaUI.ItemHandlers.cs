@@ -446,12 +446,12 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
                     {
                         // Each section handler is bound to its controller's Identidade before the
                         // implement is drawn. A non-Controlador item throws InvalidCastException.
-                        foreach (var newItem in e.NewItems)
+                        foreach (Controlador newItem in e.NewItems)
                         {
-                            ((INotifyCollectionChanged)((Controlador)newItem).Secoes).CollectionChanged -= OnSecoesControlador_CollectionChanged(((Controlador)newItem).Identidade);
-                            ((INotifyCollectionChanged)((Controlador)newItem).Secoes).CollectionChanged += OnSecoesControlador_CollectionChanged(((Controlador)newItem).Identidade);
+                            ((INotifyCollectionChanged)newItem.Secoes).CollectionChanged -= OnSecoesControlador_CollectionChanged(newItem.Identidade);
+                            ((INotifyCollectionChanged)newItem.Secoes).CollectionChanged += OnSecoesControlador_CollectionChanged(newItem.Identidade);
 
-                            AddImplement((Controlador)newItem);
+                            AddImplement(newItem);
                         }
                     }
                     break;

@@ -53,7 +53,6 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         MapaComponentMaquina.ClearAllLayerPolylineKdTreeTelemetriaIntermitenteResumida();
         MapaComponentMaquina.ClearAllLayerPolylineKdTreeShapePolylineArray();
         MapaComponentMaquina.ClearAllPolygonArrayPrimitives();
-        MapaComponentMaquina.ClearAllPolygonArrayPrimitives();
 
         // Icons, vehicles and primitives are cleared after the layers.
         MapaComponentMaquina.ClearIcons();

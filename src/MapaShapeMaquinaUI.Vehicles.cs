@@ -159,7 +159,7 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
     {
         if (SelectedVehicle == null)
         {
-            ((MapaComponent)MapaComponentMaquina).UnselectAllVehicles();
+            MapaComponentMaquina.UnselectAllVehicles();
             return;
         }
 
@@ -170,7 +170,7 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
             // subscribes the handler twice.
             SelectedVehicle.PropertyChanged -= VeiculoSelecionadoPropertyChanged;
             SelectedVehicle.PropertyChanged += VeiculoSelecionadoPropertyChanged;
-            ((MapaComponent)MapaComponentMaquina).SelectVehicle(vehicleIndex);
+            MapaComponentMaquina.SelectVehicle(vehicleIndex);
         }
         else
         {

@@ -467,8 +467,8 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
                             // Unsubscribing before subscribing keeps a single
                             // VeiculoPropertyChanged subscription even if the same vehicle
                             // instance is added more than once.
-                            veiculo.PropertyChanged -= new PropertyChangedEventHandler(VeiculoPropertyChanged);
-                            veiculo.PropertyChanged += new PropertyChangedEventHandler(VeiculoPropertyChanged);
+                            veiculo.PropertyChanged -= VeiculoPropertyChanged;
+                            veiculo.PropertyChanged += VeiculoPropertyChanged;
                         }
                     }
                     break;

@@ -179,7 +179,6 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         MapaComponentMaquina.ClearAllLayerPolylineKdTreeTelemetriaIntermitenteResumida();
         MapaComponentMaquina.ClearAllLayerPolylineKdTreeShapePolylineArray();
         MapaComponentMaquina.ClearAllPolygonArrayPrimitives();
-        MapaComponentMaquina.ClearAllPolygonArrayPrimitives();
 
         // Icons and vehicles are cleared after the layers. Clearing a layer does not remove
         // vehicles or icons.
