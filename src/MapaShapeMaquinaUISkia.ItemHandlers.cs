@@ -82,8 +82,7 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
                 switch (e.Action)
                 {
                     case NotifyCollectionChangedAction.Add:
-                        var apontamentoAlarme = e.NewItems;
-                        if (apontamentoAlarme != null && apontamentoAlarme.Count > 0)
+                        if (e.NewItems?.Count > 0)
                         {
                             // Only the first new item's exact runtime type is checked, so a
                             // derived type does not match. The whole batch is then cast, which
@@ -109,8 +108,7 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    var telementriaPontual = e.NewItems;
-                    if (telementriaPontual != null && telementriaPontual.Count > 0)
+                    if (e.NewItems?.Count > 0)
                     {
                         if (e.NewItems[0]?.GetType() == typeof(TelemetriaPontual))
                         {
@@ -128,8 +126,7 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    var telemetriasIntermitente = e.NewItems;
-                    if (telemetriasIntermitente != null && telemetriasIntermitente.Count > 0)
+                    if (e.NewItems?.Count > 0)
                     {
                         if (e.NewItems[0]?.GetType() == typeof(TelemetriaIntermitente))
                         {
@@ -146,8 +143,7 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    var telementriaContinua = e.NewItems;
-                    if (telementriaContinua != null && telementriaContinua.Count > 0)
+                    if (e.NewItems?.Count > 0)
                     {
                         if (e.NewItems[0]?.GetType() == typeof(TelemetriaContinuaGeometria))
                         {
@@ -164,8 +160,7 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    var telementriaContinua = e.NewItems;
-                    if (telementriaContinua != null && telementriaContinua.Count > 0)
+                    if (e.NewItems?.Count > 0)
                     {
                         if (e.NewItems[0]?.GetType() == typeof(TelemetriaContinuaGeometria))
                         {
@@ -183,8 +178,7 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    var apontamentoAlarmeResumido = e.NewItems;
-                    if (apontamentoAlarmeResumido != null && apontamentoAlarmeResumido.Count > 0)
+                    if (e.NewItems?.Count > 0)
                     {
                         if (e.NewItems[0]?.GetType() == typeof(ApontamentoAlarmeResumido))
                         {
@@ -201,8 +195,7 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    var telementriaPontual = e.NewItems;
-                    if (telementriaPontual != null && telementriaPontual.Count > 0)
+                    if (e.NewItems?.Count > 0)
                     {
                         if (e.NewItems[0]?.GetType() == typeof(TelemetriaPontualResumida))
                         {
@@ -219,8 +212,7 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    var telemetriasIntermitente = e.NewItems;
-                    if (telemetriasIntermitente != null && telemetriasIntermitente.Count > 0)
+                    if (e.NewItems?.Count > 0)
                     {
                         if (e.NewItems[0]?.GetType() == typeof(TelemetriaIntermitenteResumida))
                         {
@@ -237,8 +229,7 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    var telementriaContinua = e.NewItems;
-                    if (telementriaContinua != null && telementriaContinua.Count > 0)
+                    if (e.NewItems?.Count > 0)
                     {
                         if (e.NewItems[0]?.GetType() == typeof(TelemetriaContinuaResumidaGeometria))
                         {
@@ -327,19 +318,19 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
         {
             if (ColecaoDeColecaoTelemetriaContinua != null && ColecaoDeColecaoTelemetriaContinua.Count == 0) return;
 
-            var telementriaContinua = (ColecaoTelemetriaContinua)sender;
+            var telemetriaContinua = (ColecaoTelemetriaContinua)sender;
             // Same rule: a collection with no layer index is left alone.
-            if (!MapaComponentMaquina.IndexTelemetriaContinuaDictionary.TryGetValue(telementriaContinua.Identidade, out var index)) return;
+            if (!MapaComponentMaquina.IndexTelemetriaContinuaDictionary.TryGetValue(telemetriaContinua.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
-                    MapaComponentMaquina.ShowHideSpecificLayerTelemetriaContinua(index, telementriaContinua.Visivel);
+                    MapaComponentMaquina.ShowHideSpecificLayerTelemetriaContinua(index, telemetriaContinua.Visivel);
                     break;
                 case "Legenda":
-                    MapaComponentMaquina.SetNewLegendaTelemetriaContinua(telementriaContinua.Legenda, index);
+                    MapaComponentMaquina.SetNewLegendaTelemetriaContinua(telemetriaContinua.Legenda, index);
                     break;
                 case "IdentidadeSensor":
-                    MapaComponentMaquina.SetNewSensorIndexTelemetriaContinua(telementriaContinua, index);
+                    MapaComponentMaquina.SetNewSensorIndexTelemetriaContinua(telemetriaContinua, index);
                     break;
                 // A change of section legend is accepted but leaves the map unchanged.
                 case "LegendaSecao":
@@ -411,19 +402,19 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
         {
             if (ColecaoDeColecaoTelemetriaIntermitenteResumida != null && ColecaoDeColecaoTelemetriaIntermitenteResumida.Count == 0) return;
 
-            var telemetriaIntermitentelResumida = (ColecaoTelemetriaIntermitenteResumida)sender;
+            var telemetriaIntermitenteResumida = (ColecaoTelemetriaIntermitenteResumida)sender;
             // Same rule: a collection with no layer index is left alone.
-            if (!MapaComponentMaquina.IndexTelemetriaIntermitenteResumidoDictionary.TryGetValue(telemetriaIntermitentelResumida.Identidade, out var index)) return;
+            if (!MapaComponentMaquina.IndexTelemetriaIntermitenteResumidoDictionary.TryGetValue(telemetriaIntermitenteResumida.Identidade, out var index)) return;
             switch (e.PropertyName)
             {
                 case "Visivel":
-                    MapaComponentMaquina.ShowHideSpecificLayerTelemetriaIntermitenteResumida(index, telemetriaIntermitentelResumida.Visivel);
+                    MapaComponentMaquina.ShowHideSpecificLayerTelemetriaIntermitenteResumida(index, telemetriaIntermitenteResumida.Visivel);
                     break;
                 case "Legenda":
-                    MapaComponentMaquina.SetNewLegendaTelemetriaIntermitenteResumida(telemetriaIntermitentelResumida.Legenda, index);
+                    MapaComponentMaquina.SetNewLegendaTelemetriaIntermitenteResumida(telemetriaIntermitenteResumida.Legenda, index);
                     break;
                 case "IdentidadeSensor":
-                    MapaComponentMaquina.SetNewSensorIndexTelemetriaIntermitenteResumida(telemetriaIntermitentelResumida, index);
+                    MapaComponentMaquina.SetNewSensorIndexTelemetriaIntermitenteResumida(telemetriaIntermitenteResumida, index);
                     break;
             }
         }
