@@ -145,60 +145,60 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             case NotifyCollectionChangedAction.Replace:
                 if (e.OldItems is null) return;
 
-                foreach (DispositivoTrabalhandoPorAplicacao newItem in e.OldItems)
+                foreach (DispositivoTrabalhandoPorAplicacao oldItem in e.OldItems)
                 {
                     // The removed device's collections are detached first, so a later change on one
                     // of them no longer reaches the map.
-                    ((INotifyCollectionChanged)newItem.ColecaoApontamentoAlarme.Alarmes).CollectionChanged -= ApontamentoAlarme_CollectionChanged;
-                    newItem.ColecaoApontamentoAlarme.PropertyChanged -= ApontamentoAlarme_PropertyChanged;
-                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaPontual.Telemetrias).CollectionChanged -= TelemetriasPontoal_CollectionChanged;
-                    newItem.ColecaoTelemetriaPontual.PropertyChanged -= ColecaoTelemetriaPontual_PropertyChanged;
-                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaIntermitente.Telemetrias).CollectionChanged -= TelemetriasIntermitente_CollectionChanged;
-                    newItem.ColecaoTelemetriaIntermitente.PropertyChanged -= TelemetriaIntermitente_PropertyChanged;
-                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaContinua.Telemetrias).CollectionChanged -= TelemetriasContinuasSecao_CollectionChanged;
-                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaContinua.Telemetrias).CollectionChanged -= TelemetriasContinuas_CollectionChanged;
-                    newItem.ColecaoTelemetriaContinua.PropertyChanged -= TelemetriaContinua_PropertyChanged;
-                    ((INotifyCollectionChanged)newItem.ColecaoApontamentoAlarmeResumido.Alarmes).CollectionChanged -= ApontamentoAlarmeResumido_CollectionChanged;
-                    newItem.ColecaoApontamentoAlarmeResumido.PropertyChanged -= ApontamentoAlarmeResumido_PropertyChanged;
-                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaPontualResumida.Telemetrias).CollectionChanged -= TelemetriaPontualResumida_CollectionChanged;
-                    newItem.ColecaoTelemetriaPontualResumida.PropertyChanged -= TelemetriaPontualResumida_PropertyChanged;
-                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaIntermitenteResumida.Telemetrias).CollectionChanged -= TelemetriaIntermitenteResumida_CollectionChanged;
-                    newItem.ColecaoTelemetriaIntermitenteResumida.PropertyChanged -= TelemetriaIntermitenteResumida_PropertyChanged;
-                    ((INotifyCollectionChanged)newItem.ColecaoTelemetriaContinuaResumida.Telemetrias).CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
-                    newItem.ColecaoTelemetriaContinuaResumida.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
+                    ((INotifyCollectionChanged)oldItem.ColecaoApontamentoAlarme.Alarmes).CollectionChanged -= ApontamentoAlarme_CollectionChanged;
+                    oldItem.ColecaoApontamentoAlarme.PropertyChanged -= ApontamentoAlarme_PropertyChanged;
+                    ((INotifyCollectionChanged)oldItem.ColecaoTelemetriaPontual.Telemetrias).CollectionChanged -= TelemetriasPontoal_CollectionChanged;
+                    oldItem.ColecaoTelemetriaPontual.PropertyChanged -= ColecaoTelemetriaPontual_PropertyChanged;
+                    ((INotifyCollectionChanged)oldItem.ColecaoTelemetriaIntermitente.Telemetrias).CollectionChanged -= TelemetriasIntermitente_CollectionChanged;
+                    oldItem.ColecaoTelemetriaIntermitente.PropertyChanged -= TelemetriaIntermitente_PropertyChanged;
+                    ((INotifyCollectionChanged)oldItem.ColecaoTelemetriaContinua.Telemetrias).CollectionChanged -= TelemetriasContinuasSecao_CollectionChanged;
+                    ((INotifyCollectionChanged)oldItem.ColecaoTelemetriaContinua.Telemetrias).CollectionChanged -= TelemetriasContinuas_CollectionChanged;
+                    oldItem.ColecaoTelemetriaContinua.PropertyChanged -= TelemetriaContinua_PropertyChanged;
+                    ((INotifyCollectionChanged)oldItem.ColecaoApontamentoAlarmeResumido.Alarmes).CollectionChanged -= ApontamentoAlarmeResumido_CollectionChanged;
+                    oldItem.ColecaoApontamentoAlarmeResumido.PropertyChanged -= ApontamentoAlarmeResumido_PropertyChanged;
+                    ((INotifyCollectionChanged)oldItem.ColecaoTelemetriaPontualResumida.Telemetrias).CollectionChanged -= TelemetriaPontualResumida_CollectionChanged;
+                    oldItem.ColecaoTelemetriaPontualResumida.PropertyChanged -= TelemetriaPontualResumida_PropertyChanged;
+                    ((INotifyCollectionChanged)oldItem.ColecaoTelemetriaIntermitenteResumida.Telemetrias).CollectionChanged -= TelemetriaIntermitenteResumida_CollectionChanged;
+                    oldItem.ColecaoTelemetriaIntermitenteResumida.PropertyChanged -= TelemetriaIntermitenteResumida_PropertyChanged;
+                    ((INotifyCollectionChanged)oldItem.ColecaoTelemetriaContinuaResumida.Telemetrias).CollectionChanged -= TelemetriaContinuaResumida_CollectionChanged;
+                    oldItem.ColecaoTelemetriaContinuaResumida.PropertyChanged -= TelemetriaContinuaResumida_PropertyChanged;
 
                     // The result is null when the aggregate is null and -1 when the collection is
                     // not in it. Only a non-negative result removes anything, so a device whose
                     // collections were never added is ignored.
-                    int? removeIndex = ColecaoDeColecaoApontamentoAlarme?.IndexOf(newItem.ColecaoApontamentoAlarme);
+                    int? removeIndex = ColecaoDeColecaoApontamentoAlarme?.IndexOf(oldItem.ColecaoApontamentoAlarme);
 
                     if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoApontamentoAlarme?.RemoveAt((int)removeIndex);
 
-                    removeIndex = ColecaoDeColecaoTelemetriaPontual?.IndexOf(newItem.ColecaoTelemetriaPontual);
+                    removeIndex = ColecaoDeColecaoTelemetriaPontual?.IndexOf(oldItem.ColecaoTelemetriaPontual);
 
                     if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoTelemetriaPontual?.RemoveAt((int)removeIndex);
 
-                    removeIndex = ColecaoDeColecaoTelemetriaIntermitente?.IndexOf(newItem.ColecaoTelemetriaIntermitente);
+                    removeIndex = ColecaoDeColecaoTelemetriaIntermitente?.IndexOf(oldItem.ColecaoTelemetriaIntermitente);
 
                     if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoTelemetriaIntermitente?.RemoveAt((int)removeIndex);
 
-                    removeIndex = ColecaoDeColecaoTelemetriaContinua?.IndexOf(newItem.ColecaoTelemetriaContinua);
+                    removeIndex = ColecaoDeColecaoTelemetriaContinua?.IndexOf(oldItem.ColecaoTelemetriaContinua);
 
                     if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoTelemetriaContinua?.RemoveAt((int)removeIndex);
 
-                    removeIndex = ColecaoDeColecaoApontamentoAlarmeResumido?.IndexOf(newItem.ColecaoApontamentoAlarmeResumido);
+                    removeIndex = ColecaoDeColecaoApontamentoAlarmeResumido?.IndexOf(oldItem.ColecaoApontamentoAlarmeResumido);
 
                     if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoApontamentoAlarmeResumido?.RemoveAt((int)removeIndex);
 
-                    removeIndex = ColecaoDeColecaoTelemetriaPontualResumida?.IndexOf(newItem.ColecaoTelemetriaPontualResumida);
+                    removeIndex = ColecaoDeColecaoTelemetriaPontualResumida?.IndexOf(oldItem.ColecaoTelemetriaPontualResumida);
 
                     if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoTelemetriaPontualResumida?.RemoveAt((int)removeIndex);
 
-                    removeIndex = ColecaoDeColecaoTelemetriaIntermitenteResumida?.IndexOf(newItem.ColecaoTelemetriaIntermitenteResumida);
+                    removeIndex = ColecaoDeColecaoTelemetriaIntermitenteResumida?.IndexOf(oldItem.ColecaoTelemetriaIntermitenteResumida);
 
                     if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoTelemetriaIntermitenteResumida?.RemoveAt((int)removeIndex);
 
-                    removeIndex = ColecaoDeColecaoTelemetriaContinuaResumida?.IndexOf(newItem.ColecaoTelemetriaContinuaResumida);
+                    removeIndex = ColecaoDeColecaoTelemetriaContinuaResumida?.IndexOf(oldItem.ColecaoTelemetriaContinuaResumida);
 
                     if (removeIndex is not null && removeIndex >= 0) ColecaoDeColecaoTelemetriaContinuaResumida?.RemoveAt((int)removeIndex);
                 }

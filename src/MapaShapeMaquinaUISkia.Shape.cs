@@ -277,7 +277,7 @@ public partial class MapaShapeMaquinaUISkia
     /// </summary>
     private void CriarOuReemplazarLayerShapePolyLineKdTree(InformacaoShapeLinha informacaoShapeLinha, int existingIndex = -1)
     {
-        IEnumerable<GeoPolyLine2D> pontosData = informacaoShapeLinha.Linhas.Select(x => x.Linha);
+        IEnumerable<GeoPolyLine2D> linhasData = informacaoShapeLinha.Linhas.Select(x => x.Linha);
         IEnumerable<Sensors> sensorsData = informacaoShapeLinha.Linhas.Select(x => new Sensors(new[] { x.Coluna1, x.Coluna2, x.Coluna3, x.Coluna4, x.Coluna5 }));
         int colunaIndex = informacaoShapeLinha.Coluna switch
         {
@@ -289,7 +289,7 @@ public partial class MapaShapeMaquinaUISkia
         };
 
         MapaComponentMaquina.CriarOuReemplazarLayerShapePolyLineKdTree(
-            new Collection<GeoPolyLine2D>(pontosData.ToArray()),
+            new Collection<GeoPolyLine2D>(linhasData.ToArray()),
             new Collection<Sensors>(sensorsData.ToArray()),
             informacaoShapeLinha.Legenda,
             colunaIndex,
@@ -303,7 +303,7 @@ public partial class MapaShapeMaquinaUISkia
     /// </summary>
     private void CriarOuReemplazarLayerShapePolygonosKdTree(InformacaoShapePoligono informacaoShapePoligono, int existingIndex = -1)
     {
-        IEnumerable<GeoPolygon2D> pontosData = informacaoShapePoligono.Poligonos.Select(x => x.Poligono);
+        IEnumerable<GeoPolygon2D> poligonosData = informacaoShapePoligono.Poligonos.Select(x => x.Poligono);
         IEnumerable<Sensors> sensorsData = informacaoShapePoligono.Poligonos.Select(x => new Sensors(new[] { x.Coluna1, x.Coluna2, x.Coluna3, x.Coluna4, x.Coluna5 }));
         int colunaIndex = informacaoShapePoligono.Coluna switch
         {
@@ -315,7 +315,7 @@ public partial class MapaShapeMaquinaUISkia
         };
 
         MapaComponentMaquina.CriarOuReemplazarLayerShapePolygonosKdTree(
-            new Collection<GeoPolygon2D>(pontosData.ToArray()),
+            new Collection<GeoPolygon2D>(poligonosData.ToArray()),
             new Collection<Sensors>(sensorsData.ToArray()),
             informacaoShapePoligono.Legenda,
             colunaIndex,
@@ -353,7 +353,7 @@ public partial class MapaShapeMaquinaUISkia
     /// </summary>
     private void CriarOuReemplazarLayerPolyLineMutable(InformacaoShapeLinha informacaoShapeLinha, int existingIndex = -1)
     {
-        IEnumerable<GeoPolyLine2D> pontosData = informacaoShapeLinha.Linhas.Select(x => x.Linha);
+        IEnumerable<GeoPolyLine2D> linhasData = informacaoShapeLinha.Linhas.Select(x => x.Linha);
         IEnumerable<Sensors> sensorsData = informacaoShapeLinha.Linhas.Select(x => new Sensors(new[] { x.Coluna1, x.Coluna2, x.Coluna3, x.Coluna4, x.Coluna5 }));
         int colunaIndex = informacaoShapeLinha.Coluna switch
         {
@@ -364,7 +364,7 @@ public partial class MapaShapeMaquinaUISkia
             _ => 0
         };
         MapaComponentMaquina.CriarOuReemplazarLayerPolyLineMutable(
-            new Collection<GeoPolyLine2D>(pontosData.ToArray()),
+            new Collection<GeoPolyLine2D>(linhasData.ToArray()),
             new Collection<Sensors>(sensorsData.ToArray()),
             informacaoShapeLinha.Legenda,
             colunaIndex,

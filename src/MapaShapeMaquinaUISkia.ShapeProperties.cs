@@ -168,9 +168,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             for (var i = 0; i < oldValue.Count; i++)
             {
-                var colecaoTelemetriaPontual = oldValue[i];
-                ((INotifyCollectionChanged)colecaoTelemetriaPontual.Telemetrias).CollectionChanged -= mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_CollectionChanged;
-                colecaoTelemetriaPontual.PropertyChanged -= mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_PropertyChanged;
+                var colecaoTelemetriaIntermitenteResumida = oldValue[i];
+                ((INotifyCollectionChanged)colecaoTelemetriaIntermitenteResumida.Telemetrias).CollectionChanged -= mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_CollectionChanged;
+                colecaoTelemetriaIntermitenteResumida.PropertyChanged -= mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_PropertyChanged;
             }
         }
 
@@ -178,9 +178,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             for (var i = 0; i < newValue.Count; i++)
             {
-                var colecaoTelemetriaPontual = newValue[i];
-                ((INotifyCollectionChanged)colecaoTelemetriaPontual.Telemetrias).CollectionChanged += mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_CollectionChanged;
-                colecaoTelemetriaPontual.PropertyChanged += mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_PropertyChanged;
+                var colecaoTelemetriaIntermitenteResumida = newValue[i];
+                ((INotifyCollectionChanged)colecaoTelemetriaIntermitenteResumida.Telemetrias).CollectionChanged += mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_CollectionChanged;
+                colecaoTelemetriaIntermitenteResumida.PropertyChanged += mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_PropertyChanged;
             }
         }
 
@@ -191,9 +191,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         if (mapaShapeMaquinaUi.ColecaoDeColecaoTelemetriaIntermitenteResumida is null)
             return;
 
-        foreach (var colecaoTelemetriaPontualResumida in mapaShapeMaquinaUi.ColecaoDeColecaoTelemetriaIntermitenteResumida)
+        foreach (var colecaoTelemetriaIntermitenteResumida in mapaShapeMaquinaUi.ColecaoDeColecaoTelemetriaIntermitenteResumida)
         {
-            mapaShapeMaquinaUi.MapaComponentMaquina.CriarOuReemplazarTelemetriaIntermitenteResumida(colecaoTelemetriaPontualResumida);
+            mapaShapeMaquinaUi.MapaComponentMaquina.CriarOuReemplazarTelemetriaIntermitenteResumida(colecaoTelemetriaIntermitenteResumida);
         }
     }
 
@@ -275,8 +275,8 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             for (var i = 0; i < oldValue.Count; i++)
             {
-                var veiculos = oldValue[i];
-                veiculos.PropertyChanged -= mapaShapeMaquinaUi.VeiculoPropertyChanged;
+                var veiculo = oldValue[i];
+                veiculo.PropertyChanged -= mapaShapeMaquinaUi.VeiculoPropertyChanged;
             }
         }
 
@@ -284,8 +284,8 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             for (var i = 0; i < newValue.Count; i++)
             {
-                var veiculos = newValue[i];
-                veiculos.PropertyChanged += mapaShapeMaquinaUi.VeiculoPropertyChanged;
+                var veiculo = newValue[i];
+                veiculo.PropertyChanged += mapaShapeMaquinaUi.VeiculoPropertyChanged;
             }
         }
 
@@ -296,9 +296,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         if (mapaShapeMaquinaUi.Veiculos is null)
             return;
 
-        foreach (var veiculos in mapaShapeMaquinaUi.Veiculos)
+        foreach (var veiculo in mapaShapeMaquinaUi.Veiculos)
         {
-            mapaShapeMaquinaUi.AddVehicle(veiculos);
+            mapaShapeMaquinaUi.AddVehicle(veiculo);
         }
     }
 
@@ -411,18 +411,18 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
                 // These keys are passed to the handler factories with the index. For example,
                 // index 0 gives the handler name followed by 0.
-                var informacaoShapePorMutableEventDictionaryKeyCollection = $"{nameof(InformacaoShapePonto_CollectionChanged)}{index}";
-                var informacaoShapePorMutableEventDictionaryKeyProperty = $"{nameof(InformacaoShapePonto_PropertyChanged)}{index}";
+                var eventDictionaryKeyCollection = $"{nameof(InformacaoShapePonto_CollectionChanged)}{index}";
+                var eventDictionaryKeyProperty = $"{nameof(InformacaoShapePonto_PropertyChanged)}{index}";
 
                 // An item back on the map may still hold an equal handler from before; it comes off first.
                 ((INotifyCollectionChanged)informacaoShapePonto.Pontos).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(index,
-                    informacaoShapePorMutableEventDictionaryKeyCollection);
+                    eventDictionaryKeyCollection);
                 ((INotifyCollectionChanged)informacaoShapePonto.Pontos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(index,
-                    informacaoShapePorMutableEventDictionaryKeyCollection);
+                    eventDictionaryKeyCollection);
 
                 // Each item gets its own handler instance, stored under the key for its index.
-                informacaoShapePonto.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(index, informacaoShapePorMutableEventDictionaryKeyProperty);
-                informacaoShapePonto.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(index, informacaoShapePorMutableEventDictionaryKeyProperty);
+                informacaoShapePonto.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(index, eventDictionaryKeyProperty);
+                informacaoShapePonto.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(index, eventDictionaryKeyProperty);
             }
         }
 
@@ -492,17 +492,17 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 var informacaoShapeLinha = newValue[index];
 
                 // These keys are the ones the removal loop above looks up.
-                var informacaoShapePorMutableEventDictionaryKeyCollection = $"{nameof(InformacaoShapeLinha_CollectionChanged)}{index}";
-                var informacaoShapePorMutableEventDictionaryKeyProperty = $"{nameof(InformacaoShapeLinha_PropertyChanged)}{index}";
+                var eventDictionaryKeyCollection = $"{nameof(InformacaoShapeLinha_CollectionChanged)}{index}";
+                var eventDictionaryKeyProperty = $"{nameof(InformacaoShapeLinha_PropertyChanged)}{index}";
 
                 // An item back on the map may still hold an equal handler from before; it comes off first.
                 ((INotifyCollectionChanged)informacaoShapeLinha.Linhas).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged(index,
-                    informacaoShapePorMutableEventDictionaryKeyCollection);
+                    eventDictionaryKeyCollection);
                 ((INotifyCollectionChanged)informacaoShapeLinha.Linhas).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged(index,
-                    informacaoShapePorMutableEventDictionaryKeyCollection);
+                    eventDictionaryKeyCollection);
 
-                informacaoShapeLinha.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged(index, informacaoShapePorMutableEventDictionaryKeyProperty);
-                informacaoShapeLinha.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged(index, informacaoShapePorMutableEventDictionaryKeyProperty);
+                informacaoShapeLinha.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged(index, eventDictionaryKeyProperty);
+                informacaoShapeLinha.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged(index, eventDictionaryKeyProperty);
             }
         }
 

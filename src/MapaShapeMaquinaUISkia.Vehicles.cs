@@ -22,21 +22,21 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
             if (sender is not IEnumerable<ControladorSecao> secoes)
                 return;
 
-            Collection<ControladorSecao> oldData = new();
+            Collection<ControladorSecao> columnsChanged = new();
             // Remove and Reset carry no NewItems, so they end here before any section is touched.
             if (e.NewItems == null)
                 return;
 
             foreach (ControladorSecao secao in e.NewItems)
-                oldData.Add(secao);
+                columnsChanged.Add(secao);
 
             // Positions are looked up in the sender's current contents by equality, so one item
             // equal to several sections yields several indexes.
-            int[] oldDataIndexes = oldData.Select(x => secoes.IndexesOf(y => y.Equals(x))).Flatten().ToArray();
+            int[] columns = columnsChanged.Select(x => secoes.IndexesOf(y => y.Equals(x))).Flatten().ToArray();
 
             // Any mismatch between found positions and new items (an item absent or duplicated by
             // equality) drops the whole event, keeping index i paired with NewItems[i].
-            if (oldDataIndexes.Length != e.NewItems.Count)
+            if (columns.Length != e.NewItems.Count)
                 return;
 
             switch (e.Action)
@@ -44,9 +44,9 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
                 case NotifyCollectionChangedAction.Reset:
                     break;
                 case NotifyCollectionChangedAction.Add:
-                    for (int i = 0; i < oldDataIndexes.Length; i++)
+                    for (int i = 0; i < columns.Length; i++)
                     {
-                        int index = oldDataIndexes[i];
+                        int index = columns[i];
                         ControladorSecao? secao = (ControladorSecao?)e.NewItems[i];
                         // A null section or a false Status both switch the section off.
                         MapaComponentMaquina.SetStatusFromSectionFromSelectedVehicle(implementIndex, index, secao?.Status == true);
@@ -60,7 +60,7 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
                 case NotifyCollectionChangedAction.Replace:
                     for (int i = 0; i < e.NewItems.Count; i++)
                     {
-                        int index = oldDataIndexes[i];
+                        int index = columns[i];
                         ControladorSecao? secao = (ControladorSecao?)e.NewItems[i];
                         MapaComponentMaquina.SetStatusFromSectionFromSelectedVehicle(implementIndex, index, secao?.Status == true);
                     }
