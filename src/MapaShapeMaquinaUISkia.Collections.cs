@@ -354,13 +354,13 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             case NotifyCollectionChangedAction.Add:
                 if (e.NewItems != null)
                 {
-                    foreach (InformacaoShapePonto Ponto in e.NewItems)
+                    foreach (InformacaoShapePonto newItem in e.NewItems)
                     {
                         // An item back on the map may still hold an equal handler from before; it comes off first.
-                        ((INotifyCollectionChanged)Ponto.Pontos).CollectionChanged -= InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
-                        ((INotifyCollectionChanged)Ponto.Pontos).CollectionChanged += InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
-                        Ponto.PropertyChanged -= InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        Ponto.PropertyChanged += InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        ((INotifyCollectionChanged)newItem.Pontos).CollectionChanged -= InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
+                        ((INotifyCollectionChanged)newItem.Pontos).CollectionChanged += InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
+                        newItem.PropertyChanged -= InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        newItem.PropertyChanged += InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
                     }
                     // An Insert moves the later items up one, so the layers from NewStartingIndex
                     // on are rebuilt in place; the last one is appended.
@@ -379,14 +379,14 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     string keyOld = $"{nameof(InformacaoShapePonto_CollectionChanged)}{e.OldStartingIndex}";
                     string keyChangedOld = $"{nameof(InformacaoShapePonto_PropertyChanged)}{e.OldStartingIndex}";
 
-                    foreach (InformacaoShapePonto Ponto in e.OldItems)
+                    foreach (InformacaoShapePonto item in e.OldItems)
                     {
                         // TryGetValue skips positions with no stored delegate, so a missing entry
                         // leaves the item's subscriptions unchanged instead of throwing.
                         if (eventCollectionHandlerDictionary.TryGetValue(keyOld, out NotifyCollectionChangedEventHandler? deleg))
-                            ((INotifyCollectionChanged)Ponto.Pontos).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)item.Pontos).CollectionChanged -= deleg;
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChangedOld, out PropertyChangedEventHandler? delegatePropert))
-                            Ponto.PropertyChanged -= delegatePropert;
+                            item.PropertyChanged -= delegatePropert;
                     }
                 }
                 break;
@@ -401,31 +401,31 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems != null)
                 {
-                    foreach (InformacaoShapePonto SPonto in e.NewItems)
+                    foreach (InformacaoShapePonto newItem in e.NewItems)
                     {
 
                         // For a Replace, NewStartingIndex is the replaced slot, so this key finds
                         // the delegates stored for that position. They are detached from the
                         // outgoing item, which OldItems holds.
-                        var OldPonto = (InformacaoShapePonto)e.OldItems[0];
+                        var oldItem = (InformacaoShapePonto)e.OldItems[0];
                         if (eventCollectionHandlerDictionary.TryGetValue(key, out NotifyCollectionChangedEventHandler? deleg))
                         {
-                            ((INotifyCollectionChanged)OldPonto.Pontos).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)oldItem.Pontos).CollectionChanged -= deleg;
                         }
 
 
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChanged, out PropertyChangedEventHandler? delegatePropert))
                         {
-                            OldPonto.PropertyChanged -= delegatePropert;
+                            oldItem.PropertyChanged -= delegatePropert;
                         }
 
 
-                        ((INotifyCollectionChanged)SPonto.Pontos).CollectionChanged -= InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
-                        ((INotifyCollectionChanged)SPonto.Pontos).CollectionChanged += InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
-                        SPonto.PropertyChanged -= InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        SPonto.PropertyChanged += InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        ((INotifyCollectionChanged)newItem.Pontos).CollectionChanged -= InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
+                        ((INotifyCollectionChanged)newItem.Pontos).CollectionChanged += InformacaoShapePonto_CollectionChanged(e.NewStartingIndex, key);
+                        newItem.PropertyChanged -= InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        newItem.PropertyChanged += InformacaoShapePonto_PropertyChanged(e.NewStartingIndex, keyChanged);
                         // Replace passes the item's position so the layer in that slot is rebuilt.
-                        CriarOuReemplazarLayerShapePontosKdTree(SPonto, e.NewStartingIndex);
+                        CriarOuReemplazarLayerShapePontosKdTree(newItem, e.NewStartingIndex);
                     }
                 }
                 break;
@@ -447,13 +447,13 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             case NotifyCollectionChangedAction.Add:
                 if (e.NewItems != null)
                 {
-                    foreach (InformacaoShapeLinha Ponto in e.NewItems)
+                    foreach (InformacaoShapeLinha newItem in e.NewItems)
                     {
                         // An item back on the map may still hold an equal handler from before; it comes off first.
-                        ((INotifyCollectionChanged)Ponto.Linhas).CollectionChanged -= InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, key);
-                        ((INotifyCollectionChanged)Ponto.Linhas).CollectionChanged += InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, key);
-                        Ponto.PropertyChanged -= InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        Ponto.PropertyChanged += InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        ((INotifyCollectionChanged)newItem.Linhas).CollectionChanged -= InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, key);
+                        ((INotifyCollectionChanged)newItem.Linhas).CollectionChanged += InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, key);
+                        newItem.PropertyChanged -= InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        newItem.PropertyChanged += InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, keyChanged);
                     }
                     for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapeLinha.Count; i++)
                         CriarOuReemplazarLayerShapePolyLineKdTree(ColecaoDeInformacaoShapeLinha[i], i);
@@ -468,12 +468,12 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     string keyOld = $"{nameof(InformacaoShapeLinha_CollectionChanged)}{e.OldStartingIndex}";
                     string keyChangedOld = $"{nameof(InformacaoShapeLinha_PropertyChanged)}{e.OldStartingIndex}";
 
-                    foreach (InformacaoShapeLinha Ponto in e.OldItems)
+                    foreach (InformacaoShapeLinha item in e.OldItems)
                     {
                         if (eventCollectionHandlerDictionary.TryGetValue(keyOld, out NotifyCollectionChangedEventHandler? deleg))
-                            ((INotifyCollectionChanged)Ponto.Linhas).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= deleg;
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChangedOld, out PropertyChangedEventHandler? delegatePropert))
-                            Ponto.PropertyChanged -= delegatePropert;
+                            item.PropertyChanged -= delegatePropert;
                     }
                 }
                 break;
@@ -488,27 +488,27 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems != null)
                 {
-                    foreach (InformacaoShapeLinha SPonto in e.NewItems)
+                    foreach (InformacaoShapeLinha newItem in e.NewItems)
                     {
 
-                        var OldPonto = (InformacaoShapeLinha)e.OldItems[0];
+                        var oldItem = (InformacaoShapeLinha)e.OldItems[0];
                         if (eventCollectionHandlerDictionary.TryGetValue(key, out NotifyCollectionChangedEventHandler? deleg))
                         {
-                            ((INotifyCollectionChanged)OldPonto.Linhas).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)oldItem.Linhas).CollectionChanged -= deleg;
                         }
 
 
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChanged, out PropertyChangedEventHandler? delegatePropert))
                         {
-                            OldPonto.PropertyChanged -= delegatePropert;
+                            oldItem.PropertyChanged -= delegatePropert;
                         }
 
 
-                        ((INotifyCollectionChanged)SPonto.Linhas).CollectionChanged -= InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, key);
-                        ((INotifyCollectionChanged)SPonto.Linhas).CollectionChanged += InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, key);
-                        SPonto.PropertyChanged -= InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        SPonto.PropertyChanged += InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        CriarOuReemplazarLayerShapePolyLineKdTree(SPonto, e.NewStartingIndex);
+                        ((INotifyCollectionChanged)newItem.Linhas).CollectionChanged -= InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, key);
+                        ((INotifyCollectionChanged)newItem.Linhas).CollectionChanged += InformacaoShapeLinha_CollectionChanged(e.NewStartingIndex, key);
+                        newItem.PropertyChanged -= InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        newItem.PropertyChanged += InformacaoShapeLinha_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        CriarOuReemplazarLayerShapePolyLineKdTree(newItem, e.NewStartingIndex);
                     }
                 }
                 break;
@@ -527,13 +527,13 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             case NotifyCollectionChangedAction.Add:
                 if (e.NewItems != null)
                 {
-                    foreach (InformacaoShapePoligono Ponto in e.NewItems)
+                    foreach (InformacaoShapePoligono newItem in e.NewItems)
                     {
                         // An item back on the map may still hold an equal handler from before; it comes off first.
-                        ((INotifyCollectionChanged)Ponto.Poligonos).CollectionChanged -= InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, key);
-                        ((INotifyCollectionChanged)Ponto.Poligonos).CollectionChanged += InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, key);
-                        Ponto.PropertyChanged -= InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        Ponto.PropertyChanged += InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        ((INotifyCollectionChanged)newItem.Poligonos).CollectionChanged -= InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, key);
+                        ((INotifyCollectionChanged)newItem.Poligonos).CollectionChanged += InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, key);
+                        newItem.PropertyChanged -= InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        newItem.PropertyChanged += InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, keyChanged);
                     }
                     for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapePoligono.Count; i++)
                         CriarOuReemplazarLayerShapePolygonosKdTree(ColecaoDeInformacaoShapePoligono[i], i);
@@ -548,12 +548,12 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     string keyOld = $"{nameof(InformacaoShapePoligono_CollectionChanged)}{e.OldStartingIndex}";
                     string keyChangedOld = $"{nameof(InformacaoShapePoligono_PropertyChanged)}{e.OldStartingIndex}";
 
-                    foreach (InformacaoShapePoligono Ponto in e.OldItems)
+                    foreach (InformacaoShapePoligono item in e.OldItems)
                     {
                         if (eventCollectionHandlerDictionary.TryGetValue(keyOld, out NotifyCollectionChangedEventHandler? deleg))
-                            ((INotifyCollectionChanged)Ponto.Poligonos).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= deleg;
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChangedOld, out PropertyChangedEventHandler? delegatePropert))
-                            Ponto.PropertyChanged -= delegatePropert;
+                            item.PropertyChanged -= delegatePropert;
                     }
                 }
                 break;
@@ -568,27 +568,27 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems != null)
                 {
-                    foreach (InformacaoShapePoligono SPonto in e.NewItems)
+                    foreach (InformacaoShapePoligono newItem in e.NewItems)
                     {
 
-                        var OldPonto = (InformacaoShapePoligono)e.OldItems[0];
+                        var oldItem = (InformacaoShapePoligono)e.OldItems[0];
                         if (eventCollectionHandlerDictionary.TryGetValue(key, out NotifyCollectionChangedEventHandler? deleg))
                         {
-                            ((INotifyCollectionChanged)OldPonto.Poligonos).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)oldItem.Poligonos).CollectionChanged -= deleg;
                         }
 
 
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChanged, out PropertyChangedEventHandler? delegatePropert))
                         {
-                            OldPonto.PropertyChanged -= delegatePropert;
+                            oldItem.PropertyChanged -= delegatePropert;
                         }
 
 
-                        ((INotifyCollectionChanged)SPonto.Poligonos).CollectionChanged -= InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, key);
-                        ((INotifyCollectionChanged)SPonto.Poligonos).CollectionChanged += InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, key);
-                        SPonto.PropertyChanged -= InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        SPonto.PropertyChanged += InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        CriarOuReemplazarLayerShapePolygonosKdTree(SPonto, e.NewStartingIndex);
+                        ((INotifyCollectionChanged)newItem.Poligonos).CollectionChanged -= InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, key);
+                        ((INotifyCollectionChanged)newItem.Poligonos).CollectionChanged += InformacaoShapePoligono_CollectionChanged(e.NewStartingIndex, key);
+                        newItem.PropertyChanged -= InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        newItem.PropertyChanged += InformacaoShapePoligono_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        CriarOuReemplazarLayerShapePolygonosKdTree(newItem, e.NewStartingIndex);
                     }
                 }
                 break;
@@ -613,13 +613,13 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 {
                     // Items here are InformacaoShapePonto, the same type as in the non-mutable
                     // point list; only the handlers, keys and layers differ.
-                    foreach (InformacaoShapePonto Ponto in e.NewItems)
+                    foreach (InformacaoShapePonto newItem in e.NewItems)
                     {
                         // An item back on the map may still hold an equal handler from before; it comes off first.
-                        ((INotifyCollectionChanged)Ponto.Pontos).CollectionChanged -= InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, key);
-                        ((INotifyCollectionChanged)Ponto.Pontos).CollectionChanged += InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, key);
-                        Ponto.PropertyChanged -= InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        Ponto.PropertyChanged += InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        ((INotifyCollectionChanged)newItem.Pontos).CollectionChanged -= InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, key);
+                        ((INotifyCollectionChanged)newItem.Pontos).CollectionChanged += InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, key);
+                        newItem.PropertyChanged -= InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        newItem.PropertyChanged += InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
                     }
                     for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapePontoMutable.Count; i++)
                         CriarOuReemplazarLayerPontosMutable(ColecaoDeInformacaoShapePontoMutable[i], i);
@@ -634,12 +634,12 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     string keyOld = $"{nameof(InformacaoShapePontoMutable_CollectionChanged)}{e.OldStartingIndex}";
                     string keyChangedOld = $"{nameof(InformacaoShapePontoMutable_PropertyChanged)}{e.OldStartingIndex}";
 
-                    foreach (InformacaoShapePonto Ponto in e.OldItems)
+                    foreach (InformacaoShapePonto item in e.OldItems)
                     {
                         if (eventCollectionHandlerDictionary.TryGetValue(keyOld, out NotifyCollectionChangedEventHandler? deleg))
-                            ((INotifyCollectionChanged)Ponto.Pontos).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)item.Pontos).CollectionChanged -= deleg;
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChangedOld, out PropertyChangedEventHandler? delegatePropert))
-                            Ponto.PropertyChanged -= delegatePropert;
+                            item.PropertyChanged -= delegatePropert;
                     }
                 }
                 break;
@@ -654,27 +654,27 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             case NotifyCollectionChangedAction.Replace:
                 if (e.NewItems != null)
                 {
-                    foreach (InformacaoShapePonto SPonto in e.NewItems)
+                    foreach (InformacaoShapePonto newItem in e.NewItems)
                     {
 
-                        var OldPonto = (InformacaoShapePonto)e.OldItems[0];
+                        var oldItem = (InformacaoShapePonto)e.OldItems[0];
                         if (eventCollectionHandlerDictionary.TryGetValue(key, out NotifyCollectionChangedEventHandler? deleg))
                         {
-                            ((INotifyCollectionChanged)OldPonto.Pontos).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)oldItem.Pontos).CollectionChanged -= deleg;
                         }
 
 
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChanged, out PropertyChangedEventHandler? delegatePropert))
                         {
-                            OldPonto.PropertyChanged -= delegatePropert;
+                            oldItem.PropertyChanged -= delegatePropert;
                         }
 
 
-                        ((INotifyCollectionChanged)SPonto.Pontos).CollectionChanged -= InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, key);
-                        ((INotifyCollectionChanged)SPonto.Pontos).CollectionChanged += InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, key);
-                        SPonto.PropertyChanged -= InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        SPonto.PropertyChanged += InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        CriarOuReemplazarLayerPontosMutable(SPonto, e.NewStartingIndex);
+                        ((INotifyCollectionChanged)newItem.Pontos).CollectionChanged -= InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, key);
+                        ((INotifyCollectionChanged)newItem.Pontos).CollectionChanged += InformacaoShapePontoMutable_CollectionChanged(e.NewStartingIndex, key);
+                        newItem.PropertyChanged -= InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        newItem.PropertyChanged += InformacaoShapePontoMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        CriarOuReemplazarLayerPontosMutable(newItem, e.NewStartingIndex);
                     }
                 }
                 break;
@@ -699,13 +699,13 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                 {
                     // Items here are InformacaoShapeLinha, the same type as in the non-mutable
                     // line list; only the handlers, keys and layers differ.
-                    foreach (InformacaoShapeLinha Ponto in e.NewItems)
+                    foreach (InformacaoShapeLinha newItem in e.NewItems)
                     {
                         // An item back on the map may still hold an equal handler from before; it comes off first.
-                        ((INotifyCollectionChanged)Ponto.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, key);
-                        ((INotifyCollectionChanged)Ponto.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, key);
-                        Ponto.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        Ponto.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        ((INotifyCollectionChanged)newItem.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, key);
+                        ((INotifyCollectionChanged)newItem.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, key);
+                        newItem.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        newItem.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
                     }
                     for (int i = e.NewStartingIndex; i < ColecaoDeInformacaoShapeLinhaMutable.Count; i++)
                         CriarOuReemplazarLayerPolyLineMutable(ColecaoDeInformacaoShapeLinhaMutable[i], i);
@@ -720,12 +720,12 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
                     string keyOld = $"{nameof(InformacaoShapeLinhaMutable_CollectionChanged)}{e.OldStartingIndex}";
                     string keyChangedOld = $"{nameof(InformacaoShapeLinhaMutable_PropertyChanged)}{e.OldStartingIndex}";
 
-                    foreach (InformacaoShapeLinha Ponto in e.OldItems)
+                    foreach (InformacaoShapeLinha item in e.OldItems)
                     {
                         if (eventCollectionHandlerDictionary.TryGetValue(keyOld, out NotifyCollectionChangedEventHandler? deleg))
-                            ((INotifyCollectionChanged)Ponto.Linhas).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= deleg;
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChangedOld, out PropertyChangedEventHandler? delegatePropert))
-                            Ponto.PropertyChanged -= delegatePropert;
+                            item.PropertyChanged -= delegatePropert;
                     }
                 }
                 break;
@@ -741,27 +741,27 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
 
                 if (e.NewItems != null)
                 {
-                    foreach (InformacaoShapeLinha SPonto in e.NewItems)
+                    foreach (InformacaoShapeLinha newItem in e.NewItems)
                     {
 
-                        var OldPonto = (InformacaoShapeLinha)e.OldItems[0];
+                        var oldItem = (InformacaoShapeLinha)e.OldItems[0];
                         if (eventCollectionHandlerDictionary.TryGetValue(key, out NotifyCollectionChangedEventHandler? deleg))
                         {
-                            ((INotifyCollectionChanged)OldPonto.Linhas).CollectionChanged -= deleg;
+                            ((INotifyCollectionChanged)oldItem.Linhas).CollectionChanged -= deleg;
                         }
 
 
                         if (eventPropertyHandlerDictionary.TryGetValue(keyChanged, out PropertyChangedEventHandler? delegatePropert))
                         {
-                            OldPonto.PropertyChanged -= delegatePropert;
+                            oldItem.PropertyChanged -= delegatePropert;
                         }
 
 
-                        ((INotifyCollectionChanged)SPonto.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, key);
-                        ((INotifyCollectionChanged)SPonto.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, key);
-                        SPonto.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        SPonto.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
-                        CriarOuReemplazarLayerPolyLineMutable(SPonto, e.NewStartingIndex);
+                        ((INotifyCollectionChanged)newItem.Linhas).CollectionChanged -= InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, key);
+                        ((INotifyCollectionChanged)newItem.Linhas).CollectionChanged += InformacaoShapeLinhaMutable_CollectionChanged(e.NewStartingIndex, key);
+                        newItem.PropertyChanged -= InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        newItem.PropertyChanged += InformacaoShapeLinhaMutable_PropertyChanged(e.NewStartingIndex, keyChanged);
+                        CriarOuReemplazarLayerPolyLineMutable(newItem, e.NewStartingIndex);
                     }
                 }
                 break;
