@@ -43,10 +43,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
             {
                 // Method group handlers are equal by target and method, so -= removes exactly what
                 // the loop below added.
-                var ptr = oldValue[i];
+                var item = oldValue[i];
 
-                ((INotifyCollectionChanged)ptr.Telemetrias).CollectionChanged -= mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_CollectionChanged;
-                ptr.PropertyChanged -= mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_PropertyChanged;
+                ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged -= mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_CollectionChanged;
+                item.PropertyChanged -= mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_PropertyChanged;
             }
 
         }
@@ -55,10 +55,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         {
             for (var i = 0; i < newValue.Count; i++)
             {
-                var ptr = newValue[i];
+                var item = newValue[i];
 
-                ((INotifyCollectionChanged)ptr.Telemetrias).CollectionChanged += mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_CollectionChanged;
-                ptr.PropertyChanged += mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_PropertyChanged;
+                ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged += mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_CollectionChanged;
+                item.PropertyChanged += mapaShapeMaquinaUi.TelemetriaIntermitenteResumida_PropertyChanged;
             }
 
         }
@@ -109,10 +109,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         {
             for (var i = 0; i < oldValue.Count; i++)
             {
-                var ptr = oldValue[i];
+                var item = oldValue[i];
 
-                ((INotifyCollectionChanged)ptr.Telemetrias).CollectionChanged -= mapaShapeMaquinaUi.TelemetriaContinuaResumida_CollectionChanged;
-                ptr.PropertyChanged -= mapaShapeMaquinaUi.TelemetriaContinuaResumida_PropertyChanged;
+                ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged -= mapaShapeMaquinaUi.TelemetriaContinuaResumida_CollectionChanged;
+                item.PropertyChanged -= mapaShapeMaquinaUi.TelemetriaContinuaResumida_PropertyChanged;
             }
 
         }
@@ -121,10 +121,10 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         {
             for (var i = 0; i < newValue.Count; i++)
             {
-                var ptr = newValue[i];
+                var item = newValue[i];
 
-                ((INotifyCollectionChanged)ptr.Telemetrias).CollectionChanged += mapaShapeMaquinaUi.TelemetriaContinuaResumida_CollectionChanged;
-                ptr.PropertyChanged += mapaShapeMaquinaUi.TelemetriaContinuaResumida_PropertyChanged;
+                ((INotifyCollectionChanged)item.Telemetrias).CollectionChanged += mapaShapeMaquinaUi.TelemetriaContinuaResumida_CollectionChanged;
+                item.PropertyChanged += mapaShapeMaquinaUi.TelemetriaContinuaResumida_PropertyChanged;
             }
 
         }
@@ -243,7 +243,7 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         {
             for (var i = 0; i < oldValue.Count; i++)
             {
-                var ptr = oldValue[i];
+                var item = oldValue[i];
 
                 // Handlers for each item are found by a key made of a handler name plus the item's
                 // position, e.g. index 3 gives the name followed by "3". Removal therefore depends
@@ -255,12 +255,12 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
                 // an item that was never wired or was already unwired leaves nothing to detach.
                 if (mapaShapeMaquinaUi.eventCollectionHandlerDictionary.TryGetValue(eventCollectionHandlerKey, out NotifyCollectionChangedEventHandler? fromDictionaryEventCollectionHandler))
                 {
-                    ((INotifyCollectionChanged)ptr.Pontos).CollectionChanged -= fromDictionaryEventCollectionHandler;
+                    ((INotifyCollectionChanged)item.Pontos).CollectionChanged -= fromDictionaryEventCollectionHandler;
                 }
 
                 if (mapaShapeMaquinaUi.eventPropertyHandlerDictionary.TryGetValue(eventPropertyHandlerKey, out PropertyChangedEventHandler? fromDictionaryEventPropertyChangedHandler))
                 {
-                    ptr.PropertyChanged -= fromDictionaryEventPropertyChangedHandler;
+                    item.PropertyChanged -= fromDictionaryEventPropertyChangedHandler;
                 }
             }
 
@@ -270,14 +270,14 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         {
             for (var i = 0; i < newValue.Count; i++)
             {
-                var ptr = newValue[i];
+                var item = newValue[i];
                 var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged)}{i}";
                 var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged)}{i}";
                 // An item back on the map may still hold an equal handler from before; it comes off first.
-                ((INotifyCollectionChanged)ptr.Pontos).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(i, eventCollectionHandlerKey);
-                ((INotifyCollectionChanged)ptr.Pontos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(i, eventCollectionHandlerKey);
-                ptr.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(i, eventPropertyHandlerKey);
-                ptr.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(i, eventPropertyHandlerKey);
+                ((INotifyCollectionChanged)item.Pontos).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(i, eventCollectionHandlerKey);
+                ((INotifyCollectionChanged)item.Pontos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePonto_CollectionChanged(i, eventCollectionHandlerKey);
+                item.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(i, eventPropertyHandlerKey);
+                item.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePonto_PropertyChanged(i, eventPropertyHandlerKey);
             }
 
         }
@@ -323,19 +323,19 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         {
             for (var i = 0; i < oldValue.Count; i++)
             {
-                var ptr = oldValue[i];
+                var item = oldValue[i];
 
                 var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged)}{i}";
                 var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged)}{i}";
 
                 if (mapaShapeMaquinaUi.eventCollectionHandlerDictionary.TryGetValue(eventCollectionHandlerKey, out NotifyCollectionChangedEventHandler? fromDictionaryEventCollectionHandler))
                 {
-                    ((INotifyCollectionChanged)ptr.Linhas).CollectionChanged -= fromDictionaryEventCollectionHandler;
+                    ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= fromDictionaryEventCollectionHandler;
                 }
 
                 if (mapaShapeMaquinaUi.eventPropertyHandlerDictionary.TryGetValue(eventPropertyHandlerKey, out PropertyChangedEventHandler? fromDictionaryEventPropertyChangedHandler))
                 {
-                    ptr.PropertyChanged -= fromDictionaryEventPropertyChangedHandler;
+                    item.PropertyChanged -= fromDictionaryEventPropertyChangedHandler;
                 }
             }
 
@@ -345,15 +345,15 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         {
             for (var i = 0; i < newValue.Count; i++)
             {
-                var ptr = newValue[i];
+                var item = newValue[i];
 
                 var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged)}{i}";
                 var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged)}{i}";
                 // An item back on the map may still hold an equal handler from before; it comes off first.
-                ((INotifyCollectionChanged)ptr.Linhas).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged(i, eventCollectionHandlerKey);
-                ((INotifyCollectionChanged)ptr.Linhas).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged(i, eventCollectionHandlerKey);
-                ptr.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged(i, eventPropertyHandlerKey);
-                ptr.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged(i, eventPropertyHandlerKey);
+                ((INotifyCollectionChanged)item.Linhas).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged(i, eventCollectionHandlerKey);
+                ((INotifyCollectionChanged)item.Linhas).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_CollectionChanged(i, eventCollectionHandlerKey);
+                item.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged(i, eventPropertyHandlerKey);
+                item.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapeLinha_PropertyChanged(i, eventPropertyHandlerKey);
             }
 
         }
@@ -396,19 +396,19 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         {
             for (var i = 0; i < oldValue.Count; i++)
             {
-                var ptr = oldValue[i];
+                var item = oldValue[i];
 
                 var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged)}{i}";
                 var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged)}{i}";
 
                 if (mapaShapeMaquinaUi.eventCollectionHandlerDictionary.TryGetValue(eventCollectionHandlerKey, out NotifyCollectionChangedEventHandler? fromDictionaryEventCollectionHandler))
                 {
-                    ((INotifyCollectionChanged)ptr.Poligonos).CollectionChanged -= fromDictionaryEventCollectionHandler;
+                    ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= fromDictionaryEventCollectionHandler;
                 }
 
                 if (mapaShapeMaquinaUi.eventPropertyHandlerDictionary.TryGetValue(eventPropertyHandlerKey, out PropertyChangedEventHandler? fromDictionaryEventPropertyChangedHandler))
                 {
-                    ptr.PropertyChanged -= fromDictionaryEventPropertyChangedHandler;
+                    item.PropertyChanged -= fromDictionaryEventPropertyChangedHandler;
                 }
             }
 
@@ -418,15 +418,15 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         {
             for (var i = 0; i < newValue.Count; i++)
             {
-                var ptr = newValue[i];
+                var item = newValue[i];
 
                 var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged)}{i}";
                 var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged)}{i}";
                 // An item back on the map may still hold an equal handler from before; it comes off first.
-                ((INotifyCollectionChanged)ptr.Poligonos).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged(i, eventCollectionHandlerKey);
-                ((INotifyCollectionChanged)ptr.Poligonos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged(i, eventCollectionHandlerKey);
-                ptr.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged(i, eventPropertyHandlerKey);
-                ptr.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged(i, eventPropertyHandlerKey);
+                ((INotifyCollectionChanged)item.Poligonos).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged(i, eventCollectionHandlerKey);
+                ((INotifyCollectionChanged)item.Poligonos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePoligono_CollectionChanged(i, eventCollectionHandlerKey);
+                item.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged(i, eventPropertyHandlerKey);
+                item.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePoligono_PropertyChanged(i, eventPropertyHandlerKey);
             }
 
         }
@@ -470,7 +470,7 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         {
             for (var i = 0; i < oldValue.Count; i++)
             {
-                var ptr = oldValue[i];
+                var item = oldValue[i];
 
                 // This uses the same key scheme as the wiring loop below, so a handler attached
                 // for the item at position i is looked up under the same name and index.
@@ -479,12 +479,12 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
 
                 if (mapaShapeMaquinaUi.eventCollectionHandlerDictionary.TryGetValue(eventCollectionHandlerKey, out NotifyCollectionChangedEventHandler? fromDictionaryEventCollectionHandler))
                 {
-                    ((INotifyCollectionChanged)ptr.Pontos).CollectionChanged -= fromDictionaryEventCollectionHandler;
+                    ((INotifyCollectionChanged)item.Pontos).CollectionChanged -= fromDictionaryEventCollectionHandler;
                 }
 
                 if (mapaShapeMaquinaUi.eventPropertyHandlerDictionary.TryGetValue(eventPropertyHandlerKey, out PropertyChangedEventHandler? fromDictionaryEventPropertyChangedHandler))
                 {
-                    ptr.PropertyChanged -= fromDictionaryEventPropertyChangedHandler;
+                    item.PropertyChanged -= fromDictionaryEventPropertyChangedHandler;
                 }
             }
 
@@ -494,17 +494,17 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         {
             for (var i = 0; i < newValue.Count; i++)
             {
-                var ptr = newValue[i];
+                var item = newValue[i];
 
                 // The key carries the index i, so the handler built for this item is stored under
                 // its position in this collection.
                 var eventCollectionHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged)}{i}";
                 var eventPropertyHandlerKey = $"{nameof(mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged)}{i}";
                 // An item back on the map may still hold an equal handler from before; it comes off first.
-                ((INotifyCollectionChanged)ptr.Pontos).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged(i, eventCollectionHandlerKey);
-                ((INotifyCollectionChanged)ptr.Pontos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged(i, eventCollectionHandlerKey);
-                ptr.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged(i, eventPropertyHandlerKey);
-                ptr.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged(i, eventPropertyHandlerKey);
+                ((INotifyCollectionChanged)item.Pontos).CollectionChanged -= mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged(i, eventCollectionHandlerKey);
+                ((INotifyCollectionChanged)item.Pontos).CollectionChanged += mapaShapeMaquinaUi.InformacaoShapePontoMutable_CollectionChanged(i, eventCollectionHandlerKey);
+                item.PropertyChanged -= mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged(i, eventPropertyHandlerKey);
+                item.PropertyChanged += mapaShapeMaquinaUi.InformacaoShapePontoMutable_PropertyChanged(i, eventPropertyHandlerKey);
             }
 
         }
