@@ -256,9 +256,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
             // handler.
             for (var j = 0; j < oldColecaoApontamentosAlarme.Count; j++)
             {
-                var eventControl = oldColecaoApontamentosAlarme[j];
-                eventControl.Alarmes.CollectionChanged -= mapaShapeMaquinaUi.ApontamentoAlarme_CollectionChanged;
-                eventControl.PropertyChanged -= mapaShapeMaquinaUi.ApontamentoAlarme_PropertyChanged;
+                var item = oldColecaoApontamentosAlarme[j];
+                item.Alarmes.CollectionChanged -= mapaShapeMaquinaUi.ApontamentoAlarme_CollectionChanged;
+                item.PropertyChanged -= mapaShapeMaquinaUi.ApontamentoAlarme_PropertyChanged;
             }
         }
 
@@ -266,9 +266,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             for (var j = 0; j < newColecaoApontamentosAlarme.Count; j++)
             {
-                var eventControl = newColecaoApontamentosAlarme[j];
-                eventControl.Alarmes.CollectionChanged += mapaShapeMaquinaUi.ApontamentoAlarme_CollectionChanged;
-                eventControl.PropertyChanged += mapaShapeMaquinaUi.ApontamentoAlarme_PropertyChanged;
+                var item = newColecaoApontamentosAlarme[j];
+                item.Alarmes.CollectionChanged += mapaShapeMaquinaUi.ApontamentoAlarme_CollectionChanged;
+                item.PropertyChanged += mapaShapeMaquinaUi.ApontamentoAlarme_PropertyChanged;
             }
         }
 
@@ -319,9 +319,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             for (var j = 0; j < oldColecaoTelemetriasPontual.Count; j++)
             {
-                var eventControl = oldColecaoTelemetriasPontual[j];
-                eventControl.Telemetrias.CollectionChanged -= mapaShapeMaquinaUi.TelemetriasPontoal_CollectionChanged;
-                eventControl.PropertyChanged -= mapaShapeMaquinaUi.ColecaoTelemetriaPontual_PropertyChanged;
+                var item = oldColecaoTelemetriasPontual[j];
+                item.Telemetrias.CollectionChanged -= mapaShapeMaquinaUi.TelemetriasPontoal_CollectionChanged;
+                item.PropertyChanged -= mapaShapeMaquinaUi.ColecaoTelemetriaPontual_PropertyChanged;
             }
         }
 
@@ -329,9 +329,9 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             for (var j = 0; j < newColecaoTelemetriasPontual.Count; j++)
             {
-                var eventControl = newColecaoTelemetriasPontual[j];
-                eventControl.Telemetrias.CollectionChanged += mapaShapeMaquinaUi.TelemetriasPontoal_CollectionChanged;
-                eventControl.PropertyChanged += mapaShapeMaquinaUi.ColecaoTelemetriaPontual_PropertyChanged;
+                var item = newColecaoTelemetriasPontual[j];
+                item.Telemetrias.CollectionChanged += mapaShapeMaquinaUi.TelemetriasPontoal_CollectionChanged;
+                item.PropertyChanged += mapaShapeMaquinaUi.ColecaoTelemetriaPontual_PropertyChanged;
             }
         }
 
@@ -374,10 +374,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             for (var j = 0; j < oldColecaoTelemetriasIntermitente.Count; j++)
             {
-                var eventControl = oldColecaoTelemetriasIntermitente[j];
-                eventControl.Telemetrias.CollectionChanged -=
+                var item = oldColecaoTelemetriasIntermitente[j];
+                item.Telemetrias.CollectionChanged -=
                     mapaShapeMaquinaUi.TelemetriasIntermitente_CollectionChanged;
-                eventControl.PropertyChanged -= mapaShapeMaquinaUi.TelemetriaIntermitente_PropertyChanged;
+                item.PropertyChanged -= mapaShapeMaquinaUi.TelemetriaIntermitente_PropertyChanged;
             }
         }
 
@@ -385,10 +385,10 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             for (var j = 0; j < newColecaoTelemetriasIntermitente.Count; j++)
             {
-                var eventControl = newColecaoTelemetriasIntermitente[j];
-                eventControl.Telemetrias.CollectionChanged +=
+                var item = newColecaoTelemetriasIntermitente[j];
+                item.Telemetrias.CollectionChanged +=
                     mapaShapeMaquinaUi.TelemetriasIntermitente_CollectionChanged;
-                eventControl.PropertyChanged += mapaShapeMaquinaUi.TelemetriaIntermitente_PropertyChanged;
+                item.PropertyChanged += mapaShapeMaquinaUi.TelemetriaIntermitente_PropertyChanged;
             }
         }
 
@@ -433,22 +433,22 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             for (var j = 0; j < oldColecaoTelemetriasContinua.Count; j++)
             {
-                var eventControl = oldColecaoTelemetriasContinua[j];
+                var item = oldColecaoTelemetriasContinua[j];
                 // The removal must take the same branch that was taken on subscription. If
                 // LegendaSecao differs from its value when the item was attached, this removal
                 // targets the other handler, and the attached one stays.
-                if (eventControl.LegendaSecao)
+                if (item.LegendaSecao)
                 {
-                    eventControl.Telemetrias.CollectionChanged -=
+                    item.Telemetrias.CollectionChanged -=
                         mapaShapeMaquinaUi.TelemetriasContinuasSecao_CollectionChanged;
                 }
                 else
                 {
-                    eventControl.Telemetrias.CollectionChanged -=
+                    item.Telemetrias.CollectionChanged -=
                         mapaShapeMaquinaUi.TelemetriasContinuas_CollectionChanged;
                 }
 
-                eventControl.PropertyChanged -= mapaShapeMaquinaUi.TelemetriaContinua_PropertyChanged;
+                item.PropertyChanged -= mapaShapeMaquinaUi.TelemetriaContinua_PropertyChanged;
             }
         }
 
@@ -456,21 +456,21 @@ public partial class MapaShapeMaquinaUISkia : MapaShapeSkia
         {
             for (var j = 0; j < newColecaoTelemetriasContinua.Count; j++)
             {
-                var eventControl = newColecaoTelemetriasContinua[j];
+                var item = newColecaoTelemetriasContinua[j];
                 // Section-legend items get their own list handler, so changes to their telemetry
                 // are redrawn through the per-section path.
-                if (eventControl.LegendaSecao)
+                if (item.LegendaSecao)
                 {
-                    eventControl.Telemetrias.CollectionChanged +=
+                    item.Telemetrias.CollectionChanged +=
                         mapaShapeMaquinaUi.TelemetriasContinuasSecao_CollectionChanged;
                 }
                 else
                 {
-                    eventControl.Telemetrias.CollectionChanged +=
+                    item.Telemetrias.CollectionChanged +=
                         mapaShapeMaquinaUi.TelemetriasContinuas_CollectionChanged;
                 }
 
-                eventControl.PropertyChanged += mapaShapeMaquinaUi.TelemetriaContinua_PropertyChanged;
+                item.PropertyChanged += mapaShapeMaquinaUi.TelemetriaContinua_PropertyChanged;
             }
         }
 
