@@ -467,12 +467,12 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia
                     // With Implements null or empty, the map is left with no implements after the
                     // clear above.
                     if (Implements == null || Implements.Count == 0) break;
-                    foreach (var newItem in Implements)
+                    foreach (var implement in Implements)
                     {
-                        ((INotifyCollectionChanged)newItem.Secoes).CollectionChanged -= OnSecoesControlador_CollectionChanged(newItem.Identidade);
-                        ((INotifyCollectionChanged)newItem.Secoes).CollectionChanged += OnSecoesControlador_CollectionChanged(newItem.Identidade);
+                        ((INotifyCollectionChanged)implement.Secoes).CollectionChanged -= OnSecoesControlador_CollectionChanged(implement.Identidade);
+                        ((INotifyCollectionChanged)implement.Secoes).CollectionChanged += OnSecoesControlador_CollectionChanged(implement.Identidade);
                         
-                        AddImplement(newItem);
+                        AddImplement(implement);
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:

@@ -17,7 +17,7 @@ namespace Solribex.Maquina.Cadastro.Mapas.Avalonia;
 /// </summary>
 public partial class MapaShapeMaquinaUI : MapaShapeUI
 {
-    #region Perpriedades Dependencia
+    #region Propriedades Dependencia
     public ManobraInfo ManobraInfo { get => GetValue(ManobraInfoProperty); set => SetValue(ManobraInfoProperty, value); }
     public ObservableCollection<DispositivoTrabalhandoPorAplicacao> DispositivosTrabalhandoPorAplicacao { get => GetValue(DispositivosTrabalhandoPorAplicacaoProperty); set => SetValue(DispositivosTrabalhandoPorAplicacaoProperty, value); }
 

@@ -14,7 +14,6 @@ using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controla
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.Alarmes;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
-using Solribex.Mathematics.Model.Geographic;
 
 #endregion
 
@@ -107,8 +106,7 @@ public partial class MapaShapeMaquinaUI : MapaShapeUI
         {
             return;
         }
-        Position2D position2D = apontamentoAlarmeResumido.Geometria;
-        base.AddBandeira(position2D);
+        base.AddBandeira(apontamentoAlarmeResumido.Geometria);
     }
 
     private void AddVehicle(DispositivoTrabalhando vehicle)
