@@ -91,11 +91,11 @@ public abstract class MapaComponent
         if (SelectedVehicleIndex >= 0)
             screen.DrawGlyph(vehicleGlyph, VehicleMatrix(SelectedVehicleIndex, SelectedVehicleSize), SelectedColour);
         foreach (var image in images.Where(x => x.Visible))
-            screen.DrawGlyph(flagGlyph, Glyph(image.Position, ImageSize, 0), FlagColour);
+            screen.DrawGlyph(flagGlyph, GlyphMatrix(image.Position, ImageSize, 0), FlagColour);
         if (manobra is { } m)
-            screen.DrawGlyph(manobraGlyph, Glyph(m.Position, m.Size, m.Angle, m.Direita), Colour(m.Paint));
+            screen.DrawGlyph(manobraGlyph, GlyphMatrix(m.Position, m.Size, m.Angle, m.Direita), Colour(m.Paint));
         if (Globo is { } globo)
-            screen.DrawGlyph(balloonGlyph, Glyph(globo, ImageSize, 0), BalloonColour);
+            screen.DrawGlyph(balloonGlyph, GlyphMatrix(globo, ImageSize, 0), BalloonColour);
     }
 
     /// <summary>Draws the layers under everything else.</summary>
@@ -136,10 +136,10 @@ public abstract class MapaComponent
 
     private Point2D ToMetres(Position2D position) => (projection ??= new UtmZoneRelative(position)).ConvertGeoToUtm(position).ToMetrePoint();
 
-    private Matrix3x2 VehicleMatrix(int i, float size) => Glyph(Vehicles[i].Position, size, Vehicles[i].Heading);
+    private Matrix3x2 VehicleMatrix(int i, float size) => GlyphMatrix(Vehicles[i].Position, size, Vehicles[i].Heading);
 
     /// <summary>Places a glyph (units, pointing up) at a position, scaled and turned by a heading in degrees.</summary>
-    private Matrix3x2 Glyph(Position2D position, float size, double heading, bool mirror = false) =>
+    private Matrix3x2 GlyphMatrix(Position2D position, float size, double heading, bool mirror = false) =>
         Matrix3x2.CreateScale(mirror ? -size : size, size) * Matrix3x2.CreateRotation((float)(heading * Math.PI / 180 - rotation))
         * Matrix3x2.CreateTranslation(ToScreen(position));
 
